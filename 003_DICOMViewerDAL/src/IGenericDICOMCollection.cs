@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace DICOMViewerDAL
+{
+    public interface IGenericDICOMCollection
+    {
+        List<IThumbnail> GetChildren();        
+    }
+}

@@ -1,0 +1,8 @@
+namespace DICOMViewLibrary
+{
+    public enum CineAction
+    {
+        Next,
+        Previous
+    }
+}

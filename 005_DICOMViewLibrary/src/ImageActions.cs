@@ -1,0 +1,25 @@
+namespace DICOMViewLibrary
+{
+    public enum ImageActions
+    {
+        ToggleAnnotations,
+        StartContrast ,
+        StartZoom ,
+        ZoomIn2 ,
+        ZoomOut2 ,
+        OneToOne ,
+        FitToScreen,
+        StartPan,
+        StartScroll ,
+        ResetDisplayParams ,
+        StartCine ,
+        StartDistance ,
+        StartOpticalDensity,
+        FlipHorizontally ,
+        FlipVertically ,
+        Rotate90 ,
+        RotateMinus90 ,
+        StartAngle,
+        None = 1001
+    }
+}

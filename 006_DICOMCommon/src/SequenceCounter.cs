@@ -1,0 +1,20 @@
+namespace DICOMCommon
+{
+    public class SequenceCounter
+    {
+        public string ID;
+        public string Tag;
+        public int Counter;
+    }
+
+    public class OneStructure
+    {
+        public string PathToFile;
+        public System.Xml.XmlDocument LoadedStructure;
+        public OneStructure(string pPathToFile, System.Xml.XmlDocument pLoadedStructure)
+        {
+            PathToFile = pPathToFile;
+            LoadedStructure = pLoadedStructure;
+        }
+    }
+}

@@ -1,0 +1,418 @@
+using System;
+using System.Collections.Generic;
+
+namespace USRegions
+{
+    using minoVel;
+    using System.Drawing;
+    using System.Data;
+    using DICOMIZERInterfaces;
+    using DICOMViewerDAL.DICOMViewerDS;
+
+
+    public enum PhysicalUnitDirections
+    {
+        None = 0,
+        Percent = 1,
+        dB = 2,
+        cm = 3,
+        seconds = 4,
+        hertz_seconds_1_ = 5,
+        dB_seconds = 6,
+        cm_sec = 7,
+        cm2 = 8,
+        cm2_sec = 9,
+        cm3 = 10,
+        cm3_sec = 11,
+        degrees = 12
+    }
+   
+   
+    public enum RegionSpatialFormatEnum
+    {
+        None = 0,
+        TwoD = 1,
+        MMode = 2,
+        Spectral = 3,
+        WaveForm = 4,
+        Graphics = 5
+    }
+
+    public enum RegionDataTypeEnum
+    {
+        None = 0,
+        Tissue = 1,
+        ColorFlow = 2,
+        PWSpectralDoppler = 3,
+        CWSpectralDoppler = 4,
+        DopplerMeanTrace = 5,
+        DopplerModeTrace = 6,
+        DopplerMaxTrace = 7,
+        VolumeTrace = 8,
+        dVolume_dtTrace = 9,
+        ECGTrace = 10,
+        PulseTrace = 11,
+        PhonocardiogramTrace = 12,
+        Graybar = 13,
+        Colorbar = 14,
+        IntegratedBackscatter = 15,
+        AreaTrace = 16,
+        dArea_dt = 17,
+        OtherPhysiologicalInput = 18
+    }
+    public class USRegion : IUSRegion
+    {
+        protected RectangleF RegionLocation;
+        protected PhysicalUnitDirections PhysicalUnitsDirectionX;
+        protected PhysicalUnitDirections PhysicalUnitsDirectionY;
+        protected PointF PhysicalDelta;
+        protected PointF ReferencePixel;
+        protected PointF ReferencePixelPhysicalValue;
+        protected RegionSpatialFormatEnum RegionSpatialFormat;
+        protected RegionDataTypeEnum RegionDataType;
+
+
+        protected double TransducerFrequency;
+        protected double PulseRepetitionFrequency;
+        protected double DopplerCorrectionAngle;
+        protected double SteeringAngle;
+        protected PointF DopplerSampleVolumePosition;
+        protected RectangleF TMLinePosition;
+        protected int RegionFlags;
+
+
+        public RegionSpatialFormatEnum RegionSpatialFormatValue
+        {
+            get { return this.RegionSpatialFormat; }
+        }
+
+        public RegionDataTypeEnum RegionDataTypeValue
+        {
+            get { return this.RegionDataType; }
+        }
+
+        public RectangleF RegionLocationValue
+        {
+            get { return this.RegionLocation; }
+        }
+
+        public PointF RegionReferencePixel
+        {
+            get { return this.ReferencePixel; }
+        }
+        public PhysicalUnitDirections RegionPhysicalUnitsDirectionX
+        {
+            get { return this.PhysicalUnitsDirectionX; }
+        }
+        public PointF RegionPhysicalDelta
+        {
+            get { return this.PhysicalDelta; }
+        }
+
+        public bool IsTwoD
+        {
+            get { return this.RegionSpatialFormatValue == RegionSpatialFormatEnum.TwoD; }
+        }
+
+
+
+        public USRegion(US_REGIONSRow reg)
+        {
+            this.RegionLocation = new RectangleF((float)reg.RegionLocationMinX0, 
+                (float)reg.RegionLocationMinY0, 
+                (float)reg.RegionLocationMaxX1-(float)reg.RegionLocationMinX0,
+                (float)reg.RegionLocationMaxY1 - (float)reg.RegionLocationMinY0);
+            this.PhysicalUnitsDirectionX = (PhysicalUnitDirections)reg.PhysicalUnitsXDirection;
+            this.PhysicalUnitsDirectionY = (PhysicalUnitDirections)reg.PhysicalUnitsYDirection; 
+            this.PhysicalDelta = new PointF((float)reg.PhysicalDeltaX, (float)reg.PhysicalDeltaY);
+            this.ReferencePixel = new PointF((float)reg.ReferencePixelX0, (float)reg.ReferencePixelY0);
+            this.ReferencePixelPhysicalValue = new PointF((float)reg.ReferencePixelPhysicalValueX, (float)reg.ReferencePixelPhysicalValueY);
+            this.RegionSpatialFormat = (RegionSpatialFormatEnum)reg.RegionSpatialFormat;
+            this.RegionDataType = (RegionDataTypeEnum)reg.RegionDataType;
+            this.TransducerFrequency = reg.TransducerFrequency;
+            this.PulseRepetitionFrequency = reg.PulseRepetitionFrequency;
+            this.DopplerCorrectionAngle = reg.DopplerCorrectionAngle; 
+            this.SteeringAngle = reg.SteeringAngle;
+            this.DopplerSampleVolumePosition = new PointF((float) reg.DopplerSampleVolumeXPosition, (float)reg.DopplerSampleVolumeYPosition);
+            this.TMLinePosition = new RectangleF((float)reg.TMLinePositionX0, (float)reg.TMLinePositionY0, 
+                (float)reg.TMLinePositionX1 - (float)reg.TMLinePositionX0,
+                (float)reg.TMLinePositionY1 - (float)reg.TMLinePositionY0); ;
+            this.RegionFlags = reg.RegionFlags;
+
+        }
+        #region IUSRegion Members
+
+        public virtual PointF CalculateCalibratedPoint(double X, double Y)
+        {
+            return new PointF();
+
+        }
+
+        #endregion
+    }
+    public class TwoDUSRegion: USRegion, IUSRegion 
+    {
+        public TwoDUSRegion(US_REGIONSRow reg)
+            : base(reg)
+        {
+        }
+
+        public override PointF CalculateCalibratedPoint(double X, double Y)
+        {
+
+            double dX = X - this.RegionLocation.X;
+            double dY = Y - this.RegionLocation.Y;
+            float fY = 1;
+            if (PhysicalUnitsDirectionY == PhysicalUnitDirections.cm)
+                fY = 10;
+            float fX = 1;
+            if (PhysicalUnitsDirectionX == PhysicalUnitDirections.cm)
+                fX = 10;
+
+            return new PointF((float)dX*PhysicalDelta.X*fX, (float)dY*PhysicalDelta.Y*fY);
+        }
+    }
+    public class DopplerUSRegion : USRegion, IUSRegion
+    {
+        public DopplerUSRegion(US_REGIONSRow reg)
+            : base(reg)
+        {
+        }
+
+        public override PointF CalculateCalibratedPoint(double X, double Y)
+        {
+            double dX = X - RegionLocation.X;
+            double dY = Y - this.RegionLocation.Y;
+            dX = ReferencePixel.X-dX;
+            dY = ReferencePixel.Y-dY;
+
+            float fY = 1;
+            if (PhysicalUnitsDirectionY == PhysicalUnitDirections.cm_sec)
+                fY = 100;
+            float fX = 1;
+            if (PhysicalUnitsDirectionX == PhysicalUnitDirections.seconds)
+                fX = 1000;
+
+            return new PointF((float)(dX * PhysicalDelta.X *fX), (float)(dY*PhysicalDelta.Y/fY));
+        }
+    }
+
+    public class MModeUSRegion : USRegion, IUSRegion
+    {
+        public MModeUSRegion(US_REGIONSRow reg)
+            : base(reg)
+        {
+        }
+
+        public override PointF CalculateCalibratedPoint(double X, double Y)
+        {
+
+            double dX = X - this.RegionLocation.X;
+            double dY = Y - this.RegionLocation.Y;
+
+            return new PointF((float)dX * PhysicalDelta.X, (float)dY * PhysicalDelta.Y);
+        }
+        
+
+    }
+ 
+
+    public static class  USRegionFactory
+    {
+
+        public static IUSRegion CreateUSRegion(US_REGIONSRow reg)
+        {
+            IUSRegion rr = null;
+            switch ((RegionSpatialFormatEnum)reg.RegionSpatialFormat)
+            {
+                case RegionSpatialFormatEnum.TwoD:
+                    rr = new TwoDUSRegion(reg); break;
+                case RegionSpatialFormatEnum.Spectral:
+                    rr = new DopplerUSRegion(reg); break;
+                case RegionSpatialFormatEnum.MMode:
+                    rr = new MModeUSRegion(reg); break;
+                default: break;
+            }
+            return rr;
+        }
+
+
+    }
+
+    public class USRegions:IUSRegions
+    {
+
+        #region IUSRegions Members
+
+        public List<IUSRegion> GetRegions(DataTable tbl, int FileID)
+        {
+            US_REGIONSDataTable fd = tbl as US_REGIONSDataTable;
+            List<IUSRegion> li = new List<IUSRegion>();
+            US_REGIONSRow[] rows = fd.Select("FileID=" + FileID.ToString()) as US_REGIONSRow[];
+            if (rows == null)
+                return li;
+            if (rows.Length == 0)
+                return li;
+            IUSRegion rr = null;
+            foreach (US_REGIONSRow reg in rows)
+            {
+                rr = USRegionFactory.CreateUSRegion(reg);
+                if (rr != null)
+                    li.Add(rr);
+            }
+            return li;
+        }
+
+        public void ReadRegionsToTable(DataTable tbl, object input, int FileID)
+        {
+            DCXOBJ dcx = input as DCXOBJ;
+            US_REGIONSDataTable tblRegions = tbl as US_REGIONSDataTable;
+
+            DCXELMIterator dcxIt = dcx.iterator();
+            DCXELM el = null;
+            while (!dcxIt.AtEnd())
+            {
+                
+                try
+                {
+                    el = dcxIt.Get();
+                    if (el.Tag == (int)DICOM_TAGS_ENUM.DCX_TAG_SEQUENCE_OF_ULTRASOUND_REGIONS)
+                    { 
+                        this.LoadFromRegionIterator(el, tblRegions, FileID);
+                    }
+                }
+                catch (Exception) { }
+
+                dcxIt.Next();
+
+            }
+            if (dcxIt!=null)
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
+
+        }
+
+        private void LoadFromRegionIterator(DCXELM elReg, US_REGIONSDataTable tblRegions, int FileID)
+        {
+            DCXOBJIterator it = elReg.Value as DCXOBJIterator;
+            if (it == null)
+                return;
+
+            DCXOBJ regionObj = null;
+            DCXELMIterator dcxIt;
+            DCXELM el = null;
+            DICOM_TAGS_ENUM tag;
+            while (!it.AtEnd())
+            {
+                regionObj = it.Get();
+
+                US_REGIONSRow reg = tblRegions.NewUS_REGIONSRow();
+                reg.FileID = FileID;
+                dcxIt = regionObj.iterator();
+                if (dcxIt != null)
+                {
+                    while (!dcxIt.AtEnd())
+                    {
+                        try
+                        {
+                            el = dcxIt.Get();
+                            tag = (DICOM_TAGS_ENUM)el.Tag;
+
+                            switch (tag)
+                            {
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MIN_X0:
+                                    reg.RegionLocationMinX0 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MIN_Y0:
+                                    reg.RegionLocationMinY0 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MAX_X1:
+                                    reg.RegionLocationMaxX1 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MAX_Y1:
+                                    reg.RegionLocationMaxY1 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_UNITS_X_DIRECTION:
+                                    reg.PhysicalUnitsXDirection = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_UNITS_Y_DIRECTION:
+                                    reg.PhysicalUnitsYDirection = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_DELTA_X:
+                                    reg.PhysicalDeltaX = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_DELTA_Y:
+                                    reg.PhysicalDeltaY = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_X0:
+                                    reg.ReferencePixelX0 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_Y0:
+                                    reg.ReferencePixelY0 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_PHYSICAL_VALUE_X:
+                                    reg.ReferencePixelPhysicalValueX = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_PHYSICAL_VALUE_Y:
+                                    reg.ReferencePixelPhysicalValueY = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_SPATIAL_FORMAT:
+                                    reg.RegionSpatialFormat = Convert.ToInt32(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_DATA_TYPE:
+                                    reg.RegionDataType = Convert.ToInt32(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_TRANSDUCER_FREQUENCY:
+                                    reg.TransducerFrequency = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_PULSE_REPETITION_FREQUENCY:
+                                    reg.PulseRepetitionFrequency = Convert.ToDouble(el.Value);
+                                    break;
+
+                                case DICOM_TAGS_ENUM.DCX_TAG_DOPPLER_CORRECTION_ANGLE:
+                                    reg.DopplerCorrectionAngle = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_FLAGS:
+                                    reg.RegionFlags = Convert.ToInt32(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_STEERING_ANGLE:
+                                    reg.SteeringAngle = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_DOPPLER_SAMPLE_VOLUME_X_POSITION:
+                                    reg.DopplerSampleVolumeXPosition = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_DOPPLER_SAMPLE_VOLUME_Y_POSITION:
+                                    reg.DopplerSampleVolumeYPosition = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_X0:
+                                    reg.TMLinePositionX0 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_Y0:
+                                    reg.TMLinePositionY0 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_X1:
+                                    reg.TMLinePositionX1 = Convert.ToDouble(el.Value);
+                                    break;
+                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_Y1:
+                                    reg.TMLinePositionY1 = Convert.ToDouble(el.Value);
+                                    break;
+                                default:
+                                    break;
+                            }
+                        }
+                        catch (Exception) { }
+                        dcxIt.Next();
+                    }
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
+                    tblRegions.Rows.Add(reg);
+                }
+
+
+                it.Next();
+            }
+            if (regionObj != null)
+                System.Runtime.InteropServices.Marshal.ReleaseComObject(regionObj);
+            System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
+        }
+        #endregion
+    }
+}
