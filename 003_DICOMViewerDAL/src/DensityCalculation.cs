@@ -37,7 +37,7 @@ namespace DICOMViewerDAL
 
             DCXOBJ obj = new DCXOBJ();
             obj.openFile(Source.FilePath);
-            DCXELM e = obj.GetElement((uint)(DICOM_TAGS_ENUM.PIXEL_DATA));
+            DCXELM e = obj.GetElement((uint)(DICOM_TAGS_ENUM.PixelData));
 
             if(e.ValueRepresentation==VR_CODE.VR_OB) PixelDataType="OB";
             if(e.ValueRepresentation==VR_CODE.VR_OW) PixelDataType="OW";

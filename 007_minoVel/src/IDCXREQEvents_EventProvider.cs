@@ -623,7 +623,7 @@ namespace minoVel
         {
             // Runs the Finalize cleanup directly; SuppressFinalize then keeps the garbage
             // collector from calling it again for this instance.
-            Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }

@@ -143,6 +143,7 @@ namespace minoVel
         AP_TWELVE_LEAD_ECG = 16,
         AP_HEMODYNAMIC_WAVEFORM = 17,
     }
+#if !OBRELIX_STANDIN
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
@@ -150,6 +151,15 @@ namespace minoVel
     [System.Runtime.InteropServices.GuidAttribute("987999EE-E47B-4DDA-A3AD-4D8B6714ACD3")]
     public class DCXACCClass : minoVel.IDCXACC, minoVel.DCXACC, minoVel.IDCXACCEvents_Event
     {
+        public virtual extern event minoVel.IDCXACCEvents_OnCommitResultEventHandler OnCommitResult;
+        public virtual extern event minoVel.IDCXACCEvents_OnConnectionEventHandler OnConnection;
+        public virtual extern event minoVel.IDCXACCEvents_OnStoreSetupEventHandler OnStoreSetup;
+        public virtual extern event minoVel.IDCXACCEvents_OnStoreDoneEventHandler OnStoreDone;
+        public virtual extern event minoVel.IDCXACCEvents_OnTimeoutEventHandler OnTimeout;
+        public virtual extern event minoVel.IDCXACCEvents_OnStorageCommitRequestEventHandler OnStorageCommitRequest;
+        public virtual extern event minoVel.IDCXACCEvents_OnAssocEndEventHandler OnAssocEnd;
+        public virtual extern event minoVel.IDCXACCEvents_OnEchoEventHandler OnEcho;
+        public virtual extern event minoVel.IDCXACCEvents_OnFindEventHandler OnFind;
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(1)]
         public virtual extern bool WaitForConnection([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string ae_title, [System.Runtime.InteropServices.InAttribute()] ushort port, [System.Runtime.InteropServices.InAttribute()] int timeout);
@@ -168,6 +178,11 @@ namespace minoVel
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel._IDCXAPPEvents\0\0")]
     public class DCXAPPClass : minoVel.IDCXAPP, minoVel.DCXAPP, minoVel._IDCXAPPEvents_Event
     {
+        [System.Runtime.InteropServices.DispIdAttribute(3)]
+        public virtual extern minoVel.LOG_LEVEL LogLevel { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] set; }
+        [System.Runtime.InteropServices.DispIdAttribute(4)]
+        public virtual extern int ConnectionTimeout { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] set; }
+        public virtual extern event minoVel._IDCXAPPEvents_OnMaxLogCountEventHandler OnMaxLogCount;
         [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
         [System.Runtime.InteropServices.DispIdAttribute(1)]
         public virtual extern void StartLogging([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string filename);
@@ -207,4 +222,5 @@ namespace minoVel
         [System.Runtime.InteropServices.DispIdAttribute(2)]
         public virtual extern void LookupTag([System.Runtime.InteropServices.InAttribute()] minoVel.DICOM_TAGS_ENUM Tag);
     }
+#endif
 }

@@ -59,7 +59,7 @@ namespace minoVel
 
         public void Dispose()
         {
-            Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             // Because SuppressFinalize follows Finalize, an exception from Finalize skips it and
             // the finalizer remains registered.
             System.GC.SuppressFinalize(this);

@@ -59,7 +59,7 @@ namespace minoVel
         {
             // Finalize runs on the calling thread here, and SuppressFinalize then takes the
             // instance off the finalization queue so the collector does not repeat it.
-            Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }

@@ -61,7 +61,7 @@ namespace minoVel
         {
             // Because SuppressFinalize follows Finalize, an exception from Finalize skips it and
             // the finalizer stays registered.
-            Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }

@@ -141,7 +141,7 @@ namespace minoVel
         {
             // SuppressFinalize after the direct call keeps the garbage collector from running the
             // same cleanup a second time.
-            Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             System.GC.SuppressFinalize(this);
         }
     }

@@ -59,7 +59,7 @@ namespace minoVel
 
         public void Dispose()
         {
-            Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             // Suppressing finalization after the explicit call means the cleanup runs once, not
             // again when the object is collected.
             System.GC.SuppressFinalize(this);

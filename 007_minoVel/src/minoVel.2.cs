@@ -33,8 +33,18 @@ namespace minoVel
     [ComImport, Guid("5A54CEA6-94AA-11D6-BDC8-00C04F03CA8B"), TypeLibType(((short)4160))]
     public interface IDCXELM
     {
+        [DispId(0x00000001)]
+        object Value { [return: MarshalAs(UnmanagedType.Struct)] get; [param: In, MarshalAs(UnmanagedType.Struct)] set; }
         [DispId(0x00000002)]
         void Init([In] int Tag);
+        [DispId(0x00000003)]
+        int Tag { get; }
+        [DispId(0x00000004)]
+        VR_CODE ValueRepresentation { get; [param: In] set; }
+        [DispId(0x00000005)]
+        uint Length { get; [param: In] set; }
+        [DispId(0x00000006)]
+        object ValueArray { [return: MarshalAs(UnmanagedType.Struct)] get; }
         [DispId(0x00000009)]
         void SetValueFromFile([In, MarshalAs(UnmanagedType.BStr)] string filename, [In] int offset, [In] int Length);
         [DispId(0x0000000a)]
@@ -116,6 +126,10 @@ namespace minoVel
         void StartLogging([In, MarshalAs(UnmanagedType.BStr)] string filename);
         [DispId(0x00000002)]
         void StopLogging();
+        [DispId(0x00000003)]
+        LOG_LEVEL LogLevel { get; [param: In] set; }
+        [DispId(0x00000004)]
+        int ConnectionTimeout { get; [param: In] set; }
         [DispId(0x00000007)]
         void WriteToLog([In] LOG_LEVEL LogLevel, [In, MarshalAs(UnmanagedType.BStr)] string message);
         [DispId(0x00000008)]
@@ -170,5 +184,7 @@ namespace minoVel
         void AddFromObject([In, MarshalAs(UnmanagedType.Interface)] DCXOBJ obj);
         [DispId(0x00000002)]
         void AddFromFile([In, MarshalAs(UnmanagedType.BStr)] string filename);
+        [DispId(0x00000003)]
+        DCXOBJ Object { [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 }

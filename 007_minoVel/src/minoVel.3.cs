@@ -71,6 +71,8 @@ namespace minoVel
         [return: MarshalAs(UnmanagedType.Interface)]
         [DispId(13), MethodImpl(MethodImplOptions.InternalCall)]
         DCXELMIterator getElementsByTag([In] int Tag);
+        [DispId(14)]
+        bool FileMetaInfoExists { [MethodImpl(MethodImplOptions.InternalCall)] get; }
         [DispId(15), MethodImpl(MethodImplOptions.InternalCall)]
         void ReadBuffer([In] int buffer, [In] int Length);
         [DispId(16), MethodImpl(MethodImplOptions.InternalCall)]
@@ -79,6 +81,8 @@ namespace minoVel
         void EncodeJpeg(int quality);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x12)]
         void MakePaletteColor();
+        [DispId(0x13)]
+        DCXOBJ FileMetaInfo { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
         [DispId(0x16), MethodImpl(MethodImplOptions.InternalCall)]
         void SaveAs([In, MarshalAs(UnmanagedType.BStr)] string filename, [In] TRANSFER_SYNTAX TransferSyntax, [In] int quality, [In, MarshalAs(UnmanagedType.BStr)] string workDir);
         [DispId(0x17), MethodImpl(MethodImplOptions.InternalCall)]
@@ -96,7 +100,7 @@ namespace minoVel
         [DispId(0x1d), MethodImpl(MethodImplOptions.InternalCall)]
         int GetEncapsulatedFrameLength([In] int frameNumber);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(30)]
-        void GetEncapsulatedFrameData([In] int frameNumber, [In] uint bufPtr, [In] int bufLen);
+        void GetEncapsulatedFrameData([In] int frameNumber, [In] ulong bufPtr, [In] int bufLen);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x1f)]
         int GetEncapsulatedFrameRef([In] int frameNumber, out uint ptr);
         [MethodImpl(MethodImplOptions.InternalCall), DispId(0x20)]

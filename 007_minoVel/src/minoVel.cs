@@ -10,6 +10,21 @@ namespace minoVel
     [ClassInterface(ClassInterfaceType.None)]
     public class DCXELMClass : IDCXELM, DCXELM
     {
+        [DispId(1)]
+        public extern virtual object Value { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Struct)] get; [MethodImpl(MethodImplOptions.InternalCall)] [param: In, MarshalAs(UnmanagedType.Struct)] set; }
+
+        [DispId(3)]
+        public extern virtual int Tag { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+        [DispId(4)]
+        public extern virtual VR_CODE ValueRepresentation { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] [param: In] set; }
+
+        [DispId(5)]
+        public extern virtual uint Length { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] [param: In] set; }
+
+        [DispId(6)]
+        public extern virtual object ValueArray { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Struct)] get; }
+
         [DispId(9)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         public extern virtual void SetValueFromFile([In, MarshalAs(UnmanagedType.BStr)] string filename, [In] int offset, [In] int Length);
@@ -112,6 +127,9 @@ namespace minoVel
         [MethodImpl(MethodImplOptions.InternalCall)]
         public extern virtual void AddFromFile([In, MarshalAs(UnmanagedType.BStr)] string filename);
 
+        [DispId(3)]
+        public extern virtual DCXOBJ Object { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
     }
 
     [ClassInterface(ClassInterfaceType.None)]
@@ -178,6 +196,12 @@ namespace minoVel
         [return: MarshalAs(UnmanagedType.Interface)]
         public extern virtual DCXELMIterator getElementsByTag([In] int Tag);
 
+        [DispId(14)]
+        public extern virtual bool FileMetaInfoExists { [MethodImpl(MethodImplOptions.InternalCall)] get; }
+
+        [DispId(19)]
+        public extern virtual DCXOBJ FileMetaInfo { [MethodImpl(MethodImplOptions.InternalCall)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
         [DispId(15)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         public extern virtual void ReadBuffer([In] int buffer, [In] int Length);
@@ -225,7 +249,7 @@ namespace minoVel
 
         [DispId(30)]
         [MethodImpl(MethodImplOptions.InternalCall)]
-        public extern virtual void GetEncapsulatedFrameData([In] int frameNumber, [In] uint bufPtr, [In] int bufLen);
+        public extern virtual void GetEncapsulatedFrameData([In] int frameNumber, [In] ulong bufPtr, [In] int bufLen);
 
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(31)]

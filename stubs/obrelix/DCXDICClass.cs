@@ -1,0 +1,11 @@
+// Stand-in for the OBRELIX toolkit class DCXDICClass ; a compile-only placeholder for now.
+namespace minoVel
+{
+    using System;
+
+    public class DCXDICClass : IDCXDIC, DCXDIC, _IDCXDICEvents_Event
+    {
+        public virtual int LookupTagByName(string tagname) { throw new NotSupportedException(); }
+        public virtual void LookupTag(DICOM_TAGS_ENUM Tag) { throw new NotSupportedException(); }
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the OBRELIX toolkit class DCXPrintSessionClass ; a compile-only placeholder for now.
+namespace minoVel
+{
+    using System;
+
+    public class DCXPrintSessionClass : IDCXPrintSession, DCXPrintSession
+    {
+        public virtual void CreatePage(DCXPrintPage page) { throw new NotSupportedException(); }
+        public virtual void CreatePageEx(DCXPrintPage page, DCXOBJ page_attributes) { throw new NotSupportedException(); }
+        public virtual void DeletePage(DCXPrintPage page) { throw new NotSupportedException(); }
+        public virtual DCXOBJ GetPrinterInfo() { throw new NotSupportedException(); }
+        public virtual DCXOBJ WaitForPrinterInfo(int secondsToWait) { throw new NotSupportedException(); }
+    }
+}
