@@ -175,7 +175,7 @@ namespace DICOMCommon
                         if(RemovePrivateTags)
                             obj.RemoveElement(el.Tag);
                     }
-                    else if (el.ValueRepresentation == minoVel.VR_CODE.SQ)
+                    else if (el.ValueRepresentation == minoVel.VR_CODE.VR_CODE_SQ)
                     {
                         AnonymizeSequence(el, obj, RemovePrivateTags);                        
                     }
@@ -184,13 +184,13 @@ namespace DICOMCommon
                         //uid value
                         if (tag == (minoVel.DICOM_TAGS_ENUM)0x0020000E)
                         {
-                            el.Value = CreateOrFindUID(minoVel.UID_TYPE.SOP_CLASS_UID, el.Value.ToString());
+                            el.Value = CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_SERIES, el.Value.ToString());
                         }
 
                         if (tag == minoVel.DICOM_TAGS_ENUM.SOP_INSTANCE_UID || tag == (minoVel.DICOM_TAGS_ENUM)0x00081155
                             || tag == (minoVel.DICOM_TAGS_ENUM)0x00041511)
                         {
-                            el.Value = CreateOrFindUID(minoVel.UID_TYPE.SOP_INSTANCE_UID, el.Value.ToString());
+                            el.Value = CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, el.Value.ToString());
                         }
 
                         obj.insertElement(el);
@@ -228,7 +228,7 @@ namespace DICOMCommon
                 innerIt.Insert(innerObj);
                 if (elIt != null)
                 {
-                    Marshal.ReleaseComObject(elIt);
+                    if (Marshal.IsComObject(elIt)) Marshal.ReleaseComObject(elIt);
                 }
                 slicesIterator.Next();
             }
@@ -248,7 +248,7 @@ namespace DICOMCommon
             var refUID = GetTagValue(obj, tag);
             if (refUID != "")
             {
-                SetTagValue(obj, tag, CreateOrFindUID(minoVel.UID_TYPE.SOP_INSTANCE_UID, refUID), false);
+                SetTagValue(obj, tag, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, refUID), false);
             }
         }
         /// <summary>
@@ -369,9 +369,9 @@ namespace DICOMCommon
             // Set Value for UID
             SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A124, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A124)), false);
             // Set Value for REQUESTED_SOP_INSTANCE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00001001, CreateOrFindUID(minoVel.UID_TYPE.SOP_INSTANCE_UID, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00001001)), false);
+            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00001001, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00001001)), false);
             // Set Value for MEDIA_STORAGE_SOP_INSTANCE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00020003, CreateOrFindUID(minoVel.UID_TYPE.SOP_INSTANCE_UID, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00020003)), false);
+            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00020003, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00020003)), false);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using minoVel;
 using System.Runtime.InteropServices;
-using DICOMinterfaces;
 
 namespace DICOMCommon
 {

@@ -143,6 +143,10 @@ namespace DICOMCommon
             }
 
         }
+        public static String GetElementValueAsString(DCXOBJ obj, uint ElementTag, bool UseUnicode = false)
+        {
+            return GetElementValueAsString(obj, (int)ElementTag, UseUnicode);
+        }
         public static unsafe string GetValueWithEncodingIfNeed(DCXELM e, bool UseUnicode)
         {
 

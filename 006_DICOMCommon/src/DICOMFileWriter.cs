@@ -151,7 +151,7 @@ namespace DICOMCommon
             DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_BURNED_IN_ANNOTATION, false, "YES");
 
             DCXELM elm = new DCXELMClass();
-            elm.Init((int)DICOM_TAGS_ENUM.DCM_ENCAPSULATED_DOCUMENT);
+            elm.Init((int)DICOM_TAGS_ENUM.EncapsulatedDocument);
             FileInfo fi = new FileInfo(PDFPath);
             long nLen = fi.Length;
             if ((nLen % 2) > 0)
@@ -381,10 +381,10 @@ namespace DICOMCommon
                 if (File.Exists(strDicFile))
                     sr.OpenDictionary(strDicFile);
                 sr.CreateNewReport(BASIC_TEXT_SR_SOP_CLASS_UID, "121362");
-                sr.AddDictContainer("121064", SR_CONTINUITY.CONTINUITY_SEPARATE);
+                sr.AddDictContainer("121064", SR_CONTINUITY.SR_SEPARATE);
                 sr.AddDictTextValue("121065", ReportTitle == "" ? "Report filled in and Images taken using MODALIZERPLUS" : ReportTitle);
                 sr.UpOneLevel();
-                sr.AddDictContainer("121070", SR_CONTINUITY.CONTINUITY_SEPARATE);
+                sr.AddDictContainer("121070", SR_CONTINUITY.SR_SEPARATE);
                 sr.AddDictTextValue("121106", ReportText);
                 dcm = sr.Object;
             }

@@ -114,7 +114,7 @@ namespace DICOMCommon
         private void ReleaseComObject(object o)
         {
             if (o != null)
-                Marshal.ReleaseComObject(o);
+                if (Marshal.IsComObject(o)) Marshal.ReleaseComObject(o);
         }
 
         private void OnConnectionEventHandler(string callingTitle, string calledTitle, string callingHost, ref Boolean acceptConnection)

@@ -395,7 +395,7 @@ namespace DICOMCommon
             lDSEC.AcceptedThumbprints = _PathToClientCertificates;
             lDSEC.VerificationMethod = _VerificationMethod;
             lDSEC.MutualAuthentication = _MutualAuthentication;
-            lDSEC.CertStore = (_StoreLocation == StoreLocation.LocalMachine) ? DCXSEC_CERT_STORE.dcxseccstoreLocalMachine : DCXSEC_CERT_STORE.dcxseccstoreCurrentUser;
+            lDSEC.CertStore = (_StoreLocation == StoreLocation.LocalMachine) ? DCXSEC_CERT_STORE.DCXSEC_CERT_STORE_LOCAL_COMPUTER : DCXSEC_CERT_STORE.DCXSEC_CERT_STORE_CURRENT_USER;
             
             return lDSEC;
         }
@@ -444,7 +444,7 @@ namespace DICOMCommon
             lDSEC.CertSubjectName = _ClientCertificate;
             lDSEC.AcceptedThumbprints = _RemoteCertificate;
             lDSEC.VerificationMethod = _VerificationMethod;
-            lDSEC.CertStore = (_StoreLocation == StoreLocation.LocalMachine) ? DCXSEC_CERT_STORE.dcxseccstoreLocalMachine : DCXSEC_CERT_STORE.dcxseccstoreCurrentUser;
+            lDSEC.CertStore = (_StoreLocation == StoreLocation.LocalMachine) ? DCXSEC_CERT_STORE.DCXSEC_CERT_STORE_LOCAL_COMPUTER : DCXSEC_CERT_STORE.DCXSEC_CERT_STORE_CURRENT_USER;
             return lDSEC;
         }
     }

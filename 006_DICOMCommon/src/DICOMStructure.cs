@@ -113,7 +113,7 @@ namespace DICOMCommon
             elDoc.Attributes.Append(attr);
             LoadFromIterator(it, doc, elDoc, ForEdit, UseUnicode, false);        
             if (it != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(it)) System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
             Structures.Add(new OneStructure(PathToDICOM, doc));
 
         }
@@ -384,7 +384,7 @@ namespace DICOMCommon
                 DCXELMIterator it2 = obj.iterator();
                 LoadFromIterator(it2, doc, node, ForEdit, UseUnicode, false);
                 if (it2 != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(it2);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(it2)) System.Runtime.InteropServices.Marshal.ReleaseComObject(it2);
             }          
         }
         

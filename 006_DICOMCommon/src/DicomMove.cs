@@ -87,9 +87,9 @@ namespace DICOMCommon
             if (elm != null)
             {
                 sInstanceUID = elm.Value.ToString();
-                Marshal.ReleaseComObject(elm);
+                if (Marshal.IsComObject(elm)) Marshal.ReleaseComObject(elm);
             }
-            Marshal.ReleaseComObject(obj);
+            if (Marshal.IsComObject(obj)) Marshal.ReleaseComObject(obj);
             if (sInstanceUID != null && Path.GetFileName(sInstanceUID + ".dcm") == sInstanceUID + ".dcm")
             {
                 String destname = _StoreDir + "\\" + sInstanceUID + ".dcm";

@@ -51,7 +51,7 @@ namespace DICOMCommon
             }
             finally
             {
-                if (drq != null) Marshal.ReleaseComObject(drq);
+                if (drq != null) if (Marshal.IsComObject(drq)) Marshal.ReleaseComObject(drq);
             }
         }
 

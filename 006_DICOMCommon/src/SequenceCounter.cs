@@ -1,12 +1,5 @@
 namespace DICOMCommon
 {
-    public class SequenceCounter
-    {
-        public string ID;
-        public string Tag;
-        public int Counter;
-    }
-
     public class OneStructure
     {
         public string PathToFile;

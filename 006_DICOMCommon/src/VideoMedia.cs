@@ -32,7 +32,7 @@ namespace DICOMCommon
             _VIDEO_PROPS.NumberOfFrames = pNumberOfFrames;
             _VIDEO_PROPS.PixelAspectRatioX = pPixelAspectRatioX;
             _VIDEO_PROPS.PixelAspectRatioY = pPixelAspectRatioY;
-            _VIDEO_PROPS.VideoFormat = (pVideoFormat == VideoFormat.Mpeg2 ? Mpeg2EncapsulatedFormat : Mpeg4EncapsulatedFormat);
+            _VIDEO_PROPS.VideoFormat = (pVideoFormat == VideoFormat.MPEG2 ? Mpeg2EncapsulatedFormat : Mpeg4EncapsulatedFormat);
             _VIDEO_PROPS.width = pWidth;
         }
     }

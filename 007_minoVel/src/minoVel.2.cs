@@ -27,6 +27,8 @@ namespace minoVel
         [DispId(0x00000008)]
         [return: MarshalAs(UnmanagedType.Interface)]
         DCXOBJ TakeStoredObject();
+        [DispId(0x00000009)]
+        DCXSEC SecurityContext { [return: MarshalAs(UnmanagedType.Interface)] get; [param: In, MarshalAs(UnmanagedType.Interface)] set; }
     }
 
     // Declaration for interface IDCXELM

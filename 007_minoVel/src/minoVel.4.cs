@@ -18,6 +18,14 @@ namespace minoVel
         [DispId(5)]
         [return: MarshalAs(UnmanagedType.BStr)]
         string CommitFilesAndWaitForResult([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string filenames, [In] int timeout, out bool status, out bool success, [MarshalAs(UnmanagedType.BStr)] out string succeeded_instances, [MarshalAs(UnmanagedType.BStr)] out string failed_instances);
+        [DispId(6)]
+        void Query([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string sop_class_uid, [In, MarshalAs(UnmanagedType.Interface)] DCXOBJ query);
+        [DispId(7)]
+        void MoveAndStore([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string destination_ae_title, [In, MarshalAs(UnmanagedType.Interface)] DCXOBJ query, [In] ushort store_port);
+        [DispId(8)]
+        void Get([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.Interface)] DCXOBJ query);
+        [DispId(9)]
+        void Send([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string filenames);
     }
 
     [ComImport, Guid("48170693-A953-4B8D-98BC-6FD3AAD346BA"), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]

@@ -18,6 +18,14 @@ namespace minoVel
         [DispId(5), MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.BStr)]
         public virtual extern string CommitFilesAndWaitForResult([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string filenames, [In] int timeout, out bool status, out bool success, [MarshalAs(UnmanagedType.BStr)] out string succeeded_instances, [MarshalAs(UnmanagedType.BStr)] out string failed_instances);
+        [DispId(6), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void Query([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string sop_class_uid, [In, MarshalAs(UnmanagedType.Interface)] DCXOBJ query);
+        [DispId(7), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void MoveAndStore([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string destination_ae_title, [In, MarshalAs(UnmanagedType.Interface)] DCXOBJ query, [In] ushort store_port);
+        [DispId(8), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void Get([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.Interface)] DCXOBJ query);
+        [DispId(9), MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void Send([In, MarshalAs(UnmanagedType.BStr)] string calling_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string called_ae_title, [In, MarshalAs(UnmanagedType.BStr)] string host, [In] ushort port, [In, MarshalAs(UnmanagedType.BStr)] string filenames);
         public virtual extern event IDCXREQEvents_OnFileSentEventHandler OnFileSent;
         public virtual extern event IDCXREQEvents_OnQueryResponseRecievedEventHandler OnQueryResponseRecieved;
         public virtual extern event IDCXREQEvents_OnMoveResponseRecievedEventHandler OnMoveResponseRecieved;

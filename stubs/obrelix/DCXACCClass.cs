@@ -17,5 +17,6 @@ namespace minoVel
         public virtual bool WaitForConnection(string ae_title, ushort port, int timeout) { throw new NotSupportedException(); }
         public virtual bool WaitForCommand(int timeout) { throw new NotSupportedException(); }
         public virtual DCXOBJ TakeStoredObject() { throw new NotSupportedException(); }
+        public virtual DCXSEC SecurityContext { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
     }
 }

@@ -1,13 +1,22 @@
-// Stand-in for the OBRELIX toolkit class DCXOBJIteratorClass ; a compile-only placeholder for now.
+// Stand-in for the OBRELIX toolkit class DCXOBJIteratorClass (see stubs/README).
 namespace minoVel
 {
     using System;
+    using System.Collections.Generic;
 
+    /// <summary>A list of objects (sequence items, query results) with a position; Insert appends.</summary>
     public class DCXOBJIteratorClass : IDCXOBJIterator, DCXOBJIterator
     {
-        public virtual bool AtEnd() { throw new NotSupportedException(); }
-        public virtual DCXOBJ Get() { throw new NotSupportedException(); }
-        public virtual void Next() { throw new NotSupportedException(); }
-        public virtual void Insert(DCXOBJ obj) { throw new NotSupportedException(); }
+        internal readonly List<DCXOBJ> All = new List<DCXOBJ>();
+        int pos;
+
+        public DCXOBJIteratorClass() { }
+
+        internal DCXOBJIteratorClass(IEnumerable<DCXOBJ> objects) { All.AddRange(objects); }
+
+        public virtual bool AtEnd() { return pos >= All.Count; }
+        public virtual DCXOBJ Get() { return pos < All.Count ? All[pos] : null; }
+        public virtual void Next() { if (pos < All.Count) pos++; }
+        public virtual void Insert(DCXOBJ obj) { All.Add(obj); }
     }
 }

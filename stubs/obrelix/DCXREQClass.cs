@@ -10,6 +10,10 @@ namespace minoVel
         public virtual string MPPS_Create(string calling_ae_title, string called_ae_title, string host, ushort port, DCXOBJ obj) { throw new NotSupportedException(); }
         public virtual void MPPS_Set(string calling_ae_title, string called_ae_title, string host, ushort port, DCXOBJ obj, string instance_uid) { throw new NotSupportedException(); }
         public virtual string CommitFilesAndWaitForResult(string calling_ae_title, string called_ae_title, string host, ushort port, string filenames, int timeout, out bool status, out bool success, out string succeeded_instances, out string failed_instances) { throw new NotSupportedException(); }
+        public virtual void Query(string calling_ae_title, string called_ae_title, string host, ushort port, string sop_class_uid, DCXOBJ query) { throw new NotSupportedException(); }
+        public virtual void MoveAndStore(string calling_ae_title, string called_ae_title, string host, ushort port, string destination_ae_title, DCXOBJ query, ushort store_port) { throw new NotSupportedException(); }
+        public virtual void Get(string calling_ae_title, string called_ae_title, string host, ushort port, DCXOBJ query) { throw new NotSupportedException(); }
+        public virtual void Send(string calling_ae_title, string called_ae_title, string host, ushort port, string filenames) { throw new NotSupportedException(); }
         public virtual event IDCXREQEvents_OnFileSentEventHandler OnFileSent;
         public virtual event IDCXREQEvents_OnQueryResponseRecievedEventHandler OnQueryResponseRecieved;
         public virtual event IDCXREQEvents_OnMoveResponseRecievedEventHandler OnMoveResponseRecieved;
