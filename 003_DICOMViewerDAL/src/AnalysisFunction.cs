@@ -2,7 +2,6 @@ using System.Data.SqlClient;
 using System.Drawing;
 using System.Xml.Serialization;
 using DICOMCommon;
-using DICOMIZER;
 using System.Data.Odbc;
 using DICOMIZERInterfaces;
 

@@ -345,9 +345,9 @@ namespace DICOMViewerDAL
             {
             }
 
-            // The time is tried first with six fraction digits and then with three. "143025.123"
-            // fails the first pattern and becomes "2:30:25 PM" under en-US. A time without a
-            // fraction, such as "143025", fails both and is shown as read.
+            // The time is tried first with six fraction digits and then with three or none.
+            // "143025.123" fails the first pattern and becomes "2:30:25 PM" under en-US, and so
+            // does "143025". Any other form, such as an empty time, is shown as read.
             string StudyTimeInCorrectFormat = StudyTime;
             try
             {
@@ -357,7 +357,7 @@ namespace DICOMViewerDAL
             {
                 try
                 {
-                    StudyTimeInCorrectFormat = DateTime.ParseExact(StudyTime, "HHmmss.fff", CultureInfo.InvariantCulture).ToLongTimeString();
+                    StudyTimeInCorrectFormat = DateTime.ParseExact(StudyTime, new string[] { "HHmmss.fff", "HHmmss" }, CultureInfo.InvariantCulture, DateTimeStyles.None).ToLongTimeString();
                 }
                 catch (Exception)
                 {
@@ -518,13 +518,14 @@ namespace DICOMViewerDAL
                             if (dicomFile.Trim() != "")
                             {
                                 // The referenced path is joined to the folder with the platform
-                                // separator. It is not checked for existence here, because
+                                // separator, which also replaces the backslashes between its
+                                // components. It is not checked for existence here, because
                                 // ReadFilesToDataSet does that.
-                                string filePath = Folder + System.IO.Path.DirectorySeparatorChar + dicomFile;
-                                // If the last three characters are "DCM" in any case, they are
-                                // rewritten as ".DCM". For example, "IMG\IM1DCM" becomes
-                                // "IMG\IM1.DCM".
-                                if (filePath.Substring(filePath.Length - 3, 3).ToUpper() == "DCM")
+                                string filePath = Folder + System.IO.Path.DirectorySeparatorChar + dicomFile.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+                                // If the last three characters are "DCM" in any case and no dot
+                                // precedes them, they are rewritten as ".DCM". For example,
+                                // "IMG\IM1DCM" becomes "IMG\IM1.DCM", and "IMG\IM1.DCM" stays.
+                                if (filePath.Substring(filePath.Length - 3, 3).ToUpper() == "DCM" && filePath[filePath.Length - 4] != '.')
                                 {
                                     filePath = filePath.Substring(0, filePath.Length - 3) + ".DCM";
                                 }
@@ -543,31 +544,31 @@ namespace DICOMViewerDAL
             // After the walk, the COM objects still held by these variables are released, together
             // with the DICOMDIR object.
             if (Iter != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(Iter);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(Iter)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Iter);
 
             if (PatientElem != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(PatientElem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(PatientElem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(PatientElem);
 
             if (SeriesLeafIter != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesLeafIter);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(SeriesLeafIter)) System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesLeafIter);
 
             if (SeriesLeafElem != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesLeafElem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(SeriesLeafElem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesLeafElem);
 
             if (SeriesIter != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesIter);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(SeriesIter)) System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesIter);
 
             if (SeriesElem != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesElem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(SeriesElem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(SeriesElem);
 
             if (StudyIter != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(StudyIter);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(StudyIter)) System.Runtime.InteropServices.Marshal.ReleaseComObject(StudyIter);
 
             if (StudyElem != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(StudyElem);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(StudyElem)) System.Runtime.InteropServices.Marshal.ReleaseComObject(StudyElem);
 
             if (DicomDir != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(DicomDir);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(DicomDir)) System.Runtime.InteropServices.Marshal.ReleaseComObject(DicomDir);
 
             return res;
         }
@@ -647,7 +648,8 @@ namespace DICOMViewerDAL
 
         /// <summary>
         /// Returns one Series per distinct combination of UID, number, modality and description,
-        /// ordered by SeriesNumber. It also stores in studyInfo.SeriesCount a count that
+        /// ordered by the numeric value of SeriesNumber, with numbers that are not integers last.
+        /// It also stores in studyInfo.SeriesCount a count that
         /// AddFileToStudy later uses as a series index.
         /// </summary>
         public List<Series> GetSeriesByStudy(Study studyInfo)
@@ -663,6 +665,7 @@ namespace DICOMViewerDAL
 
                 if (dtSeries != null)
                 {
+                    System.Data.DataRow[] seriesRows = dtSeries.Rows.Cast<System.Data.DataRow>().OrderBy(r => int.TryParse(r["SeriesNumber"].ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture, out int n) ? n : int.MaxValue).ToArray();
                     // MaxSeriesNo keeps the highest numeric series number. Each non-numeric or
                     // empty number adds one instead. For example, numbers read in the order "2",
                     // "x", "5" give 2, then 3, then 5. A study whose only number is "0" ends at 1.
@@ -670,9 +673,9 @@ namespace DICOMViewerDAL
                     string tmpSeriesNo;
                     int tmpSeriesNoInt;
                     System.Data.DataRow drSeries;
-                    for (int i = 0; i < dtSeries.Rows.Count; i++)
+                    for (int i = 0; i < seriesRows.Length; i++)
                     {
-                        drSeries = dtSeries.Rows[i];
+                        drSeries = seriesRows[i];
                         tmpSeriesNo = drSeries["SeriesNumber"].ToString();
                         try
                         {
@@ -935,28 +938,18 @@ namespace DICOMViewerDAL
         }
 
         /// <summary>
-        /// Adds a condition for ImageType, FrameOfReferenceUID and orientation only when the
-        /// Sequence's value is not empty. Each added piece closes the previous quote. With
-        /// ImageType "A" and the other two empty, the filter ends "(SeriesInstanceUID = 'S') AND
-        /// (ImageType = 'A')".
+        /// Adds a condition for ImageType, FrameOfReferenceUID and orientation, an empty value
+        /// matching only rows where that field is empty, so each image falls in one sequence. Each
+        /// added piece closes the previous quote.
         /// </summary>
         public List<ImageFile> GetImagesBySequence(Sequence seq)
         {
             string FilterRow = "(PatientID = '" + (seq.SeriesInfo.StudyInfo.PatientInfo.PatientID).Replace("'", "''") +
                 "') AND (StudyInstanceUID = '" + seq.SeriesInfo.StudyInfo.StudyInstanceUID +
                 "') AND (SeriesInstanceUID = '" + seq.SeriesInfo.SeriesInstanceUID;
-            if (seq.ImageType != string.Empty)
-            {
-                FilterRow += "') AND (ImageType = '" + seq.ImageType;
-            }
-            if (seq.FrameOfReferenceUID != string.Empty)
-            {
-                FilterRow += "') AND (FrameOfReferenceUID = '" + seq.FrameOfReferenceUID;
-            }
-            if (seq.ImageOrientationPatient != string.Empty)
-            {
-                FilterRow += "') AND (ImageOrientationPatient = '" + seq.ImageOrientationPatient;
-            }
+            FilterRow += "') AND (ImageType = '" + seq.ImageType;
+            FilterRow += "') AND (FrameOfReferenceUID = '" + seq.FrameOfReferenceUID;
+            FilterRow += "') AND (ImageOrientationPatient = '" + seq.ImageOrientationPatient;
             FilterRow += "')";
 
             return BuildImageListByTableData(FilterRow, seq);
@@ -1179,7 +1172,7 @@ namespace DICOMViewerDAL
                             fixed (byte* p = buffer)
                             {
                                 UIntPtr ptr = (UIntPtr)p;
-                                dicomObject.GetEncapsulatedFrameData(nFrame, (uint)(UInt32)ptr, len);
+                                dicomObject.GetEncapsulatedFrameData(nFrame, (ulong)ptr, len);
                                 MemoryStream ms = new MemoryStream(buffer);
                                 System.Drawing.Bitmap MyBitmap = new System.Drawing.Bitmap(ms, false);
                                 newRow.FrameImage = buffer;
@@ -1220,7 +1213,7 @@ namespace DICOMViewerDAL
             finally
             {
                 if (dicomObject != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(dicomObject);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(dicomObject)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dicomObject);
             }
         }
 
@@ -1242,7 +1235,7 @@ namespace DICOMViewerDAL
                 Elem = Iter.Get();
                 // Elements with the OB/OW value representation are skipped, so binary values such
                 // as pixel data are never converted to strings.
-                if (Elem.ValueRepresentation != VR_CODE.VR_OB_OW)
+                if (Elem.ValueRepresentation != VR_CODE.VR_CODE_ox)
                 {
                     switch (Elem.Tag)
                     {
@@ -1290,7 +1283,7 @@ namespace DICOMViewerDAL
             }
 
             if (Iter != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(Iter);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(Iter)) System.Runtime.InteropServices.Marshal.ReleaseComObject(Iter);
         }
 
         /// <summary>
@@ -1517,7 +1510,7 @@ namespace DICOMViewerDAL
             if (newRow.SliceLocation != string.Empty)
             {
                 double SliceLocationDbl = 0;
-                double.TryParse(newRow.SliceLocation, out SliceLocationDbl);
+                double.TryParse(newRow.SliceLocation, NumberStyles.Float, CultureInfo.InvariantCulture, out SliceLocationDbl);
                 newRow.SliceLocationDbl = SliceLocationDbl;
             }
 
@@ -1552,13 +1545,13 @@ namespace DICOMViewerDAL
             else
             {
                 double tmpDbl = 0;
-                double.TryParse(splitted[0], out tmpDbl);
+                double.TryParse(splitted[0], NumberStyles.Float, CultureInfo.InvariantCulture, out tmpDbl);
                 newRow.ImagePositionPatientX = tmpDbl;
                 tmpDbl = 0;
-                double.TryParse(splitted[1], out tmpDbl);
+                double.TryParse(splitted[1], NumberStyles.Float, CultureInfo.InvariantCulture, out tmpDbl);
                 newRow.ImagePositionPatientY = tmpDbl;
                 tmpDbl = 0;
-                double.TryParse(splitted[2], out tmpDbl);
+                double.TryParse(splitted[2], NumberStyles.Float, CultureInfo.InvariantCulture, out tmpDbl);
                 newRow.ImagePositionPatientZ = tmpDbl;
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.IO;
+using System.Globalization;
 using System.Xml.Serialization;
 using minoVel;
 using DICOMIZERInterfaces;
@@ -127,9 +128,9 @@ namespace DICOMViewerDAL
             this.RescaleSlope = pRescaleSlope;
             this.RescaleType = pRescaleType;
             this.RescaleInterceptValue = 0;
-            Double.TryParse(pRescaleIntercept, out this.RescaleInterceptValue);
+            Double.TryParse(pRescaleIntercept, NumberStyles.Float, CultureInfo.InvariantCulture, out this.RescaleInterceptValue);
             this.RescaleSlopeValue = 0;
-            Double.TryParse(pRescaleSlope, out this.RescaleSlopeValue);
+            Double.TryParse(pRescaleSlope, NumberStyles.Float, CultureInfo.InvariantCulture, out this.RescaleSlopeValue);
             if (tblRegions != null)
             {
                 if(Functions.USRegionsAvailable == true)
@@ -159,8 +160,10 @@ namespace DICOMViewerDAL
             String[] Values = PixelSpacing.Split(new String[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
             if (Values.Length < 2)
                 return;
-            double.TryParse(Values[0], out this.PixelSpacingX);
-            double.TryParse(Values[1], out this.PixelSpacingY);
+            // Pixel Spacing holds the spacing between rows (vertical) first, then the spacing
+            // between columns (horizontal).
+            double.TryParse(Values[1], NumberStyles.Float, CultureInfo.InvariantCulture, out this.PixelSpacingX);
+            double.TryParse(Values[0], NumberStyles.Float, CultureInfo.InvariantCulture, out this.PixelSpacingY);
         }
 
         public void ParseImageOrientation(String ImageOrientation)
@@ -176,18 +179,18 @@ namespace DICOMViewerDAL
             else
             {
                 Double x = 0;
-                double.TryParse(Values[0], out x);
+                double.TryParse(Values[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                 Double y = 0;
-                double.TryParse(Values[1], out y);
+                double.TryParse(Values[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                 Double z = 0;
-                double.TryParse(Values[2], out z);
+                double.TryParse(Values[2], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                 this.ImgOrientXRight = GetOrientation(x, y, z, ref this.ImgOrientXLeft);
                 x = 0;
-                double.TryParse(Values[3], out x);
+                double.TryParse(Values[3], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
                 y = 0;
-                double.TryParse(Values[4], out y);
+                double.TryParse(Values[4], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                 z = 0;
-                double.TryParse(Values[5], out z);
+                double.TryParse(Values[5], NumberStyles.Float, CultureInfo.InvariantCulture, out z);
                 this.ImgOrientYDown = GetOrientation(x, y, z, ref this.ImgOrientYUp);
 
             }
@@ -243,12 +246,12 @@ namespace DICOMViewerDAL
     //a class to handle the IOCM
     public class IOCMHandler
     {
-        public static List<string> SaveIOCMObjects(List<DICOMIZERInterfaces.ChangedDICOMImage> EditedFiles, string pathToSave, bool CreateSeriesSubFolder)
+        public static List<string> SaveIOCMObjects(List<ChangedDICOMImage> EditedFiles, string pathToSave, bool CreateSeriesSubFolder)
         {
             List<string> ModifiedFiles = new List<string>();
             string SubFolder;
             DCXKIN objModified = new DCXKINClass();
-            foreach (DICOMIZERInterfaces.ChangedDICOMImage _ChangedDICOMImage in EditedFiles)
+            foreach (ChangedDICOMImage _ChangedDICOMImage in EditedFiles)
             {
                 //handle sub folders
                 if (CreateSeriesSubFolder)
@@ -582,16 +585,16 @@ namespace DICOMViewerDAL
             {
                 case MeasurementTools.Distance:
                     moduleToAdd.AddLine(new PointF((float)_Points[0].X, (float)_Points[0].Y), new PointF((float)_Points[1].X, (float)_Points[1].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
-                    moduleToAdd.AddText(Display, new PointF((float)(_Points[1].X + 1), (float)(_Points[1].Y - 15)), new PointF((float)(_Points[1].X + (Display.Length * 10)), (float)(_Points[1].Y - 15)), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
+                    moduleToAdd.AddText(Display, new PointF((float)(_Points[1].X + 1), (float)(_Points[1].Y - 15)), new PointF((float)(_Points[1].X + (Display.Length * 10)), (float)_Points[1].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
                     break;
                 case MeasurementTools.Angle:
                     moduleToAdd.AddLine(new PointF((float)_Points[0].X, (float)_Points[0].Y), new PointF((float)_Points[1].X, (float)_Points[1].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
                     moduleToAdd.AddLine(new PointF((float)_Points[1].X, (float)_Points[1].Y), new PointF((float)_Points[2].X, (float)_Points[2].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
-                    moduleToAdd.AddText(Display, new PointF((float)(_Points[1].X + 1), (float)(_Points[1].Y - 15)), new PointF((float)(_Points[1].X + (Display.Length * 10)), (float)(_Points[1].Y - 15)), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
+                    moduleToAdd.AddText(Display, new PointF((float)(_Points[1].X + 1), (float)(_Points[1].Y - 15)), new PointF((float)(_Points[1].X + (Display.Length * 10)), (float)_Points[1].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
                     break;
                 case MeasurementTools.Density:
                     moduleToAdd.AddPoint(new PointF((float)_Points[0].X, (float)_Points[0].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
-                    moduleToAdd.AddText(Display, new PointF((float)(_Points[0].X + 1), (float)(_Points[0].Y - 15)), new PointF((float)(_Points[0].X + (Display.Length * 10)), (float)(_Points[0].Y - 15)), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
+                    moduleToAdd.AddText(Display, new PointF((float)(_Points[0].X + 1), (float)(_Points[0].Y - 15)), new PointF((float)(_Points[0].X + (Display.Length * 10)), (float)_Points[0].Y), SeriesUID, SOPInstanceUID, SOPClassUID, FrameNo + 1);
                     break;
             }
         }

@@ -9,11 +9,17 @@ namespace DICOMViewerDAL
     public enum CalculationType
     {
         CalibratedDistance = 0,
+        Distance = CalibratedDistance,
         NonCalibratedDistance = 1,
+        Distance_NotCalibrated = NonCalibratedDistance,
         US2DDistance = 2,
+        Distance_USRegion = US2DDistance,
         HounsfieldDensity = 3,
+        OpticalDensity_HU = HounsfieldDensity,
         OpticalDensity = 4,
+        OpticalDensity_OD = OpticalDensity,
         UnspecifiedDensity = 5,
+        OpticalDensity_US = UnspecifiedDensity,
         Angle = 6
     }
 
@@ -38,7 +44,11 @@ namespace DICOMViewerDAL
         Files = 1,
         Folder = 2,
         DICOMDIR = 3,
-        LocalArchive = 4
+        LocalArchive = 4,
+        /// <summary>
+        /// A source opened from disk by one path.
+        /// </summary>
+        Disk = 5
     }
 
     /// <summary>
@@ -59,11 +69,17 @@ namespace DICOMViewerDAL
     public enum MeasurementSpecs
     {
         MM = 0,
+        Distance = MM,
         PIXELS = 1,
+        Distance_NotCalibrated = PIXELS,
         HOUNSFIELD = 2,
+        OpticalDensity_HU = HOUNSFIELD,
         OPTICAL_DENSITY = 3,
+        OpticalDensity_OD = OPTICAL_DENSITY,
         UNSPECIFIED_DENSITY = 4,
-        DEG = 5
+        OpticalDensity_Unspecified = UNSPECIFIED_DENSITY,
+        DEG = 5,
+        Angle = DEG
     }
 
     /// <summary>
@@ -72,8 +88,15 @@ namespace DICOMViewerDAL
     public enum MeasurementTools
     {
         Distance = 0,
+        Line = Distance,
+        Lines = Distance,
+        DistanceMeasurement = Distance,
         Density = 1,
-        Angle = 2
+        ROIs = Density,
+        OpticalDensity = Density,
+        Angle = 2,
+        Angles = Angle,
+        AngleTool = Angle
     }
 
     /// <summary>

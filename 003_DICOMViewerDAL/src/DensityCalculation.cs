@@ -28,6 +28,9 @@ namespace DICOMViewerDAL
         protected string PixelDataType = "";
         protected Int16[] pixelsOW = null;
         protected byte[] pixelsOB = null;
+        protected int bitsStored = 0;
+        protected int highBit = 0;
+        protected int pixelRepresentation = 0;
 
         public bool LoadCurrentDICOMObject()
         {
@@ -37,33 +40,39 @@ namespace DICOMViewerDAL
 
             DCXOBJ obj = new DCXOBJ();
             obj.openFile(Source.FilePath);
-            DCXELM e = obj.GetElement((uint)(DICOM_TAGS_ENUM.PixelData));
+            DCXELM e = obj.GetElement((int)(DICOM_TAGS_ENUM.PixelData));
 
-            if(e.ValueRepresentation==VR_CODE.VR_OB) PixelDataType="OB";
-            if(e.ValueRepresentation==VR_CODE.VR_OW) PixelDataType="OW";
+            if(e.ValueRepresentation==VR_CODE.VR_CODE_OB) PixelDataType="OB";
+            if(e.ValueRepresentation==VR_CODE.VR_CODE_OW) PixelDataType="OW";
             // The element length in bytes is kept so the copy can later be checked against it and
             // stay inside the pixel buffer.
             long pixelDataLength = e.Length;
 
             int bitsAllocated = 0;
 
-            e = obj.GetElement((uint)(DICOM_TAGS_ENUM.BITS_ALLOCATED));
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BITS_ALLOCATED));
             if(e!=null && e.Value!=null)
             {
                 bitsAllocated = Convert.ToInt32(e.Value);
             }
 
-            int bitsStored = 0;
-            e = obj.GetElement((uint)(DICOM_TAGS_ENUM.BITS_STORED));
+            bitsStored = 0;
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BITS_STORED));
             if (e != null && e.Value != null)
             {
                 bitsStored = Convert.ToInt32(e.Value);
             }
-            int highBit = 0;
-            e = obj.GetElement((uint)(DICOM_TAGS_ENUM.HIGH_BIT));
+            highBit = 0;
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.HIGH_BIT));
             if (e != null && e.Value != null) 
             {
                 highBit = Convert.ToInt32(e.Value); 
+            }
+            pixelRepresentation = 0;
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.PixelRepresentation));
+            if (e != null && e.Value != null)
+            {
+                pixelRepresentation = Convert.ToInt32(e.Value);
             }
 
             try
@@ -112,25 +121,41 @@ namespace DICOMViewerDAL
 
             // The pixel values have already been copied into managed arrays, so the COM object can
             // be released here.
-            if (obj != null) Marshal.ReleaseComObject(obj);
+            if (obj != null && Marshal.IsComObject(obj)) Marshal.ReleaseComObject(obj);
 
             return result;
         }
 
         protected double GetPixelData(PointF imagePoint)
         {
+            // A point outside the image has no pixel value.
+            if (imagePoint.X < 0 || imagePoint.Y < 0 || imagePoint.X >= Source.Columns || imagePoint.Y >= Source.Rows)
+                return double.NaN;
             // The index is row-major, and both coordinates are truncated toward zero: with 512
             // columns, the point (10.7, 3.2) maps to 10 + 512 × 3 = 1546.
             int index = (int)imagePoint.X + Source.Columns * (int)imagePoint.Y;
             if (PixelDataType == "OW")
             {
-                return pixelsOW[index];
+                return StoredValue((UInt16)pixelsOW[index]);
             }
             else if (PixelDataType == "OB")
             {
-                return pixelsOB[index];
+                return StoredValue(pixelsOB[index]);
             }
             else return 0;
+        }
+
+        /// <summary>
+        /// The value held in bits HighBit - BitsStored + 1 to HighBit of the pixel, signed (two's
+        /// complement) when PixelRepresentation is 1 (PS3.5 8.1.1). A pixel without a usable bit
+        /// layout is returned as it is.
+        /// </summary>
+        private double StoredValue(int pixel)
+        {
+            if (bitsStored <= 0 || highBit < bitsStored - 1 || highBit > 15)
+                return pixel;
+            int value = pixel << (31 - highBit);
+            return pixelRepresentation == 1 ? value >> (32 - bitsStored) : (int)((uint)value >> (32 - bitsStored));
         }
     }
 }

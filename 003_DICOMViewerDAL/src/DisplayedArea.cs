@@ -38,7 +38,7 @@ namespace DICOMViewerDAL
 
         /// <summary>
         /// If a corner element is missing, that corner keeps PointF's default of (0,0). If there is
-        /// no referenced series sequence, ReferencedImages stays null.
+        /// no referenced image sequence, ReferencedImages stays null.
         /// </summary>
         public DisplayedArea(DCXOBJ Obj)
         {
@@ -46,13 +46,13 @@ namespace DICOMViewerDAL
             _PresentationSizeMode = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.dePresentationSizeMode);
 
             DCXELM myElm;
-            myElm = Obj.GetElement((uint)DICOM_TAGS_ENUM.deDisplayedAreaTopLeftHandCorner);
+            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.deDisplayedAreaTopLeftHandCorner);
             if(myElm != null) _DisplayedAreaTopLeftHandCorner = DICOMCommon.DCXFunctions.GetPointFromValueArray(myElm);
 
-            myElm = Obj.GetElement((uint)DICOM_TAGS_ENUM.deDisplayedAreaBottomRightHandCorner);
+            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.deDisplayedAreaBottomRightHandCorner);
             if (myElm != null) _DisplayedAreaBottomRightHandCorner = DICOMCommon.DCXFunctions.GetPointFromValueArray(myElm);
 
-            myElm = Obj.GetElement((uint)DICOM_TAGS_ENUM.deReferencedSeriesSequence);
+            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.ReferencedImageSequence);
             if (myElm != null)
             {
                 _ReferencedImages = new ReferencedImagesSeries(Obj);
@@ -60,7 +60,7 @@ namespace DICOMViewerDAL
 
             // This call releases the item that was passed in, so the caller must not use it after
             // constructing.
-            if (Obj != null) Marshal.ReleaseComObject(Obj);
+            if (Obj != null && Marshal.IsComObject(Obj)) Marshal.ReleaseComObject(Obj);
         }
 
         public DisplayedArea(PointF TopLeftCorner, PointF BottomRightCorner)

@@ -44,14 +44,17 @@ namespace DICOMViewerDAL
         /// Select that has been opened but is not selected
         /// </summary>
         SelectStudy,
+        SelectStudyInTreeView = SelectStudy,
         /// <summary>
         /// Select series that currently isn't displaying
         /// </summary>
         SelectSeries,
+        SeriesSelected = SelectSeries,
         /// <summary>
         /// Select a child element (image, sequence) of current series 
         /// </summary>
-        SelectChild
+        SelectChild,
+        ImageSelected = SelectChild
     }
 
     /// <summary>

@@ -1,5 +1,5 @@
 /*
- * Represents a referenced series whose instances are read from or written to the referenced series
+ * Represents a referenced series whose instances are read from or written to the referenced image
  * sequence, and decides whether a given instance and frame belong to it. IsMySOPAndFrame goes
  * through the instances held by the base class and stops at the first instance that matches.
  */
@@ -14,10 +14,10 @@ namespace DICOMViewerDAL
         {
             // This constructor sets the sequence tag after the base constructor has run, while the
             // DCXOBJ constructor below passes the same tag to its base instead.
-            _MySequenceTag = DICOM_TAGS_ENUM.deReferencedSeriesSequence;
+            _MySequenceTag = DICOM_TAGS_ENUM.ReferencedImageSequence;
         }
 
-        public ReferencedImagesSeries(DCXOBJ obj) : base(obj, DICOM_TAGS_ENUM.deReferencedSeriesSequence)
+        public ReferencedImagesSeries(DCXOBJ obj) : base(obj, DICOM_TAGS_ENUM.ReferencedImageSequence)
         {
         }
 

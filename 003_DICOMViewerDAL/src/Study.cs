@@ -59,10 +59,6 @@ namespace DICOMViewerDAL
             this.AccessionNumber = pAccessionNumber;
 
             this.StudyTime = pStudyTime;
-            if (!this.StudyTime.Contains("."))
-            {
-                this.StudyTime += ".000";
-            }
             this.StudyDescription = pStudyDescription;
             this.InstitutionName = pInstitutionName;
             this.IsCTorMR = pIsCTorMR;
@@ -112,7 +108,7 @@ namespace DICOMViewerDAL
                         while (!m_Iter.AtEnd())
                         {
                             element = (DCXELM)m_Iter.Get();
-                            if (element.ValueRepresentation == VR_CODE.VR_SQ)
+                            if (element.ValueRepresentation == VR_CODE.VR_CODE_SQ)
                             {
                                 m_Iter.Next();
                                 continue;
@@ -135,7 +131,7 @@ namespace DICOMViewerDAL
                             m_Iter.Next();
                         }
                         if (m_Iter != null)
-                            Marshal.ReleaseComObject(m_Iter);
+                            if (Marshal.IsComObject(m_Iter)) Marshal.ReleaseComObject(m_Iter);
                         break;
                     }
                 }
@@ -171,7 +167,7 @@ namespace DICOMViewerDAL
             newPresentation.PatientName = PatientInfo.PatientName;
             newPresentation.PatientSex = PatientInfo.PatientSex;
             DCXUID UIDGenerator = new DCXUIDClass();
-            newPresentation.SeriesInstanceUID = UIDGenerator.CreateUID(UID_TYPE.UID_INSTANCE);
+            newPresentation.SeriesInstanceUID = UIDGenerator.CreateUID(UID_TYPE.UID_TYPE_INSTANCE);
             newPresentation.SeriesNumber = (++this.SeriesCount).ToString();
             foreach (Measurement item in Measurements)
             {

@@ -258,7 +258,7 @@ namespace DICOMViewerDAL
             _RowIndex++;
 
             if (BlankTag != null)
-                Marshal.ReleaseComObject(BlankTag);
+                if (Marshal.IsComObject(BlankTag)) Marshal.ReleaseComObject(BlankTag);
             return Convert.ToInt32(newRow["RowIndex"]);
         }
 
@@ -350,14 +350,13 @@ namespace DICOMViewerDAL
                         {
                             break;
                         }
-                        if (t.Rows[r]["VR"].ToString() == "SQ")
-                        {
-                            DeleteTag(r, false);
-                        }
-                        else
-                        {
-                            t.Rows[r].Delete();
-                        }
+                        // A nested sequence's own rows are deeper as well, so this loop deletes
+                        // them too. A row added since the last AcceptChanges leaves the table when
+                        // deleted, so the next row moves up to position r and is visited next.
+                        bool RowAdded = t.Rows[r].RowState == DataRowState.Added;
+                        t.Rows[r].Delete();
+                        if (RowAdded)
+                            r--;
                     }
                 }
             }
@@ -421,7 +420,7 @@ namespace DICOMViewerDAL
         public void ResetToEmptyDICOM(string PathToOriginal)
         {
             if (origObj != null)
-                Marshal.ReleaseComObject(origObj);
+                if (Marshal.IsComObject(origObj)) Marshal.ReleaseComObject(origObj);
             origObj = new DCXOBJClass();
             origObj.saveFile(PathToOriginal);
             LoadTemplate(PathToOriginal, false, false, false, false);
@@ -440,7 +439,7 @@ namespace DICOMViewerDAL
         public void LoadTemplate(string PathToFile, bool IsForViewer, bool ShowMeta, bool UseUnicode, bool ShowMessage = true)
         {
             if (origObj != null)
-                Marshal.ReleaseComObject(origObj);
+                if (Marshal.IsComObject(origObj)) Marshal.ReleaseComObject(origObj);
             origObj = new DCXOBJClass();
             try
             {
@@ -550,12 +549,6 @@ namespace DICOMViewerDAL
                     break;
                 }
 
-                if (t.Rows[i]["VR"].ToString() == "SQ")
-                {
-                    InsertSequenceToDICOM(newObj, i, Level + 1, UseUnicode);
-                    continue;
-                }
-
                 if (NumPrntSpaces > Level + 1)
                 {
                     continue;
@@ -573,6 +566,14 @@ namespace DICOMViewerDAL
                     objIt.Insert(newObj);
                     newObj = new DCXOBJClass();
                     LastCmp = ival;
+                }
+
+                // A nested sequence goes into the item it belongs to, found just above; its own
+                // rows are deeper and skipped here.
+                if (t.Rows[i]["VR"].ToString() == "SQ")
+                {
+                    InsertSequenceToDICOM(newObj, i, Level + 1, UseUnicode);
+                    continue;
                 }
                 DICOMCommon.DCXFunctions.InsertElement(newObj, (DICOM_TAGS_ENUM)GetTagFromRow(t.Rows[i]), UseUnicode, t.Rows[i]["Value"].ToString());
             }
@@ -662,7 +663,7 @@ namespace DICOMViewerDAL
 
                         row["Tag name"] = TagName + " (" + NumOfItems.ToString() + " items)";
                         if (ValueObj is DCXOBJIterator)
-                            Marshal.ReleaseComObject(ValueObj);
+                            if (Marshal.IsComObject(ValueObj)) Marshal.ReleaseComObject(ValueObj);
                     }
                     else
                     {
@@ -683,7 +684,7 @@ namespace DICOMViewerDAL
                 }
             }
             if (eltIt != null)
-                Marshal.ReleaseComObject(eltIt);
+                if (Marshal.IsComObject(eltIt)) Marshal.ReleaseComObject(eltIt);
         }
 
         /// <summary>
@@ -706,7 +707,7 @@ namespace DICOMViewerDAL
                 objIt.Next();
             }
             if (tmp != null)
-                Marshal.ReleaseComObject(tmp);
+                if (Marshal.IsComObject(tmp)) Marshal.ReleaseComObject(tmp);
             return idx;
         }
 

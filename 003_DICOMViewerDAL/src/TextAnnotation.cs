@@ -30,12 +30,12 @@ namespace DICOMViewerDAL
             _BoundingBoxAnnotationUnits = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.BOUNDING_BOX_ANNOTATION_UNITS), false);
             _BoundingBoxTextHorizontalJustification = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.BOUNDING_BOX_TEXT_HORIZONTAL_JUSTIFICATION), false);
 
-            DCXELM e = obj.GetElement((uint)(DICOM_TAGS_ENUM.BOUNDING_BOX_TOP_LEFT_HAND_CORNER));
+            DCXELM e = obj.GetElement((int)(DICOM_TAGS_ENUM.BOUNDING_BOX_TOP_LEFT_HAND_CORNER));
             if (e != null)
             {
                 _BoundingBoxTopLeftHandCorner = DCXFunctions.GetPointFromValueArray(e);
             }
-            e = obj.GetElement((uint)(DICOM_TAGS_ENUM.BOUNDING_BOX_BOTTOM_RIGHT_HAND_CORNER));
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BOUNDING_BOX_BOTTOM_RIGHT_HAND_CORNER));
             if (e != null)
             {
                 _BoundingBoxBottomRightHandCorner = DCXFunctions.GetPointFromValueArray(e);

@@ -3,6 +3,8 @@ namespace DICOMViewLibrary
     public enum CineAction
     {
         Next,
-        Previous
+        Previous,
+        Forward = Next,
+        Backward = Previous
     }
 }

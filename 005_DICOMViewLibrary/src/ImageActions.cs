@@ -20,6 +20,16 @@ namespace DICOMViewLibrary
         Rotate90 ,
         RotateMinus90 ,
         StartAngle,
-        None = 1001
+        None = 1001,
+        ShowAnnotations = ToggleAnnotations,
+        ResetImageParams = ResetDisplayParams,
+        ScrollImage = StartScroll,
+        Cine = StartCine,
+        Distance = StartDistance,
+        Contrast = StartContrast,
+        Zoom = StartZoom,
+        Pan = StartPan,
+        ZoomIn = ZoomIn2,
+        ZoomOut = ZoomOut2
     }
 }

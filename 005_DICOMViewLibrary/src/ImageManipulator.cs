@@ -510,6 +510,7 @@ namespace DICOMViewLibrary
             // column=0    column=1   column=2      .
             // AnnotationPart     AnnotationPart     AnnotationPart.
             _DICOMOnePartAnnotations.Clear();
+            if (_imgs == null || _imgs.Count == 0) return;
             DICOMOnePartAnnotations dopa = null;
             for (int r = 0; r < _rows; r++)
             {
@@ -683,25 +684,14 @@ namespace DICOMViewLibrary
                     _curFrameIdx = 0;
                     _framesCount = _imgs[0].NumberOfFrames;
                     _totalFramesIdx = 0;
-                    string curImagePath = "";
+                    int oldCurFileIdx = _imgs.FindIndex(img => img.FilePath == oldCurFileName);
 
-                    //Stop when we get the right path
-                    while (curImagePath != oldCurFileName)
+                    //Stop when we get the right path (stay on the first file if it is not in the collection)
+                    while (_curFileIdx < oldCurFileIdx)
                     {
-                        if (_curFrameIdx < _framesCount - 1)
-                        {
-                            _curFrameIdx++;
-                            _totalFramesIdx++;
-                        }
-                        else
-                        {
-                            if (_curFileIdx < _imgs.Count - 1)
-                            {
-                                _curFileIdx++;
-                                _totalFramesIdx++;
-                                curImagePath = _imgs[_curFileIdx].FilePath;
-                            }
-                        }
+                        _totalFramesIdx += _framesCount;
+                        _curFileIdx++;
+                        _framesCount = _imgs[_curFileIdx].NumberOfFrames;
                     }
                 }
 
@@ -937,7 +927,7 @@ namespace DICOMViewLibrary
         ///     DICOM attributes for module.</param>
         /// <param name="BitmapToDraw">
         ///     </param>
-        public void ViewCurrentFile(int BoxWidht, int BoxHeight, bool SetWindow, bool Thumbnail, DICOMPresentationModule dpm, ref Bitmap BitmapToDraw, UpdateImageByConfig _UpdateImageByConfig)
+        public void ViewCurrentFile(int BoxWidht, int BoxHeight, bool SetWindow, bool Thumbnail, DICOMPresentationModule dpm, ref Bitmap BitmapToDraw, UpdateImageByConfig _UpdateImageByConfig = null)
         {
             if (_imgs.Count > 0)
             {
@@ -1060,7 +1050,7 @@ namespace DICOMViewLibrary
                     if (_curFileIdx > 0)
                     {
                         _curFileIdx--;
-                        _totalFramesIdx--;
+                        _totalFramesIdx -= Math.Max(1, _imgs[_curFileIdx].NumberOfFrames);
                         return false;
                     }
                 }
@@ -1132,7 +1122,7 @@ namespace DICOMViewLibrary
         ///     Frame number you need</param>
         public void GoToFrame(int FrameNo)
         {
-            _totalFramesIdx += FrameNo;
+            _totalFramesIdx += FrameNo - _curFrameIdx;
             _curFrameIdx = FrameNo;
         }
 
@@ -1605,7 +1595,8 @@ namespace DICOMViewLibrary
                 }
             }
 
-            //rotatte miniatures without re-drawing
+            //rotatte miniatures without re-drawing (on a copy: libgdiplus cannot rotate a bitmap that has been drawn on)
+            if (Rotate90 || RotateMinus90) ScaledBitmap = (Bitmap)ScaledBitmap.Clone();
             if (Rotate90) ScaledBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
             if (RotateMinus90) ScaledBitmap.RotateFlip(RotateFlipType.Rotate270FlipNone);
 
@@ -1627,7 +1618,7 @@ namespace DICOMViewLibrary
                     {
                         _CurrentRelation = 1;
                     }
-                    if (!CurrentDisplayParameters.OneToOne)
+                    if (CurrentDisplayParameters.OneToOne)
                     {
                         if (_CurrentRelation != 1)
                         {
@@ -1702,6 +1693,7 @@ namespace DICOMViewLibrary
                                             }
 
                                             //we also need to perfirm 90/180/270 Rotations and Flips after scaling or before both will be right.
+                                            BiggerBitmap = (Bitmap)BiggerBitmap.Clone(); //libgdiplus cannot rotate a bitmap that has been drawn on
                                             if (CurrentDisplayParameters.FlipHorizontally) BiggerBitmap.RotateFlip(RotateFlipType.RotateNoneFlipX);
                                             if (CurrentDisplayParameters.FlipVertically) BiggerBitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
                                             if (CurrentDisplayParameters.Rotate > 0)

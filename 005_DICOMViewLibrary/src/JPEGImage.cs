@@ -196,7 +196,7 @@ namespace DICOMViewLibrary
         {
             if (_InitImg != null)
             {
-                Marshal.ReleaseComObject(_InitImg);
+                if (Marshal.IsComObject(_InitImg)) Marshal.ReleaseComObject(_InitImg);
                 _InitImg = null;
             }
 

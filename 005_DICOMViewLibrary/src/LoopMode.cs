@@ -3,6 +3,7 @@ namespace DICOMViewLibrary
     public enum LoopMode
     {
         StartOver,
-        ReverseOrder
+        ReverseOrder,
+        Repeat = StartOver
     }
 }

@@ -305,9 +305,9 @@ namespace DICOMCommon
             SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101020, patientSize, false);
             SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101030, patientWeight, false);
             SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.SEX, patientSex, false);
-            if (age == "")
+            if (age != "NotValid")
             {
-                SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_AGE, Math.Round(ageDub, 2).ToString(), true);
+                SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_AGE, age != "" ? age : ((int)ageDub).ToString("000") + "Y", true);
             }
 
             //change PatientIdentityRemoved and DeidentificationMethod

@@ -48,7 +48,7 @@ namespace DICOMCommon
                 if (UseUnicode)
                     data = Encoding.UTF8.GetBytes(Value);
                 else
-                    data = Encoding.Default.GetBytes(Value);
+                    data = Encoding.GetEncoding(28591).GetBytes(Value);
 
                 fixed (byte* pSrc = data)
                 {
@@ -170,7 +170,7 @@ namespace DICOMCommon
                     if (UseUnicode)
                         return Encoding.UTF8.GetString(src).Replace('\0', ' ').Trim();
                     else
-                        return Encoding.Default.GetString(src).Replace('\0', ' ').Trim();
+                        return Encoding.GetEncoding(28591).GetString(src).Replace('\0', ' ').Trim();
                 }
                 else
                 {

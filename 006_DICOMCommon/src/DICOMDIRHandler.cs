@@ -294,6 +294,7 @@ namespace DICOMCommon
         {
 
             String[] files = Directory.GetFiles(SrcFldr);
+            String[] Folders = Directory.GetDirectories(SrcFldr);
             DCXOBJ obj = null;
             DCXELM el = null;
             PatientDest currPatient = null;
@@ -302,7 +303,7 @@ namespace DICOMCommon
 
             foreach (String fn in files)
             {
-                if (fn.Contains("DICOMDIR"))
+                if (Path.GetFileName(fn) == "DICOMDIR")
                 { continue; }
                 try
                 {
@@ -376,7 +377,6 @@ namespace DICOMCommon
 
             #region Folders
 
-            String[] Folders = Directory.GetDirectories(SrcFldr);
             foreach (String fldr in Folders)
             {
 

@@ -55,6 +55,7 @@ namespace DICOMIZERInterfaces
     public interface IUSRegion
     {
         RectangleF RegionLocationValue { get; }
+        bool IsTwoD { get; }
         PointF CalculateCalibratedPoint(double X, double Y);
     }
 

@@ -61,9 +61,9 @@ namespace DICOMCommon
             _useUnicode = pUseUnicode;
             _DicomSecurity = pDicomSecurity;
             MonitorPath = pMonitorPath;
-            if (MonitorPath.Substring(MonitorPath.Length - 1, 1) != "\\")
+            if (MonitorPath.Substring(MonitorPath.Length - 1, 1) != Path.DirectorySeparatorChar.ToString())
             {
-                MonitorPath += "\\";
+                MonitorPath += Path.DirectorySeparatorChar;
             }
             AETitle = pAETitle;
             Port = pPort;
@@ -97,8 +97,7 @@ namespace DICOMCommon
             {
                 try
                 {
-                    Thread.CurrentThread.Join(1000);
-                    _WorkerThread = null;
+                    _WorkerThread.Join(2000);
                 }
                 catch (Exception)
                 {
@@ -145,9 +144,6 @@ namespace DICOMCommon
             ArchiveItem rowInfo = null;
             Boolean failed = StoreDoneCb(filename, out rowInfo);
             StoreCleanupCb(filename);
-
-            m_lastStoredPatientId = "";
-            m_lastStoredStudyUID = "";
 
             if ((m_lastStoredPatientId == rowInfo.Patient_ID) && (m_lastStoredStudyUID == rowInfo.Study_Instance_UID))
             {
@@ -203,9 +199,9 @@ namespace DICOMCommon
             if (sPatientId == "<null>")
                 sPatientId = string.Empty;
 
-            string storagePath = MonitorPath + sStudyInstanceUID + "\\" + sSeriesInstanceUID;
-            string newFile = storagePath + "\\" + sSopInstanceUID + ".dcm";
-            if (!IsInsideFolder(MonitorPath, storagePath + "\\") || !IsInsideFolder(storagePath, newFile))
+            string storagePath = Path.Combine(MonitorPath, sStudyInstanceUID, sSeriesInstanceUID);
+            string newFile = Path.Combine(storagePath, sSopInstanceUID + ".dcm");
+            if (!IsInsideFolder(MonitorPath, storagePath + Path.DirectorySeparatorChar) || !IsInsideFolder(storagePath, newFile))
             {
                 ReleaseComObject(obj);
                 throw new InvalidDataException("Study, series or instance UID does not form a path inside the storage folder");

@@ -23,7 +23,7 @@ namespace DICOMCommon
         /// Root folder for the timestamped subfolders that hold the side files ExtractValue writes
         /// for large OW/OB values.
         /// </summary>
-        private static string EditedFolder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MODALIZERPLUS\\EDITED");
+        private static string EditedFolder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MODALIZERPLUS", "EDITED");
         /// <summary>
         /// Cache of loaded documents keyed by exact path string; entries are only added, so a
         /// second load of the same path returns the same XmlDocument instance with any edits
@@ -102,7 +102,7 @@ namespace DICOMCommon
             if (obj.FileMetaInfoExists)                      
             {
                 DCXELMIterator it0 = obj.FileMetaInfo.iterator();
-                LoadFromIterator(it0, doc, elDoc, ForEdit, true, false);
+                LoadFromIterator(it0, doc, elDoc, ForEdit, true, true);
             }
             DCXELMIterator it = obj.iterator();
             bool UseUnicode  = DCXFunctions.GetElementValueAsString(obj, 524293, false).Contains("192");

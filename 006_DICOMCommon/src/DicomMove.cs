@@ -45,6 +45,49 @@ namespace DICOMCommon
             _Canceled = true;
         }
 
+        /// <summary>
+        /// Retrieves the study of the query entry from the server into the destination folder: C-GET when the
+        /// server's RetrieveMethod says so, otherwise C-MOVE to LocalAE, whose C-STOREs are received on LocalPort.
+        /// Progress goes to the move progress delegate, each stored file to the store progress delegate. A failure
+        /// leaves its text in ErrMessage; a cancel ends the retrieve without one.
+        /// </summary>
+        public void Run(ServerInfo Server, string LocalAE, ushort LocalPort, int TimeOut, string LogName, DicomSecurity ds)
+        {
+            _RetriveMethod = (RetriveMethod)Server.RetrieveMethod;
+            DCXAPP dcxApp = new DCXAPPClass();
+            dcxApp.LogLevel = GlobalObjects.LogLevel;
+            dcxApp.StartLogging(LogName);
+            dcxApp.ConnectionTimeout = TimeOut;
+
+            DCXREQ dcxReq = new DCXREQClass();
+            if (Server.UseTLS)
+                dcxReq.SecurityContext = ds.GetClientSecurityContext(SecurityType.StorageClient, Server.TargetAE, Server.TargetHostName, Server.TargetPort.ToString());
+            dcxReq.OnStoreDone += new IDCXREQEvents_OnStoreDoneEventHandler(OnStoreDoneEventHandler);
+            try
+            {
+                if (_RetriveMethod == RetriveMethod.CGet)
+                {
+                    dcxReq.OnGetResponseRecieved += new IDCXREQEvents_OnGetResponseRecievedEventHandler(OnMoveResponseRecievedEx);
+                    dcxReq.Get(LocalAE, Server.TargetAE, Server.TargetHostName, Server.TargetPort, CreateRetriveQuery());
+                }
+                else
+                {
+                    dcxReq.OnMoveResponseRecievedEx += new IDCXREQEvents_OnMoveResponseRecievedExEventHandler(OnMoveResponseRecievedEx);
+                    dcxReq.MoveAndStore(LocalAE, Server.TargetAE, Server.TargetHostName, Server.TargetPort, LocalAE, CreateRetriveQuery(), LocalPort);
+                }
+            }
+            catch (Exception ex)
+            {
+                if (!_Canceled)
+                    _errMsg = ex.Message;
+            }
+            finally
+            {
+                dcxApp.FlushLog();
+                dcxApp.StopLogging();
+            }
+        }
+
         private DCXOBJ CreateRetriveQuery()
         {
             DCXOBJ obj = new minoVel.DCXOBJClass();
@@ -92,7 +135,7 @@ namespace DICOMCommon
             if (Marshal.IsComObject(obj)) Marshal.ReleaseComObject(obj);
             if (sInstanceUID != null && Path.GetFileName(sInstanceUID + ".dcm") == sInstanceUID + ".dcm")
             {
-                String destname = _StoreDir + "\\" + sInstanceUID + ".dcm";
+                String destname = Path.Combine(_StoreDir, sInstanceUID + ".dcm");
                 if (File.Exists(destname))
                 {
                     File.Delete(destname);

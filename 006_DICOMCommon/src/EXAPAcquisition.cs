@@ -2,10 +2,10 @@
  * Runs an external capture program for one procedure and then gathers the files it leaves behind.
  * StartAcquisitionProcess fills a template with the procedure data and writes it as an exchange
  * file in the shared input folder. It then starts the program with that file's path as the only
- * argument and blocks until the program exits. EndAcquisitionProcess moves every file from the
- * shared folder into the output folder and tells the end handler whether anything came back. The
- * executable, input folder, patient info and output folder setters must be called before starting.
- * The camera, video and per-file members return fixed values or do nothing.
+ * argument and blocks until the program exits. EndAcquisitionProcess moves every file but the
+ * exchange file from the shared folder into the output folder and tells the end handler whether
+ * anything came back. The executable, input folder, patient info and output folder setters must
+ * be called before starting. The camera, video and per-file members return fixed values or do nothing.
  */
 using System.IO;
 
@@ -209,9 +209,11 @@ namespace DICOMCommon
 
             foreach (string image in images)
             {
+                if (new FileInfo(image).Name == outFile)
+                    continue;
                 // Files found in subfolders are flattened by name into the output folder.
                 // File.Copy throws if a file of that name is already there.
-                finalName = _ImagesPath + @"\" + new FileInfo(image).Name;
+                finalName = Path.Combine(_ImagesPath, new FileInfo(image).Name);
                 File.Copy(image, finalName);
                 File.Delete(image);
             }

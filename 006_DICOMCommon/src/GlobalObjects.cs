@@ -73,7 +73,7 @@ namespace DICOMCommon
         public static void OnStart(string ProductName, string SubFolderName)
         {
             // DBPath serves first as the folder path and then as the file path inside it.
-            DBPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"DALVONEX\" + SubFolderName);
+            DBPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DALVONEX", SubFolderName);
             if (!Directory.Exists(DBPath))
             {
                 Directory.CreateDirectory(DBPath);
@@ -90,18 +90,18 @@ namespace DICOMCommon
                 }
                 else
                 {
-                    File.Copy(@"MODALIZERPLUS\MODALIZERDB.db", DBPath);
+                    File.Copy(Path.Combine("MODALIZERPLUS", "MODALIZERDB.db"), DBPath);
                 }
             }
 
             // Logs live under the user's Documents folder, not the shared application data folder.
-            PathToLogs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"MODALIZERPLUS\LOGS");
+            PathToLogs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MODALIZERPLUS", "LOGS");
             if (!Directory.Exists(PathToLogs))
             {
                 Directory.CreateDirectory(PathToLogs);
             }
 
-            string pathToEXAP = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"DALVONEX\EXAP");
+            string pathToEXAP = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DALVONEX", "EXAP");
             if (!Directory.Exists(pathToEXAP))
             {
                 Directory.CreateDirectory(pathToEXAP);
@@ -166,13 +166,13 @@ namespace DICOMCommon
             {
                 // These two folders are appended on every call, so calling Finishing again adds
                 // them again.
-                string PathToExtracPDF = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"MODALIZERPLUS\EXTRACTED_PDF");
+                string PathToExtracPDF = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MODALIZERPLUS", "EXTRACTED_PDF");
                 if (Directory.Exists(PathToExtracPDF))
                 {
                     TakenImageFolders.Add(PathToExtracPDF);
                 }
 
-                PathToExtracPDF = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), @"MODALIZERPLUS\EDITED");
+                PathToExtracPDF = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MODALIZERPLUS", "EDITED");
                 if (Directory.Exists(PathToExtracPDF))
                 {
                     TakenImageFolders.Add(PathToExtracPDF);
@@ -253,11 +253,11 @@ namespace DICOMCommon
             // every top-level study folder under the taken-images folder, which itself is kept.
             List<String> PathsToDelete = new List<string>();
 
-            PathsToDelete.Add(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), @"MODALIZERPLUS\EXTRACTED_PDF"));
-            PathsToDelete.Add(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), @"MODALIZERPLUS\ACTIONS"));
-            PathsToDelete.Add(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), @"MODALIZERPLUS\EDITED"));
+            PathsToDelete.Add(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "MODALIZERPLUS", "EXTRACTED_PDF"));
+            PathsToDelete.Add(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "MODALIZERPLUS", "ACTIONS"));
+            PathsToDelete.Add(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "MODALIZERPLUS", "EDITED"));
 
-            string PathToTakenImages = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), @"MODALIZERPLUS\TAKEN_IMAGES");
+            string PathToTakenImages = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "MODALIZERPLUS", "TAKEN_IMAGES");
             if (Directory.Exists(PathToTakenImages))
             {
                 string[] TakenImagesStudiesFolders = Directory.GetDirectories(PathToTakenImages, "*.*", System.IO.SearchOption.TopDirectoryOnly);

@@ -183,8 +183,6 @@ namespace DICOMCommon
 
                     HandleTemplates(output, eachMedia);
 
-                    eachMedia.Converted = true;                 
-                    
                     string fileName = eachMedia.BuildFileName(instanceNum, (_parameters.conversionAction == ConversionAction.CreateDICOMDIR), _parameters.useLocalArchive);
 
                     if ((File.Exists(fileName)) && (DICOMFileWriter._ObtainOverrideActionFromUser != null) && (_OverrideAction != OverrideAction.YesToAll) )
@@ -198,6 +196,7 @@ namespace DICOMCommon
                             return;
                     }
 
+                    eachMedia.Converted = true;
                     output.saveFile(fileName);
 
                     if ((eachMedia is TextReportMedia) && (((eachMedia as TextReportMedia)).MyFormat == ReportFormat.PDF))
@@ -215,7 +214,8 @@ namespace DICOMCommon
                     {
                         if(_UpdateProgressBar != null)
                             if (counter < GlobalObjects.CurrentProcedure.FilesCount-1)
-                                _UpdateProgressBar(counter);                       
+                                _UpdateProgressBar(counter);
+                        counter++;
                     }
 
                     instanceNum++;

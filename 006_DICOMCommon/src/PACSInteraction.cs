@@ -55,6 +55,40 @@ namespace DICOMCommon
             }
         }
 
+        /// <summary>
+        /// Sends the files with C-STORE on one association, logging to LastSend.log in PathToLogs. onFileSent is
+        /// called for each file with its result. True when every file was stored; a failed association throws.
+        /// </summary>
+        public static bool SendToPACS(string[] files, string LocalAE, string TargetAE, string Host, ushort Port, int TimeOut, bool UseTLS, DicomSecurity ds, string PathToLogs, OnFileSentEventHandler onFileSent)
+        {
+            bool allSent = true;
+            minoVel.DCXAPP dcxApp = new minoVel.DCXAPPClass();
+            dcxApp.LogLevel = GlobalObjects.LogLevel;
+            dcxApp.StartLogging(Path.Combine(PathToLogs, "LastSend.log"));
+            dcxApp.ConnectionTimeout = TimeOut;
+
+            minoVel.DCXREQ drq = new minoVel.DCXREQClass();
+            try
+            {
+                if (UseTLS)
+                    drq.SecurityContext = ds.GetClientSecurityContext(SecurityType.StorageClient, TargetAE, Host, Port.ToString());
+                drq.OnFileSent += (succeeded, filename) =>
+                {
+                    allSent &= succeeded;
+                    if (onFileSent != null)
+                        onFileSent(succeeded, filename);
+                };
+                drq.Send(LocalAE, TargetAE, Host, Port, string.Join(";", files));
+                return allSent;
+            }
+            finally
+            {
+                if (Marshal.IsComObject(drq)) Marshal.ReleaseComObject(drq);
+                dcxApp.FlushLog();
+                dcxApp.StopLogging();
+            }
+        }
+
         public static bool CheckFailedFiles(string failedList)
         {
             string[] split_failed_list = failedList.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);

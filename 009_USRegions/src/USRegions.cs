@@ -287,7 +287,7 @@ namespace USRegions
 
             }
             if (dcxIt!=null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(dcxIt)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
 
         }
 
@@ -402,7 +402,7 @@ namespace USRegions
                         catch (Exception) { }
                         dcxIt.Next();
                     }
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(dcxIt)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
                     tblRegions.Rows.Add(reg);
                 }
 
@@ -410,8 +410,8 @@ namespace USRegions
                 it.Next();
             }
             if (regionObj != null)
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(regionObj);
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(regionObj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(regionObj);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(it)) System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
         }
         #endregion
     }

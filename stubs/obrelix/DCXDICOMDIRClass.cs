@@ -111,7 +111,8 @@ namespace minoVel
             return n;
         }
 
-        /// <summary>A record with its keys taken from the file; missing required keys are written empty.</summary>
+        /// <summary>A record with its keys taken from the file; missing required keys are written empty, the character set
+        /// only when a key needs it.</summary>
         static Node Record(string type, DCXOBJ obj)
         {
             var n = new Node { Type = type, Elements = new SortedDictionary<uint, byte[]>() };
@@ -119,13 +120,16 @@ namespace minoVel
             n.Elements[0x00041410] = Element(0x00041410, "US", BitConverter.GetBytes((ushort)0xFFFF));
             n.Elements[0x00041420] = UL(0x00041420, 0);
             n.Elements[0x00041430] = Element(0x00041430, "CS", Encoding.ASCII.GetBytes(type));
+            bool extended = false;
             foreach (int tag in Keys[type])
             {
                 DCXELM e = obj.GetElement(tag);
                 if (e == null && Optional.Contains(tag)) continue;
                 if (e == null) { e = new DCXELM(); e.Init(tag); }
                 n.Elements[(uint)tag] = Element(e);
+                extended |= tag != 0x00080005 && Raw(e).Any(b => b >= 0x80 || b == 0x1B);
             }
+            if (!extended) n.Elements.Remove(0x00080005);
             return n;
         }
 

@@ -71,7 +71,8 @@ namespace minoVel
             return s != null && double.TryParse(s.Split('\\')[0], NumberStyles.Float, CultureInfo.InvariantCulture, out d) ? (int)d : fallback;
         }
 
-        public virtual DCXELM getElementByTag(int Tag) { return Find(Tag); }
+        /// <summary>Throws when the element is absent: callers rely on it to reject a file that openFile could not read.</summary>
+        public virtual DCXELM getElementByTag(int Tag) { return Find(Tag) ?? throw Fail("No element " + Tag.ToString("X8"), 0x80004005); }
         public virtual DCXELM GetElement(int Tag) { return Find(Tag); }
 
         /// <summary>Stores a copy of the element (callers re-Init and reuse theirs), replacing one with the same tag.</summary>
@@ -230,13 +231,13 @@ namespace minoVel
         }
 
         /// <summary>Pixel data from JPEG files ("a.jpg;b.jpg;"), one frame each, kept compressed (JPEG baseline).</summary>
-        public virtual void SetJpegFrames(string filenames) { DicomFrames.SetJpeg(this, filenames); }
+        public virtual void SetJpegFrames(string filenames) { FrameEncapsulation.SetJpegFrames(this, filenames); }
 
         /// <summary>Native RGB pixel data from BMP files, one frame each.</summary>
-        public virtual void SetBMPFrames(string filenames) { DicomFrames.SetBmp(this, filenames); }
+        public virtual void SetBMPFrames(string filenames) { FrameEncapsulation.SetBMPFrames(this, filenames); }
 
         /// <summary>An MPEG-2 or MPEG-4 AVC file as encapsulated pixel data, described by props.</summary>
-        public virtual void SetVideoStream(string filename, ENCAPSULATED_VIDEO_PROPS props) { DicomFrames.SetVideo(this, filename, props); }
+        public virtual void SetVideoStream(string filename, ENCAPSULATED_VIDEO_PROPS props) { FrameEncapsulation.SetVideoStream(this, filename, props); }
 
         internal static COMException Fail(string message, uint hresult)
         {

@@ -1,0 +1,4 @@
+namespace DICOMViewLibrary
+{
+    public delegate void OnCinePause(bool Paused);
+}
