@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -21,9 +22,18 @@ namespace DICOMViewer.Tests {
         /// <summary>A MONOCHROME2 image of 16 bits, unsigned, with the given pixel values (frame after frame, row by row).</summary>
         public static string Grey(this TestFiles files, string name, int rows, int cols, ushort[] pixels, params string[] lines) {
             int frames = pixels.Length / (rows * cols);
-            return files.Dump2Dcm(name, lines.Concat(new[] { "(0028,0002) US 1", "(0028,0004) CS [MONOCHROME2]", "(0028,0008) IS [" + frames + "]",
-                "(0028,0010) US " + rows, "(0028,0011) US " + cols, "(0028,0100) US 16", "(0028,0101) US 16", "(0028,0102) US 15",
-                "(0028,0103) US 0", "(7fe0,0010) OW " + string.Join("\\", pixels.Select(p => p.ToString("x4"))) }).ToArray());
+            return WithWords(files, name, pixels, words => files.Dump2Dcm(name, lines.Concat(new[] { "(0028,0002) US 1", "(0028,0004) CS [MONOCHROME2]",
+                "(0028,0008) IS [" + frames + "]", "(0028,0010) US " + rows, "(0028,0011) US " + cols, "(0028,0100) US 16", "(0028,0101) US 16",
+                "(0028,0102) US 15", "(0028,0103) US 0", "(7fe0,0010) OW " + words }).ToArray()));
+        }
+
+        /// <summary>Makes a file from dump lines whose 16-bit words are given as "=" and the name of a file holding them.</summary>
+        static string WithWords(TestFiles files, string name, IEnumerable<ushort> words, Func<string, string> make) {
+            string raw = files.PathOf(name + ".raw");
+            File.WriteAllBytes(raw, words.SelectMany(w => new[] { (byte)w, (byte)(w >> 8) }).ToArray());
+            string file = make("=" + raw);
+            File.Delete(raw);
+            return file;
         }
 
         /// <summary>A JPEG baseline image (img2dcm) of one colour; keys as "PatientID=P1".</summary>
@@ -55,15 +65,16 @@ namespace DICOMViewer.Tests {
         public static string Ecg(this TestFiles files, string name, short[] lead1, short[] lead2, params string[] lines) {
             string[] Channel(string label) => new[] { "(003a,0203) SH [" + label + "]", "(003a,0210) DS [1]" }
                 .Concat(Seq("003a,0211", new[] { "(0008,0100) SH [uV]", "(0008,0102) SH [UCUM]", "(0008,0104) LO [microvolt]" })).ToArray();
-            string data = string.Join("\\", lead1.Zip(lead2, (a, b) => ((ushort)a).ToString("x4") + "\\" + ((ushort)b).ToString("x4")));
-            string[] group = new[] { "(003a,0004) CS [ORIGINAL]", "(003a,0005) US 2", "(003a,0010) UL " + lead1.Length, "(003a,001a) DS [500]" }
-                .Concat(Seq("003a,0200", Channel("Lead I"), Channel("Lead II")))
-                .Concat(new[] { "(5400,1004) US 16", "(5400,1006) CS [SS]", "(5400,1010) OW " + data }).ToArray();
             string[] measurement = new[] { "(0040,a30a) DS [72]" }
                 .Concat(Seq("0040,a043", new[] { "(0008,0100) SH [8867-4]", "(0008,0102) SH [LN]", "(0008,0104) LO [Heart rate]" }))
                 .Concat(Seq("0040,08ea", new[] { "(0008,0100) SH [/min]", "(0008,0102) SH [UCUM]", "(0008,0104) LO [per minute]" })).ToArray();
-            return files.Dump2Dcm(name, lines.Concat(Seq("5400,0100", group)).Concat(Seq("0040,b020", measurement,
-                new[] { "(0070,0006) ST [Sinus rhythm]" })).ToArray());
+            return WithWords(files, name, lead1.Zip(lead2, (a, b) => new[] { (ushort)a, (ushort)b }).SelectMany(w => w), data => {
+                string[] group = new[] { "(003a,0004) CS [ORIGINAL]", "(003a,0005) US 2", "(003a,0010) UL " + lead1.Length, "(003a,001a) DS [500]" }
+                    .Concat(Seq("003a,0200", Channel("Lead I"), Channel("Lead II")))
+                    .Concat(new[] { "(5400,1004) US 16", "(5400,1006) CS [SS]", "(5400,1010) OW " + data }).ToArray();
+                return files.Dump2Dcm(name, lines.Concat(Seq("5400,0100", group)).Concat(Seq("0040,b020", measurement,
+                    new[] { "(0070,0006) ST [Sinus rhythm]" })).ToArray());
+            });
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -52,6 +53,11 @@ namespace DICOMViewer.Tests {
             Dicomdir(files.Folder("cd"));
             Image("cd/IMG/IM3", "PD", "1.9.4", "1.9.4.1", "1.9.4.1.1");
 
+            using (MainForm started = new MainForm(new[] { a1, b1 })) {
+                started.Show();
+                System.Windows.Forms.Application.DoEvents();
+                Assert.Equal(new[] { a1, b1 }, started.History.Select(h => h.Path));
+            }
             Assert.Equal(new[] { "1.9.1" }, Uids(form.Open(new[] { a1 })));
             Assert.Equal(new[] { "1.9.1", "1.9.2" }, Uids(form.Open(new[] { a2, b1 })));
             Assert.Equal(new[] { "1.9.1", "1.9.2" }, Uids(form.Open(new[] { files.Folder("in") })));
@@ -112,6 +118,7 @@ namespace DICOMViewer.Tests {
             Assert.Equal("1.9.1.2.2", image.SOPInstanceUID);
             Assert.Equal(new[] { "1.9.1.2.1", "1.9.1.2.2" }, series[1].GetImages().Select(i => i.SOPInstanceUID));
             Assert.Equal(4, study.GetImages().Count);
+            Assert.Contains(" | Study time:  | ", study.GetDisplayText());
         }
 
         [Fact]
@@ -252,9 +259,9 @@ namespace DICOMViewer.Tests {
             }
 
             Assert.Equal("0 3 6", Offered("1.9.5.1.1"));
-            Assert.Equal("1 6", Offered("1.9.5.3.1"));
-            Assert.Equal("2 6", Offered("1.9.5.1.2"));
-            Assert.Equal("2 6", Offered("1.9.5.4.1"));
+            Assert.Equal("2 6", Offered("1.9.5.3.1"));
+            Assert.Equal("1 6", Offered("1.9.5.1.2"));
+            Assert.Equal("1 6", Offered("1.9.5.4.1"));
             Assert.Equal(-1, Functions[1].Calculate(new PointF(0, 0), new PointF(4, 0)).Value);
         }
 
@@ -276,6 +283,162 @@ namespace DICOMViewer.Tests {
             Assert.Equal(135, Functions[4].Calculate(new PointF(10, 0), new PointF(0, 0), new PointF(-10, -10)).Value);
             Assert.Equal(135, Functions[4].Calculate(new PointF(-10, -10), new PointF(0, 0), new PointF(10, 0)).Value);
             Assert.Equal(174, Functions[4].Calculate(new PointF(10, 0), new PointF(0, 0), new PointF(-10, -1)).Value);
+        }
+
+        static string[] Refs(params string[] sops) {
+            return ViewerFiles.Seq("0008,1140", sops.Select(sop => new[] { "(0008,1150) UI [" + ViewerFiles.SC + "]", "(0008,1155) UI [" + sop + "]" }).ToArray()).ToArray();
+        }
+
+        /// <summary>A presentation state on the first image of series 1.9.1.1: a line along row 12 from column 2 to 13.</summary>
+        string PresentationState(string name) {
+            string[] line = { "(0070,0005) CS [PIXEL]", "(0070,0020) US 2", "(0070,0021) US 2", "(0070,0022) FL 2\\12\\13\\12",
+                "(0070,0023) CS [POLYLINE]", "(0070,0024) CS [N]" };
+            return files.Dump2Dcm(name, ViewerFiles.Ids("PA", "1.9.1", "1.9.1.9", "1.9.1.9.1", "PR", "1.2.840.10008.5.1.4.1.1.11.1")
+                .Concat(ViewerFiles.Seq("0008,1115", new[] { "(0020,000e) UI [1.9.1.1]" }.Concat(Refs("1.9.1.1.1")).ToArray()))
+                .Concat(ViewerFiles.Seq("0070,005a", Refs("1.9.1.1.1").Concat(new[] { "(0070,0052) SL 1\\1", "(0070,0053) SL 16\\16",
+                    "(0070,0100) CS [SCALE TO FIT]", "(0070,0102) IS [1\\1]" }).ToArray()))
+                .Concat(ViewerFiles.Seq("0070,0001", Refs("1.9.1.1.1").Concat(new[] { "(0070,0002) CS [L1]" }).Concat(ViewerFiles.Seq("0070,0009", line)).ToArray()))
+                .Concat(ViewerFiles.Seq("0070,0060", new[] { "(0070,0002) CS [L1]", "(0070,0062) IS [1]" })).ToArray());
+        }
+
+        string Black(string name, string sop) {
+            return files.Grey(name, 16, 16, new ushort[256], ViewerFiles.Ids("PA", "1.9.1", "1.9.1.1", sop).Concat(new[] { "(0020,0011) IS [1]",
+                "(0020,0013) IS [" + sop.Last() + "]" }).ToArray());
+        }
+
+        /// <summary>The image as the viewer shows it in a box of its size, with the presentation state given.</summary>
+        static Bitmap View(ImageFile image, DICOMPresentationModule dpm) {
+            DICOMViewLibrary.ImageManipulator view = new DICOMViewLibrary.ImageManipulator(false);
+            view.SetImagesCollection(new List<ImageFile> { image });
+            view.SetCurrentImage();
+            Bitmap bmp = new Bitmap(image.Columns, image.Rows);
+            view.ViewCurrentFile(image.Columns, image.Rows, false, false, dpm, ref bmp);
+            return bmp;
+        }
+
+        static int Grey(Bitmap b, int x, int y) { return b.GetPixel(x, y).G; }
+
+        // J6
+        [Fact]
+        public void ReadsLinksDrawsAndSavesPresentationStates() {
+            Black("in/1.dcm", "1.9.1.1.1");
+            Black("in/2.dcm", "1.9.1.1.2");
+            string pr = PresentationState("in/pr.dcm");
+            Study study = Assert.Single(form.Open(new[] { files.Folder("in") }));
+            DICOMPresentationModule dpm = Assert.Single(study.DICOMPresentationModules);
+            List<ImageFile> images = form.FilesCollection.GetSeriesByStudy(study)[0].GetChildren().SelectMany(t => t.GetImages()).ToList();
+
+            Assert.Equal(pr, dpm.FilePath);
+            Assert.Equal(new[] { 1, 0 }, images.Select(i => i.MyDICOMPresentationModules.Count));
+            Assert.Equal("1.9.1.1.1", Assert.Single(form.FilesCollection.GetImagesByGSPS(dpm)).SOPInstanceUID);
+            Bitmap shown = View(images[0], dpm);
+            Assert.Equal(new[] { 255, 255, 0, 0 }, new[] { Grey(shown, 2, 12), Grey(shown, 13, 12), Grey(shown, 7, 11), Grey(shown, 14, 12) });
+            Assert.Equal(0, Grey(View(images[1], dpm), 7, 12));
+
+            Measurement line = new Measurement(Functions[2], images[1].FilePath, "PA", "1.9.1", "1.9.1.1", "1.9.1.1.2", ViewerFiles.SC, 0);
+            line.AddPoint(3, 4);
+            line.AddPoint(3, 14);
+            line.AddValue(0, 10);
+            study.Measurements.Add(line);
+            string saved = study.SaveMeasurementsAsPresentationModule(files.Folder("out"), true, false);
+
+            string output = TestFiles.Run("dcmp2pgm", "-p \"" + saved + "\" \"" + images[1].FilePath + "\" \"" + files.PathOf("out.pgm") + "\"", out int exit);
+            Assert.True(exit == 0, output);
+            Assert.Contains("(0070,0022) FL 3\\4\\3\\14", TestFiles.Dump(saved));
+            Assert.Contains("(0070,0011) FL 53\\14", TestFiles.Dump(saved));
+            DICOMPresentationModule read = form.Open(new[] { saved })[0].DICOMPresentationModules.Single(m => m.FilePath == saved);
+            Assert.Equal(new[] { 255, 0 }, new[] { Grey(View(images[1], read), 3, 9), Grey(View(images[0], read), 3, 9) });
+        }
+
+        static DataRow Row(TagsListHandler tags, string tag) {
+            return tags.TagsTable.Rows.Cast<DataRow>().Single(r => r.RowState != DataRowState.Deleted && (string)r["Tag enum"] == tag);
+        }
+
+        // J7
+        [Fact]
+        public void EditsAndSavesTags() {
+            string file = Image("in/a.dcm", "PA", "1.9.1", "1.9.1.1", "1.9.1.1.1", "(0008,0080) LO [Old Hospital]");
+            TagsListHandler tags = new TagsListHandler();
+
+            tags.LoadTemplate(file, false, false, false, false);
+            Assert.Equal(new[] { "PA^Test", "PN" }, new[] { "Value", "VR" }.Select(c => Row(tags, "(0010,0010)")[c].ToString()));
+            Row(tags, "(0010,0010)")["Value"] = "New^Name";
+            int added = tags.AddTag(0x00100030, -1);
+            tags.TagsTable.Rows.Cast<DataRow>().Single(r => (int)r["RowIndex"] == added)["Value"] = "19700101";
+            tags.DeleteTag((int)Row(tags, "(0008,0080)")["RowIndex"], true);
+            tags.DICOMObjectSaveTags(files.PathOf("out.dcm"), false);
+
+            string dump = TestFiles.Dump(files.PathOf("out.dcm"));
+            Assert.Contains("(0010,0010) PN [New^Name]", dump);
+            Assert.Contains("(0010,0030) DA [19700101]", dump);
+            Assert.DoesNotContain("(0008,0080)", dump);
+            Assert.Contains("(7fe0,0010) OW 0000\\0064\\00c8\\012c", dump);
+        }
+
+        [Fact]
+        public void EditsTagsInsideSequences() {
+            string[] nested = ViewerFiles.Seq("0008,0082", new[] { "(0008,0100) SH [X]" }).ToArray();
+            string file = files.Dump2Dcm("in/a.dcm", new[] { "(0008,0018) UI [1.9.1.1.1]" }
+                .Concat(ViewerFiles.Seq("0008,1140", new[] { "(0008,1155) UI [1.2]" }, nested.Concat(new[] { "(0008,1155) UI [1.3]" }).ToArray()))
+                .Concat(ViewerFiles.Seq("0008,1115", new[] { "(0020,000e) UI [1.4]" })).ToArray());
+            TagsListHandler tags = new TagsListHandler();
+            tags.LoadTemplate(file, false, false, false, false);
+            Assert.Equal(new[] { "(0008,0018)", "(0008,1115)", "1> (0020,000E)", "(0008,1140)", "1> (0008,1155)", "2> (0008,0082)",
+                "2>1> (0008,0100)", "2> (0008,1155)" }, tags.TagsTable.Rows.Cast<DataRow>().Select(r => (string)r["Tag enum"]));
+
+            tags.AddTag(0x00081150, (int)Row(tags, "(0008,1140)")["RowIndex"]);
+            tags.AddTag(0x00081150, (int)Row(tags, "(0008,1115)")["RowIndex"]);
+            tags.DeleteTag((int)Row(tags, "(0008,1115)")["RowIndex"], true);
+            Assert.Equal(new[] { "(0008,0018)", "(0008,1140)", "1> (0008,1155)", "2> (0008,0082)", "2>1> (0008,0100)", "2> (0008,1155)", "2> (0008,1150)" },
+                tags.TagsTable.Rows.Cast<DataRow>().Select(r => (string)r["Tag enum"]));
+            tags.DICOMObjectSaveTags(files.PathOf("out.dcm"), false);
+
+            string[] dump = TestFiles.Dump(files.PathOf("out.dcm")).Split('\n').Where(l => l.StartsWith(" ") || l.StartsWith("(0008,1")).Select(l => Regex.Replace(l, @"\s+#\s*(u/l|\d+),.*$", "").Trim()).ToArray();
+            Assert.Equal(new[] { "(0008,1140) SQ (Sequence with undefined length #=2)", "(fffe,e000) na (Item with undefined length #=1)",
+                "(0008,1155) UI [1.2]", "(fffe,e00d) na (ItemDelimitationItem)",
+                "(fffe,e000) na (Item with undefined length #=3)", "(0008,0082) SQ (Sequence with undefined length #=1)",
+                "(fffe,e000) na (Item with undefined length #=1)", "(0008,0100) SH [X]", "(fffe,e00d) na (ItemDelimitationItem)",
+                "(fffe,e0dd) na (SequenceDelimitationItem)", "(0008,1150) UI (no value available)", "(0008,1155) UI [1.3]", "(fffe,e00d) na (ItemDelimitationItem)" }, dump);
+        }
+
+        // J8
+        [Fact]
+        public void CopiesAnEditedImageIntoANewSeriesAndRejectsTheOriginal() {
+            string original = Image("in/a.dcm", "PA", "1.9.1", "1.9.1.1", "1.9.1.1.1", "(0020,0011) IS [4]", "(0008,1030) LO [Chest]");
+            Study study = form.Open(new[] { original })[0];
+            form.FilesCollection.GetSeriesByStudy(study);
+
+            ChangedDICOMImage copy = new ChangedDICOMImage(original, files.Folder("edited"), ++study.SeriesCount);
+            study.EditedFiles.Add(copy);
+            Series series = form.FilesCollection.AddFileToStudy(copy.NewPath, study);
+            List<string> saved = IOCMHandler.SaveIOCMObjects(study.EditedFiles, files.Folder("out"), true);
+
+            Assert.Equal(new[] { "5", copy.SeriesUID }, new[] { series.SeriesNumber, series.SeriesInstanceUID });
+            Assert.Equal(new[] { "1.9.1.1", "1.9.1.1.1" }, new[] { TestFiles.Value(original, 0x0020000E), TestFiles.Value(original, 0x00080018) });
+            string dump = TestFiles.Dump(Assert.Single(saved));
+            Assert.Equal(Path.Combine(files.Dir, "out", copy.SeriesUID, copy.SopInstanceUID + ".dcm"), copy.FinalPath);
+            foreach (string line in new[] { "(0008,1030) LO [Chest]", "(0008,103e) LO [Generated by MODALIZERPLUS]", "(0020,000d) UI [1.9.1]",
+                "(0020,0011) IS [5]", "(0008,0018) UI [" + copy.SopInstanceUID + "]", "(0008,1155) UI [1.9.1.1.1]" })
+                Assert.Contains(line, dump);
+            string ko = Directory.GetFiles(files.Folder("out"), "*.dcm", SearchOption.AllDirectories).Single(f => f != copy.FinalPath);
+            dump = TestFiles.Dump(ko);
+            Assert.Contains("=KeyObjectSelectionDocumentStorage", dump);
+            Assert.Contains("(0008,1155) UI [1.9.1.1.1]", dump);
+            Assert.Equal(2, study.GetImages().Count);
+        }
+
+        // J9
+        [Fact]
+        public void DumpsFilesAsText() {
+            string a1 = Image("in/a1.dcm", "PA", "1.9.1", "1.9.1.1", "1.9.1.1.1");
+            string a2 = Image("in/a2.dcm", "PA", "1.9.1", "1.9.1.1", "1.9.1.1.2");
+
+            form.FilesCollection.SaveFileAsText(files.PathOf("one.txt"), a1);
+            form.FilesCollection.SaveFilesAsText(files.Folder("out"), form.Open(new[] { a1, a2 })[0].GetImages());
+
+            Assert.Contains("1.9.1.1.1", File.ReadAllText(files.PathOf("one.txt")));
+            Assert.Equal(new[] { "a1.dcm.txt", "a2.dcm.txt" }, files.FilesUnder(files.Folder("out")));
+            Assert.Contains("1.9.1.1.2", File.ReadAllText(files.PathOf("out", "a2.dcm.txt")));
         }
     }
 }

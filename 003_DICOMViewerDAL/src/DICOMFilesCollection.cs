@@ -1335,7 +1335,8 @@ namespace DICOMViewerDAL
 
                         // GetValue method is extended with "Extension" token value
                         object ext = MIME_DB != null ? MIME_DB.GetValue("Extension", null) : null;
-                        s = ext != null ? ext.ToString() : string.Empty;
+                        // Without a MIME database in the registry (Linux), the PDF type is known by name.
+                        s = ext != null ? ext.ToString() : (parm == "application/pdf" ? ".pdf" : string.Empty);
 
                         MimeTypeToExtension[MIME_DB_Step1] = s;
                     }
@@ -1528,7 +1529,8 @@ namespace DICOMViewerDAL
             {
                 int FrameNumber = 0;
                 int.TryParse(RepresentativeFrameNumberInFile, out FrameNumber);
-                newRow.RepresentativeFrameNumber = FrameNumber;
+                // The file numbers frames from 1, the row from 0.
+                newRow.RepresentativeFrameNumber = Math.Max(0, FrameNumber - 1);
             }
 
             newRow.ImagePositionPatient = DCXFunctions.GetElementValueAsString(ObjImg, 0x200032, false);

@@ -12,7 +12,7 @@ namespace DICOMViewLibrary {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class ImgResources {
+    public class ImgResources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         
@@ -73,7 +73,7 @@ namespace DICOMViewLibrary {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        internal static System.Drawing.Bitmap GSPSLogo {
+        public static System.Drawing.Bitmap GSPSLogo {
             get {
                 object obj = ResourceManager.GetObject("GSPSLogo", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));

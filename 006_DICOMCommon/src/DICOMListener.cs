@@ -97,7 +97,8 @@ namespace DICOMCommon
             {
                 try
                 {
-                    _WorkerThread.Join(2000);
+                    Thread.CurrentThread.Join(1000);
+                    _WorkerThread = null;
                 }
                 catch (Exception)
                 {

@@ -165,6 +165,7 @@ namespace DICOMCommon
             DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080050, false, ""); // AccessionNumber
             DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080061, false, ""); // ModalitiesInStudy
             DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x0020000D, false, ""); // StudyInstanceUID
+            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00081030, false, ""); // StudyDescription
             DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080090, false, ""); // ReferringPhysicianName
             DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00201206, false, ""); // NumberOfStudyRelatedSeries
             DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00201208, false, ""); // NumberOfStudyRelatedInstances

@@ -168,6 +168,7 @@ namespace DICOMCommon
 
             DCXOBJ obj = new DCXOBJ();
             obj.insertElement(elm);
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
 
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PATIENT_NAME, _UseUnicode, _PatientName); //Patient's name
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PATIENT_ID, _UseUnicode, _PatientID); //Patient ID
@@ -200,6 +201,7 @@ namespace DICOMCommon
         {
             DCXOBJ output = new DCXOBJ();
             DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_DESCRIPTION, _UseUnicode, _ScheduledProcedureStepDescription);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
             _MPPSRelationshipModule.ToDICOM(output);
             return output;
         }
@@ -208,6 +210,7 @@ namespace DICOMCommon
         {
             DCXOBJ output = new DCXOBJ();
             DCXELM seqs = new DCXELM();
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
             DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_STATUS, false, "DISCONTINUED");//performed procedure step status
             DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_DESCRIPTION, _UseUnicode, _ScheduledProcedureStepDescription);//description
             InsertCommonValuesForNSetPPS(output);

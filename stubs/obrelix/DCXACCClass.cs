@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXACCClass (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXACCClass (see README.md).
 namespace minoVel
 {
     using System;

@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXAPPClass (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXAPPClass (see README.md).
 namespace minoVel
 {
     using System;

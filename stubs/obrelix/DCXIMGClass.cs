@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXIMGClass, the toolkit's image class (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXIMGClass, the toolkit's image class (see README.md).
 namespace minoVel
 {
     using System;

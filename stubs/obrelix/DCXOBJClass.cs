@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXOBJClass (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXOBJClass (see README.md).
 namespace minoVel
 {
     using System;

@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXOBJIteratorClass (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXOBJIteratorClass (see README.md).
 namespace minoVel
 {
     using System;

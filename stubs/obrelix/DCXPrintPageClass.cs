@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXPrintPageClass ; a compile-only placeholder for now.
+// Stand-in for the OBRELIX toolkit class DCXPrintPageClass (see README.md); the program does not use it, so its members throw NotSupportedException.
 namespace minoVel
 {
     using System;

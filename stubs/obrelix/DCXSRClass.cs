@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXSRClass (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXSRClass (see README.md).
 namespace minoVel
 {
     using System;

@@ -1,4 +1,4 @@
-// Stand-in for the OBRELIX toolkit class DCXUIDClass (see stubs/README).
+// Stand-in for the OBRELIX toolkit class DCXUIDClass (see README.md).
 namespace minoVel
 {
     using System;
