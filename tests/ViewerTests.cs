@@ -149,11 +149,14 @@ namespace DICOMViewer.Tests {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try {
-                Ct("in/c.dcm", "1.9.5.1", "1.9.5.1.1", "(0028,0030) DS [0.5\\0.25]", "(0028,1052) DS [-1024.5]", "(0028,1053) DS [1.5]");
+                string c1 = Ct("in/c1.dcm", "1.9.5.1", "1.9.5.1.1", "(0020,0032) DS [0\\0\\2]");
+                string c2 = Ct("in/c2.dcm", "1.9.5.1", "1.9.5.1.2", "(0020,0032) DS [0\\0\\0.5]", "(0028,0030) DS [0.5\\0.25]",
+                    "(0028,1052) DS [-1024.5]", "(0028,1053) DS [1.5]");
 
-                ImageFile image = form.Open(new[] { files.PathOf("in", "c.dcm") })[0].GetImages()[0];
+                List<ImageFile> images = form.Open(new[] { c1, c2 })[0].GetImages();
 
-                Assert.Equal(new[] { 0.25, 0.5, -1024.5, 1.5 }, new[] { image.PixelSpacingX, image.PixelSpacingY, image.RescaleInterceptValue, image.RescaleSlopeValue });
+                Assert.Equal(new[] { "1.9.5.1.2", "1.9.5.1.1" }, images.Select(i => i.SOPInstanceUID));
+                Assert.Equal(new[] { 0.25, 0.5, -1024.5, 1.5 }, new[] { images[0].PixelSpacingX, images[0].PixelSpacingY, images[0].RescaleInterceptValue, images[0].RescaleSlopeValue });
             } finally {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
@@ -163,11 +166,12 @@ namespace DICOMViewer.Tests {
         [Fact]
         public void TellsTheViewsWhatWasRead() {
             List<string> said = new List<string>();
+            string selected = null;
             ViewerInteractions view = new ViewerInteractions {
                 AddFirstImageHandler = i => said.Add("first " + i.SOPInstanceUID), AddImageHandler = i => said.Add("image " + i.SOPInstanceUID),
                 AddSeriesHandler = i => said.Add("series " + i.SOPInstanceUID), AddInactiveFileHandler = i => said.Add("inactive " + i.SOPInstanceUID),
                 AddSequenceHandler = i => said.Add("sequence " + i.SOPInstanceUID), AddSequenceFrameHandler = i => said.Add("frame " + i.SOPInstanceUID),
-                SelectStudyHandler = i => said.Add("study " + i.StudyInstanceUID)
+                SelectStudyHandler = i => selected = i.StudyInstanceUID
             };
             form.FilesCollection.ViewerInteractionsHandler.RegisterObserver(view);
             string[] plain = {
@@ -177,11 +181,14 @@ namespace DICOMViewer.Tests {
                 Ct("ct/c1.dcm", "1.9.5.1", "1.9.5.1.1", "(0020,0037) DS [1\\0\\0\\0\\1\\0]"), Ct("ct/c2.dcm", "1.9.5.1", "1.9.5.1.2", "(0020,0037) DS [1\\0\\0\\0\\1\\0]"),
                 Ct("ct/c3.dcm", "1.9.5.1", "1.9.5.1.3", "(0020,0037) DS [0\\1\\0\\0\\0\\-1]") };
 
-            form.Open(plain);
-            form.FilesCollection.ViewerInteractionsHandler.NotifyObservers(new ViewerInfo { StudyInstanceUID = "1.9.2" }, ViewerAction.SelectStudyInTreeView);
+            Study b = form.Open(plain).Single(s => s.StudyInstanceUID == "1.9.2");
+            ViewerInfo info = new ViewerInfo(b.PatientInfo.PatientID, b.PatientInfo.GetDisplayText(), b.StudyInstanceUID, b.GetDisplayText(), "", "", false, "", "", "");
+            info.AdditionalInfo = b;
+            form.FilesCollection.ViewerInteractionsHandler.NotifyObservers(info, ViewerAction.SelectStudyInTreeView);
+            Assert.Equal("1.9.2", selected);
             form.Open(ct);
 
-            Assert.Equal(new[] { "first 1.9.1.1.1", "image 1.9.1.1.2", "series 1.9.1.2.1", "inactive 1.9.2.1.1", "study 1.9.2",
+            Assert.Equal(new[] { "first 1.9.1.1.1", "image 1.9.1.1.2", "series 1.9.1.2.1", "inactive 1.9.2.1.1",
                 "first 1.9.5.1.1", "frame 1.9.5.1.2", "sequence 1.9.5.1.3" }, said);
         }
 

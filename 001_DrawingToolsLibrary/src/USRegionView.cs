@@ -96,7 +96,7 @@ namespace DrawingToolsLibrary
             #endregion Setting the rectangle properties
 
             _bounds = new RectangleF(startPoint.X, startPoint.Y, width, height);
-            _boundsWithMargins = new RectangleF(startPoint.X - margin, startPoint.Y - margin, width + 20, height + 20);
+            _boundsWithMargins = new RectangleF(startPoint.X - margin, startPoint.Y - margin, width + 2 * margin, height + 2 * margin);
         }
         #endregion
     }

@@ -7,9 +7,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using DICOMCommon;
-using DICOMCommon.AnonymizerSpace;
 using DICOMViewerDAL;
-using DrawingToolsLibrary.ElementsControl;
 using minoVel;
 
 namespace DICOMViewControlLibrary
@@ -106,8 +104,7 @@ namespace DICOMViewControlLibrary
                     filterExpression += "([Value] LIKE '*" + EscapeLikeValue(ValueFilterText) + "*')";
                 }
                 dataView.RowFilter = filterExpression;
-                DataTable filteredTable = dataView.ToTable();
-                dgvTagList.DataSource = filteredTable;
+                dgvTagList.DataSource = _TagsListHandler.TagsTable;
                 
             }
             else
@@ -210,15 +207,15 @@ namespace DICOMViewControlLibrary
             newTagRowIndex = _TagsListHandler.AddTag(TagEnum, parentSequence);
 
             if (_NameFilterText != "" || _ValueFilterText != "")
-                LoadTemplate("", _ForViewer, _NameFilterText, _ValueFilterText, _currentUseUnicode, true);
+                LoadTemplate("", _ForViewer, _NameFilterText, _ValueFilterText, true, _currentUseUnicode);
 
-            for (int j = 0; j < ((DataTable)dgvTagList.DataSource).Rows.Count; j++)
-                if (Convert.ToInt32(((DataTable)dgvTagList.DataSource).Rows[j]["RowIndex"]) == newTagRowIndex)
+            for (int j = 0; j < dgvTagList.Rows.Count; j++)
+                if (Convert.ToInt32(dgvTagList.Rows[j].Cells["RowIndex"].Value) == newTagRowIndex)
                 {
                     dgvTagList.Focus();
                     dgvTagList.ClearSelection();
+                    dgvTagList.CurrentCell = dgvTagList.Rows[j].Cells[dgvTagList.Columns["Value"].Index];
                     dgvTagList.CurrentCell.ReadOnly = false;
-                    dgvTagList.Rows[j].Cells[dgvTagList.Columns["Value"].Index].Selected = true;
                     dgvTagList.BeginEdit(true);
                 }
 
@@ -318,7 +315,7 @@ namespace DICOMViewControlLibrary
                 }
                 finally
                 {
-                    if (dicomElem != null) Marshal.ReleaseComObject(dicomElem);
+                    if (dicomElem != null) if (Marshal.IsComObject(dicomElem)) Marshal.ReleaseComObject(dicomElem);
                 }
             }
         }

@@ -140,7 +140,7 @@ namespace DICOMViewControlLibrary
         {
             if (_objInfo is Series && (_objInfo as Series).Modality == "PR")
             {
-                sclThumb.SetImage(Resources.GSPSLogo);
+                sclThumb.SetImage(DICOMViewLibrary.ImgResources.GSPSLogo);
             }
             else
                 sclThumb.SetImage(bit);
@@ -243,6 +243,7 @@ namespace DICOMViewControlLibrary
             if (_sendTask != null)
             {
                 MessageForm msg = new MessageForm("Another send is in progress", MessageType.Error, MessageButtons.OK, "");
+                msg.ShowDialog();
                 //do nothing - another send process is already in progress
             }
             else

@@ -1,7 +1,7 @@
 /*
  * Holds one history entry about an opened study, keeping its source, open time, opened path,
  * patient and study fields, and the study's file path list. The constructor reads every value from
- * a StudyHolder once. After that, GetItemPaths and GetInfoString work only on this stored state.
+ * a Study once. After that, GetItemPaths and GetInfoString work only on this stored state.
  * GetInfoString builds its file count from that stored list.
  */
 using System;
@@ -108,18 +108,18 @@ namespace DICOMViewControlLibrary
         /// <summary>
         /// study must be non-null, because its fields are read here without a check.
         /// </summary>
-        public HistoryDSEntry(HistoryActionType source,DateTime openDate,string openPath,StudyHolder study)
+        public HistoryDSEntry(HistoryActionType source,DateTime openDate,string openPath,Study study)
         {
             _From = source;
             _OpenDate =openDate;
             _openedPath = openPath;
             _AccessionNumber = study.AccessionNumber;
-            _PatientId = study.PatientId;
-            _PatientName = study.PatientName;
-            _PatientSex = study.PatientSex;
-            _PatientDOB = study.PatientDOB;
-            _StudyDate = study.StudyDate;
-            _Paths = study.GetItemPaths();
+            _PatientId = study.PatientInfo.PatientID;
+            _PatientName = study.PatientInfo.PatientName;
+            _PatientSex = study.PatientInfo.PatientSex;
+            _PatientDOB = study.PatientInfo.PatientBirthDate;
+            _StudyDate = study.StudyDateTime;
+            _Paths = study.GetImages().Select(img => img.FilePath).ToList();
         }
 
         #endregion

@@ -568,6 +568,8 @@ namespace DICOMViewControlLibrary
         {
             ImageManipulator.CurrentDisplayParameters.Zoom = 1;
             var files = thObj.GetImages();
+            // The images of a series come without their parent; the measurement tools read patient and study through it.
+            foreach (ImageFile f in files) if (f.ParentInfo == null) f.ParentInfo = thObj;
             ImageManipulator.SetImagesCollection(files);
             _CurrentStudy = thObj.GetMyInfo().StudyInfo;
 

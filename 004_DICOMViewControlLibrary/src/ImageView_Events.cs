@@ -393,6 +393,7 @@ namespace DICOMViewControlLibrary
                 if (_AddSeriesToView != null)
                 _AddSeriesToView(scn);
 
+                dicomTagsList.LoadTemplate(cdi.NewPath, true, "", "");
                 dicomTagsList.ReadOnly = false;
                 btnSaveTags.Visible = false;
                 dicomTagsList.ContextMenuStrip = null;

@@ -85,7 +85,7 @@ namespace DICOMViewControlLibrary
                         ExtractEmbeddedContentToView(myDICOMObject);
                     }
                     pbDICOMImage.ContextMenuStrip = mnuHTML;
-                    Marshal.ReleaseComObject(myDICOMObject);
+                    if (Marshal.IsComObject(myDICOMObject)) Marshal.ReleaseComObject(myDICOMObject);
                 }
             }
             else
@@ -119,28 +119,28 @@ namespace DICOMViewControlLibrary
             ECGColorSet cs = (ECGColorSet)Convert.ToInt32(PropertyValue);
             switch (cs)
             {
-                case ECGColorSet.TXTYellowBKGBlack:
+                case ECGColorSet.Red_Black:
                     lblECGData.ForeColor = Color.Black;
                     lblECGDataCaption.ForeColor = Color.Black;
                     lblDiagnostics.ForeColor = Color.Black;
                     lblDiagnosticsCaption.ForeColor = Color.Black;
                     lblECGZoom.ForeColor = Color.Black;
                     break;
-                case ECGColorSet.TXTYellowBKGWhite:
+                case ECGColorSet.Blue_Black:
                     lblECGData.ForeColor = Color.Black;
                     lblECGDataCaption.ForeColor = Color.Black;
                     lblDiagnostics.ForeColor = Color.Black;
                     lblDiagnosticsCaption.ForeColor = Color.Black;
                     lblECGZoom.ForeColor = Color.Black;
                     break;
-                case ECGColorSet.TXTGrayBKGWhite:
+                case ECGColorSet.Gray_Green:
                     lblECGData.ForeColor = Color.Black;
                     lblECGDataCaption.ForeColor = Color.Black;
                     lblDiagnostics.ForeColor = Color.Black;
                     lblDiagnosticsCaption.ForeColor = Color.Black;
                     lblECGZoom.ForeColor = Color.Black;
                     break;
-                case ECGColorSet.TXTGreenBKGBlack:
+                case ECGColorSet.Green_Black:
                     lblECGData.ForeColor = Color.Lime;
                     lblECGDataCaption.ForeColor = Color.Lime;
                     lblDiagnostics.ForeColor = Color.Lime;
@@ -369,7 +369,7 @@ namespace DICOMViewControlLibrary
                     minoVel.DCXOBJ myDICOMObject = LoadTagsForDisplay(out bool PermissionShown);
                     if (myDICOMObject != null)
                     {
-                        Marshal.ReleaseComObject(myDICOMObject);
+                        if (Marshal.IsComObject(myDICOMObject)) Marshal.ReleaseComObject(myDICOMObject);
                     }
                 }
                 pnlDICOMTags.Visible = true;
@@ -742,7 +742,7 @@ namespace DICOMViewControlLibrary
         private void RunSend()
         {
             if(_OnStartFileSent!= null)
-            _OnStartFileSent(DICOMCommon.ResultStatus.success);
+            _OnStartFileSent(1);
             bool IsSent = false;
             string err = "";
             try

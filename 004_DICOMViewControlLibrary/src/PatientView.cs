@@ -304,6 +304,7 @@ namespace DICOMViewControlLibrary
                 {
                     patNode = new TreeNode(s.PatientInfo.GetDisplayText());
                     patNode.Tag = s.PatientInfo;
+                    DoUiStuff(() => tvPatients.Nodes.Add(patNode));
                 }
                 else //Otherwise, check if this study already exists; if it exists, delete it; resave it at the same location (just update it)
                 {

@@ -118,7 +118,7 @@ namespace DICOMViewControlLibrary
                         {
                             AddOneSeries(list[i], _PathToLogs, false);
 
-                            if ((GetSelectedThumbnail().ObjectInfo as Series).Modality == "PR") // currently viewed series is GSPS
+                            if (GetSelectedThumbnail() != null && (GetSelectedThumbnail().ObjectInfo as Series).Modality == "PR") // currently viewed series is GSPS
                             {
                                 if (list[i].Modality != "PR") // newly loaded series is not GSPS 
                                 {

@@ -1618,7 +1618,7 @@ namespace DICOMViewLibrary
                     {
                         _CurrentRelation = 1;
                     }
-                    if (!CurrentDisplayParameters.OneToOne)
+                    if (CurrentDisplayParameters.OneToOne)
                     {
                         if (_CurrentRelation != 1)
                         {
