@@ -98,6 +98,10 @@ namespace DICOMViewer.Tests {
             return exit;
         }
 
+        static bool Connects(ushort port) {
+            try { new TcpClient(Host, port).Close(); return true; } catch (SocketException) { return false; }
+        }
+
         /// <summary>Runs the study query; the matches as "StudyUID PatientName StudyDescription", and the errors reported.</summary>
         (List<string> found, List<string> errors) Query(DICOMQuery q, ushort port, string calledAE = "PACS", int timeout = Timeout) {
             var found = new List<string>();
@@ -118,38 +122,56 @@ namespace DICOMViewer.Tests {
         }
 
         /// <summary>TLS with a client certificate taken from the user's store "My" by thumbprint and the peer's checked by thumbprint;
-        /// the peer requires the client certificate.</summary>
+        /// the peer requires the client certificate. A certificate of the store without its private key is not sent: the error says so.</summary>
         [Fact]
         public void EchoOverTlsWithCertificateFromStore() {
             string dir = files.Folder("tls");
-            Func<string, X509Certificate2> make = name => {
-                string output = TestFiles.Run("openssl", string.Format("req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN={0} -keyout {1}/{0}.key -out {1}/{0}.crt", name, dir), out int exit);
+            Action<string, string> run = (program, args) => {
+                string output = TestFiles.Run(program, string.Format(args, dir), out int exit);
                 Assert.True(exit == 0, output);
+            };
+            Func<string, X509Certificate2> make = name => {
+                run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=" + name + " -keyout {0}/" + name + ".key -out {0}/" + name + ".crt");
                 return new X509Certificate2(Path.Combine(dir, name + ".crt"));
             };
-            X509Certificate2 server = make("pacs-test"), client = make("viewer-test");
+            Func<X509Certificate2, bool> storeHasKey = c => {
+                var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                store.Open(OpenFlags.ReadOnly);
+                try { return store.Certificates.Find(X509FindType.FindByThumbprint, c.Thumbprint, false).Cast<X509Certificate2>().Any(x => x.HasPrivateKey); }
+                finally { store.Close(); }
+            };
+            X509Certificate2 server = make("pacs-test"), keyless = make("keyless-test"), client;
+            var added = new List<X509Certificate2> { keyless };
             string keypairs = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), ".mono", "keypairs");
             string[] keysBefore = Directory.Exists(keypairs) ? Directory.GetFiles(keypairs) : new string[0];
             cleanup.Add(() => {
                 var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.ReadWrite);
-                store.Remove(client);
+                foreach (X509Certificate2 c in added) store.Remove(c);
                 store.Close();
                 if (Directory.Exists(keypairs))
                     foreach (string f in Directory.GetFiles(keypairs).Except(keysBefore)) File.Delete(f);
             });
-            foreach (string args in new[] {
-                "pkcs12 -export -legacy -passout pass:pw -inkey {0}/viewer-test.key -in {0}/viewer-test.crt -out {0}/viewer-test.p12",
-                "-importKey -c -p pw My {0}/viewer-test.p12", "-add -c My {0}/viewer-test.crt" }) {
-                string output = TestFiles.Run(args.StartsWith("pkcs12") ? "openssl" : "certmgr", string.Format(args, dir), out int exit);
-                Assert.True(exit == 0, output);
-            }
+            // For a few keys in a hundred Mono's store does not join the imported certificate to its key: a new one is made then.
+            int attempts = 0;
+            do {
+                Assert.True(attempts++ < 10, "The store never held the key of the client certificate");
+                added.Add(client = make("viewer-test"));
+                run("openssl", "pkcs12 -export -legacy -passout pass:pw -inkey {0}/viewer-test.key -in {0}/viewer-test.crt -out {0}/viewer-test.p12");
+                run("certmgr", "-importKey -c -p pw My {0}/viewer-test.p12");
+                run("certmgr", "-add -c My {0}/viewer-test.crt");
+            } while (!storeHasKey(client));
+            run("certmgr", "-add -c My {0}/keyless-test.crt");
             ushort port = Peer("storescp", "+tls " + dir + "/pacs-test.key " + dir + "/pacs-test.crt +cf " + dir + "/viewer-test.crt {0}");
-            var ds = new DicomSecurity();
-            ds.SetClientSecurity(SecurityType.StorageClient, "PACS", Host, port.ToString(), client.Thumbprint,
-                (int)DCXSEC_VERIFICATION_METHOD.DCXSEC_VERIFICATION_METHOD_THUMBPRINT, server.Thumbprint, StoreLocation.CurrentUser);
+            Func<X509Certificate2, string> echo = c => {
+                var ds = new DicomSecurity();
+                ds.SetClientSecurity(SecurityType.StorageClient, "PACS", Host, port.ToString(), c.Thumbprint,
+                    (int)DCXSEC_VERIFICATION_METHOD.DCXSEC_VERIFICATION_METHOD_THUMBPRINT, server.Thumbprint, StoreLocation.CurrentUser);
+                return Echo.SendEcho(Log, Me, "PACS", Host, port, Timeout, true, ds, SecurityType.StorageClient);
+            };
 
-            Assert.Equal("", Echo.SendEcho(Log, Me, "PACS", Host, port, Timeout, true, ds, SecurityType.StorageClient));
+            Assert.Equal("", echo(client));
+            Assert.Contains("No certificate with a private key for \"" + keyless.Thumbprint + "\"", echo(keyless));
         }
 
         [Fact]
@@ -303,13 +325,18 @@ namespace DICOMViewer.Tests {
                     "1.2.3.11 " + Path.Combine(monitor, "1.2.3.11", "1.2.3.11.1", "1.2.3.11.1.1.dcm") }, events);
                 Assert.Equal(new[] { "1.2.3.10/1.2.3.10.1/1.2.3.10.1.1.dcm", "1.2.3.10/1.2.3.10.2/1.2.3.10.2.1.dcm", "1.2.3.11/1.2.3.11.1/1.2.3.11.1.1.dcm" }, files.FilesUnder(monitor));
                 Assert.Equal("Doe^Jane", TestFiles.Value(Path.Combine(monitor, "1.2.3.11", "1.2.3.11.1", "1.2.3.11.1.1.dcm"), 0x00100010));
-                Assert.Equal(0, Echoscu(port));
+                Assert.True(SpinWait.SpinUntil(() => Echoscu(port) == 0, Wait));
 
                 listener.Stop();
                 Assert.False(listener.IsRunning);
+                // Stopped, the listener frees its port: connections are refused and another listener can take it.
+                Assert.True(SpinWait.SpinUntil(() => !Connects(port), Wait));
                 Assert.NotEqual(0, Echoscu(port));
+                var other = new TcpListener(IPAddress.Any, port);
+                other.Start();
+                other.Stop();
                 listener.Start(false);
-                Assert.Equal(0, Echoscu(port));
+                Assert.True(SpinWait.SpinUntil(() => Echoscu(port) == 0, Wait));
                 Assert.Empty(errors);
             } finally {
                 listener.Stop();

@@ -2,19 +2,17 @@
 namespace minoVel
 {
     using System;
-    using System.Collections.Generic;
     using System.Net.Sockets;
 
     /// <summary>
     /// DICOM listener (SCP): one association at a time, served command by command on the calling thread, which also
     /// raises the events. Accepts Verification, any storage SOP class (explicit or implicit VR little endian, or the
     /// encapsulated syntax proposed alone), Storage Commitment Push and, when OnFind has a handler, Patient/Study Root and
-    /// Modality Worklist FIND. TLS when SecurityContext is set. The listening socket of a port is kept for the process
-    /// (all interfaces) and shared by the instances, so a listener can be stopped and started again.
+    /// Modality Worklist FIND. TLS when SecurityContext is set. The listening socket (all interfaces) is open only while
+    /// WaitForConnection waits, so a stopped listener refuses connections and frees its port.
     /// </summary>
     public class DCXACCClass : IDCXACC, DCXACC, IDCXACCEvents_Event
     {
-        static readonly Dictionary<int, TcpListener> listeners = new Dictionary<int, TcpListener>();
         DicomAssociation assoc;
         DCXOBJClass stored;
 
@@ -39,12 +37,15 @@ namespace minoVel
         public virtual bool WaitForConnection(string ae_title, ushort port, int timeout)
         {
             if (assoc != null) { assoc.Abort(); assoc = null; }
-            TcpListener listener;
-            lock (listeners)
-                if (!listeners.TryGetValue(port, out listener)) listeners[port] = listener = Dimse.Listen(port);
+            TcpListener listener = Dimse.Listen(port);
             var sec = SecurityContext as DCXSECClass;
-            if (sec != null) sec.Certificate(true);
-            TcpClient client = Dimse.Accept(listener, timeout);
+            TcpClient client;
+            try
+            {
+                if (sec != null) sec.Certificate();
+                client = Dimse.Accept(listener, timeout);
+            }
+            finally { listener.Stop(); }
             if (client == null) return false;
             DicomAssociation a;
             try { a = DicomAssociation.Receive(client, sec, DCXAPPClass.Timeout, null); }

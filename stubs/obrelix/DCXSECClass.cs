@@ -12,7 +12,7 @@ namespace minoVel
     /// <summary>
     /// A TLS context for DCXREQ (client) and DCXACC (listener), used through SslStream. The own certificate comes from the
     /// X509 store "My" of CertStore, found by CertSubjectName: a thumbprint, a subject ("CN=x, O=y") or a common name
-    /// (a listener needs one with a private key; a client without CertSubjectName sends none). The peer's certificate is
+    /// (only one with a private key is taken; a client without CertSubjectName sends none). The peer's certificate is
     /// checked by VerificationMethod: NONE accepts any, TRUST_CHAIN needs a valid chain (the host name is not compared),
     /// THUMBPRINT needs its thumbprint in AcceptedThumbprints (';' or ',' separated, or a folder whose .cer/.crt/.pem files
     /// are the accepted certificates). MutualAuthentication makes a listener require a client certificate.
@@ -31,7 +31,7 @@ namespace minoVel
         internal Stream AuthenticateClient(Stream inner, string host)
         {
             var certs = new X509CertificateCollection();
-            if (!string.IsNullOrWhiteSpace(CertSubjectName)) certs.Add(Certificate(false));
+            if (!string.IsNullOrWhiteSpace(CertSubjectName)) certs.Add(Certificate());
             string refused = null;
             HashSet<string> accepted = Accepted();
             var ssl = new SslStream(inner, false, (s, cert, chain, errors) => Verify(cert, errors, false, accepted, ref refused), (s, t, local, remote, issuers) => local.Count > 0 ? local[0] : null);
@@ -43,7 +43,7 @@ namespace minoVel
 
         internal Stream AuthenticateServer(Stream inner)
         {
-            X509Certificate2 own = Certificate(true);
+            X509Certificate2 own = Certificate();
             string refused = null;
             HashSet<string> accepted = Accepted();
             var ssl = new SslStream(inner, false, (s, cert, chain, errors) => Verify(cert, errors, true, accepted, ref refused));
@@ -79,7 +79,7 @@ namespace minoVel
         static string Thumbprint(string s) { return new string((s ?? "").Where(Uri.IsHexDigit).ToArray()).ToUpperInvariant(); }
 
         /// <summary>The own certificate: by thumbprint, else subject, else common name; valid ones with a private key first.</summary>
-        internal X509Certificate2 Certificate(bool server)
+        internal X509Certificate2 Certificate()
         {
             string name = (CertSubjectName ?? "").Trim();
             var store = new X509Store(StoreName.My, CertStore == DCXSEC_CERT_STORE.DCXSEC_CERT_STORE_LOCAL_COMPUTER ? StoreLocation.LocalMachine : StoreLocation.CurrentUser);
@@ -90,7 +90,7 @@ namespace minoVel
                 X509Certificate2 c = all.Where(x => x.Thumbprint == Thumbprint(name) || string.Equals(x.Subject, name, StringComparison.OrdinalIgnoreCase)
                         || string.Equals(x.GetNameInfo(X509NameType.SimpleName, false), name, StringComparison.OrdinalIgnoreCase))
                     .OrderByDescending(x => x.HasPrivateKey).ThenByDescending(x => x.NotAfter > DateTime.Now && x.NotBefore < DateTime.Now).FirstOrDefault();
-                if (c != null && (c.HasPrivateKey || !server)) return c;
+                if (c != null && c.HasPrivateKey) return c;
                 throw Dimse.Fail("No certificate " + (c == null ? "" : "with a private key ") + "for \"" + name + "\" in the " + store.Location + " store My");
             }
             catch (System.Security.Cryptography.CryptographicException ex) { throw Dimse.Fail("Cannot open the " + store.Location + " certificate store My: " + ex.Message); }

@@ -326,7 +326,7 @@ namespace minoVel
 
         public static string Message(Exception ex)
         {
-            while ((ex is AggregateException || ex is System.Security.Authentication.AuthenticationException || (ex is IOException && !(ex is EndOfStreamException))) && ex.InnerException != null)
+            while (ex.InnerException != null)
                 ex = ex.InnerException;
             return ex.Message.Split('\n')[0].Trim();
         }
