@@ -50,20 +50,20 @@ namespace DICOMViewerDAL
 
             int bitsAllocated = 0;
 
-            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BITS_ALLOCATED));
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BitsAllocated));
             if(e!=null && e.Value!=null)
             {
                 bitsAllocated = Convert.ToInt32(e.Value);
             }
 
             bitsStored = 0;
-            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BITS_STORED));
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BitsStored));
             if (e != null && e.Value != null)
             {
                 bitsStored = Convert.ToInt32(e.Value);
             }
             highBit = 0;
-            e = obj.GetElement((int)(DICOM_TAGS_ENUM.HIGH_BIT));
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.HighBit));
             if (e != null && e.Value != null) 
             {
                 highBit = Convert.ToInt32(e.Value); 

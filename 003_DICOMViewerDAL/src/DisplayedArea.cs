@@ -42,14 +42,14 @@ namespace DICOMViewerDAL
         /// </summary>
         public DisplayedArea(DCXOBJ Obj)
         {
-            _PresentationPixelAspectRatio = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.dePresentationPixelAspectRatio);
-            _PresentationSizeMode = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.dePresentationSizeMode);
+            _PresentationPixelAspectRatio = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.PresentationPixelAspectRatio);
+            _PresentationSizeMode = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.PresentationSizeMode);
 
             DCXELM myElm;
-            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.deDisplayedAreaTopLeftHandCorner);
+            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.DisplayedAreaTopLeftHandCorner);
             if(myElm != null) _DisplayedAreaTopLeftHandCorner = DICOMCommon.DCXFunctions.GetPointFromValueArray(myElm);
 
-            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.deDisplayedAreaBottomRightHandCorner);
+            myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.DisplayedAreaBottomRightHandCorner);
             if (myElm != null) _DisplayedAreaBottomRightHandCorner = DICOMCommon.DCXFunctions.GetPointFromValueArray(myElm);
 
             myElm = Obj.GetElement((int)DICOM_TAGS_ENUM.ReferencedImageSequence);
@@ -89,13 +89,13 @@ namespace DICOMViewerDAL
         {
             DCXOBJ retVal = new DCXOBJ();
             DCXELM myElm = new DCXELM();
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.dePresentationPixelAspectRatio, false, _PresentationPixelAspectRatio);
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.dePresentationSizeMode, false, _PresentationSizeMode);
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.PresentationPixelAspectRatio, false, _PresentationPixelAspectRatio);
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.PresentationSizeMode, false, _PresentationSizeMode);
 
             // Each corner is written as a value array that holds only that single point.
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.deDisplayedAreaTopLeftHandCorner, false,
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.DisplayedAreaTopLeftHandCorner, false,
                 BasicAnnotation.GetStringForValueArray(new PointF[] { _DisplayedAreaTopLeftHandCorner }));
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.deDisplayedAreaBottomRightHandCorner, false,
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.DisplayedAreaBottomRightHandCorner, false,
                 BasicAnnotation.GetStringForValueArray(new PointF[] { _DisplayedAreaBottomRightHandCorner }));
 
             return (retVal);

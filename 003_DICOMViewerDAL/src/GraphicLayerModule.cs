@@ -23,13 +23,13 @@ namespace DICOMViewerDAL
 
         public GraphicLayerModule(DCXOBJ Obj)
         {
-            _GraphicLayer = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.deGraphicLayer);
-            _GraphicLayerDescription = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.deGraphicLayerDescription);
-            string myString = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.deGraphicLayerOrder);
+            _GraphicLayer = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.GraphicLayer);
+            _GraphicLayerDescription = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.GraphicLayerDescription);
+            string myString = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.GraphicLayerOrder);
             // TryParse sets its out value to 0 when it fails, so a missing or non-numeric order
             // becomes 0 instead of the default 1.
             int.TryParse(myString, out _GraphicLayerOrder);
-            myString = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.deGraphicLayerRecommendedDisplayGrayscaleValue);
+            myString = DICOMCommon.DCXFunctions.GetElementValueAsString(Obj, (uint)DICOM_TAGS_ENUM.GraphicLayerRecommendedDisplayGrayscaleValue);
             // In the same way, a grayscale value that is missing, negative or not a number becomes
             // 0, not 65535.
             uint.TryParse(myString, out _GraphicLayerRecommendedDisplayGrayscaleValue);
@@ -43,10 +43,10 @@ namespace DICOMViewerDAL
         {
             DCXOBJ retVal = new DCXOBJ();
             DCXELM myElm = new DCXELM();
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.deGraphicLayer, false, _GraphicLayer);
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.deGraphicLayerDescription, false, _GraphicLayerDescription);
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.deGraphicLayerOrder, false, _GraphicLayerOrder.ToString());
-            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.deGraphicLayerRecommendedDisplayGrayscaleValue, false, _GraphicLayerRecommendedDisplayGrayscaleValue.ToString());
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.GraphicLayer, false, _GraphicLayer);
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.GraphicLayerDescription, false, _GraphicLayerDescription);
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.GraphicLayerOrder, false, _GraphicLayerOrder.ToString());
+            DICOMCommon.DCXFunctions.InsertElement(retVal, DICOM_TAGS_ENUM.GraphicLayerRecommendedDisplayGrayscaleValue, false, _GraphicLayerRecommendedDisplayGrayscaleValue.ToString());
            
 
             return(retVal);

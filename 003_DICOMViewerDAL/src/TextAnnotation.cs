@@ -26,16 +26,16 @@ namespace DICOMViewerDAL
         /// </summary>
         public TextAnnotation(DCXOBJ obj)
         {
-            _UnformattedTextValue = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.UNFORMATTED_TEXT_VALUE), false);
-            _BoundingBoxAnnotationUnits = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.BOUNDING_BOX_ANNOTATION_UNITS), false);
-            _BoundingBoxTextHorizontalJustification = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.BOUNDING_BOX_TEXT_HORIZONTAL_JUSTIFICATION), false);
+            _UnformattedTextValue = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.UnformattedTextValue), false);
+            _BoundingBoxAnnotationUnits = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.BoundingBoxAnnotationUnits), false);
+            _BoundingBoxTextHorizontalJustification = DCXFunctions.GetElementValueAsString(obj, (uint)(DICOM_TAGS_ENUM.BoundingBoxTextHorizontalJustification), false);
 
-            DCXELM e = obj.GetElement((int)(DICOM_TAGS_ENUM.BOUNDING_BOX_TOP_LEFT_HAND_CORNER));
+            DCXELM e = obj.GetElement((int)(DICOM_TAGS_ENUM.BoundingBoxTopLeftHandCorner));
             if (e != null)
             {
                 _BoundingBoxTopLeftHandCorner = DCXFunctions.GetPointFromValueArray(e);
             }
-            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BOUNDING_BOX_BOTTOM_RIGHT_HAND_CORNER));
+            e = obj.GetElement((int)(DICOM_TAGS_ENUM.BoundingBoxBottomRightHandCorner));
             if (e != null)
             {
                 _BoundingBoxBottomRightHandCorner = DCXFunctions.GetPointFromValueArray(e);
@@ -59,13 +59,13 @@ namespace DICOMViewerDAL
         {
             DCXOBJ obj = new DCXOBJ();
 
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.UNFORMATTED_TEXT_VALUE, false, _UnformattedTextValue);
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BOUNDING_BOX_ANNOTATION_UNITS, false, _BoundingBoxAnnotationUnits);
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BOUNDING_BOX_TEXT_HORIZONTAL_JUSTIFICATION, false, _BoundingBoxTextHorizontalJustification);
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.UnformattedTextValue, false, _UnformattedTextValue);
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BoundingBoxAnnotationUnits, false, _BoundingBoxAnnotationUnits);
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BoundingBoxTextHorizontalJustification, false, _BoundingBoxTextHorizontalJustification);
             // Each corner is wrapped in a one-element array because GetStringForValueArray takes
             // an array of points.
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BOUNDING_BOX_TOP_LEFT_HAND_CORNER, false, GetStringForValueArray(new PointF[] { _BoundingBoxTopLeftHandCorner }));
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BOUNDING_BOX_BOTTOM_RIGHT_HAND_CORNER, false, GetStringForValueArray(new PointF[] { _BoundingBoxBottomRightHandCorner }));
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BoundingBoxTopLeftHandCorner, false, GetStringForValueArray(new PointF[] { _BoundingBoxTopLeftHandCorner }));
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.BoundingBoxBottomRightHandCorner, false, GetStringForValueArray(new PointF[] { _BoundingBoxBottomRightHandCorner }));
 
             return obj;
         }

@@ -56,9 +56,9 @@ namespace DICOMCommon
         /// <param name="obj">Object file</param>
         private static void CreateOrFindGuidValues(minoVel.DCXOBJ obj)
         {
-            newAccNum = CreateOrFindGuidValue(minoVel.DICOM_TAGS_ENUM.ACCESSION_NUM, 9, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.ACCESSION_NUM));
-            newPatId = CreateOrFindGuidValue(minoVel.DICOM_TAGS_ENUM.PAT_ID, 15, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_ID));
-            newPatName = CreateOrFindGuidValue(minoVel.DICOM_TAGS_ENUM.PAT_NAME, 7, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_NAME));            
+            newAccNum = CreateOrFindGuidValue(minoVel.DICOM_TAGS_ENUM.AccessionNumber, 9, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.AccessionNumber));
+            newPatId = CreateOrFindGuidValue(minoVel.DICOM_TAGS_ENUM.PatientID, 15, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientID));
+            newPatName = CreateOrFindGuidValue(minoVel.DICOM_TAGS_ENUM.PatientName, 7, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientName));            
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace DICOMCommon
                             el.Value = CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_SERIES, el.Value.ToString());
                         }
 
-                        if (tag == minoVel.DICOM_TAGS_ENUM.SOP_INSTANCE_UID || tag == (minoVel.DICOM_TAGS_ENUM)0x00081155
+                        if (tag == minoVel.DICOM_TAGS_ENUM.SOPInstanceUID || tag == (minoVel.DICOM_TAGS_ENUM)0x00081155
                             || tag == (minoVel.DICOM_TAGS_ENUM)0x00041511)
                         {
                             el.Value = CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, el.Value.ToString());
@@ -259,17 +259,17 @@ namespace DICOMCommon
         public static void AnonymizeDICOM(minoVel.DCXOBJ obj, bool RemovePrivateTags)
         {            
             //keeping to adjust after anonymize
-            string patientSex = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.SEX);
+            string patientSex = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientSex);
             string patientSize = GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101020);
             string patientWeight = GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101030);
 
             //getting age
-            string age = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_AGE);
+            string age = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientAge);
             double ageDub = 0;
             if (age == "")
             {
 
-                string patBirthDate = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_BIRTH_DATE);
+                string patBirthDate = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientBirthDate);
                 if (patBirthDate != "")
                 {
                     try
@@ -297,21 +297,21 @@ namespace DICOMCommon
             EmptyTagsByStandard(obj);
 
             //create new UID's for based on standard
-            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.ACCESSION_NUM, newAccNum, false);
-            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_NAME, newPatName, false);
-            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_ID, newPatId, false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.AccessionNumber, newAccNum, false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientName, newPatName, false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientID, newPatId, false);
             
             //return to old value after anonymize
             SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101020, patientSize, false);
             SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101030, patientWeight, false);
-            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.SEX, patientSex, false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientSex, patientSex, false);
             if (age != "NotValid")
             {
-                SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PAT_AGE, age != "" ? age : ((int)ageDub).ToString("000") + "Y", true);
+                SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientAge, age != "" ? age : ((int)ageDub).ToString("000") + "Y", true);
             }
 
             //change PatientIdentityRemoved and DeidentificationMethod
-            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PATIENT_IDENTITY_REMOVED, "YES", true);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientIdentityRemoved, "YES", true);
             CreateDeIdentificationMethodCodeSequence(obj);
             
             //Study Instance UID
@@ -384,13 +384,13 @@ namespace DICOMCommon
             SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080080);
 
             // 0008, 0090 - Referring Physician Name
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.REF_PHYSICIAN);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianName);
 
             // 0008, 0092 - Referring Physician Address
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.REF_PHYSICIAN_ADDRESS);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianAddress);
 
             // 0008, 0094 - Referring Physician Phone
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.REF_PHYSICIAN_PHONE);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianTelephoneNumbers);
 
             // 0008, 1010 - Station Name
             SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00081010);
@@ -399,16 +399,16 @@ namespace DICOMCommon
             SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00081040);
 
             // 0008, 1048 - Physician(s) of Record
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.PHYSICIAN_RECORD);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.PhysiciansOfRecord);
 
             // 0008, 1050 - Performing Physician
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.PERFORMING_PHYSICIAN);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.PerformingPhysicianName);
 
             // 0008, 1060 - Name of Physician(s) Reading Study
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.READING_PHYSICIAN);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.NameOfPhysiciansReadingStudy);
 
             // 0008, 1070 - Operators Name
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.OPERATOR_NAME);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.OperatorsName);
 
             // 0018, 1000 - Device Serial Number
             SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00181000);
@@ -430,7 +430,7 @@ namespace DICOMCommon
             // 0018, 1030 - Protocol Name
             SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00181030);
             // 0020, 0010 - Study ID
-            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.STUDY_ID);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StudyID);
             // 0070, 0084 - Content Creator's Name
             SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00700084);
             // 0008, 0023 - Content Date
@@ -820,21 +820,21 @@ namespace DICOMCommon
             minoVel.DCXOBJIterator innerIt = new minoVel.DCXOBJIteratorClass();
             minoVel.DCXOBJ innerObj = new minoVel.DCXOBJClass();
             minoVel.DCXELM innerEl = new minoVel.DCXELMClass();
-            innerEl.Init((int)minoVel.DICOM_TAGS_ENUM.CODE_VALUE);
+            innerEl.Init((int)minoVel.DICOM_TAGS_ENUM.CodeValue);
             innerEl.Value = "113100";
             innerObj.insertElement(innerEl);
             innerEl = new minoVel.DCXELMClass();
-            innerEl.Init((int)minoVel.DICOM_TAGS_ENUM.CODING_SCHEME_DESIGNATOR);
+            innerEl.Init((int)minoVel.DICOM_TAGS_ENUM.CodingSchemeDesignator);
             innerEl.Value = "DCM";
             innerObj.insertElement(innerEl);
             innerEl = new minoVel.DCXELMClass();
-            innerEl.Init((int)minoVel.DICOM_TAGS_ENUM.CODE_MEANING);
+            innerEl.Init((int)minoVel.DICOM_TAGS_ENUM.CodeMeaning);
             innerEl.Value = "Basic Application Confidentiality Profile";
             innerObj.insertElement(innerEl);
             innerIt.Insert(innerObj);
 
             minoVel.DCXELM el = new minoVel.DCXELMClass();
-            el.Init((int)minoVel.DICOM_TAGS_ENUM.DE_IDENTIFICATION_METHOD_CODE_SEQUENCE);
+            el.Init((int)minoVel.DICOM_TAGS_ENUM.DeidentificationMethodCodeSequence);
             el.Value = innerIt;
             obj.insertElement(el);
         }

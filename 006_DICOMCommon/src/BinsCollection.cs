@@ -225,16 +225,16 @@ namespace DICOMCommon
             try
             {
 
-                bool useUnicode = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Specific_Character_Set, false).Contains("192");
+                bool useUnicode = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
 
-                bin.Patient_Name = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Patient_Name, useUnicode);
-                bin.Patient_ID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Patient_ID, useUnicode);
-                bin.Study_Instance_UID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Study_Instance_UID, false);
-                bin.Series_Instance_UID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Series_Instance_UID, false);
-                bin.Columns = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Columns, false);
-                bin.Rows = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Rows, false);
-                bin.Image_Type = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Image_Type, false);
-                bin.Image_Orientation_Patient = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DICOM_Image_Orientation_Patient_, false);
+                bin.Patient_Name = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientName, useUnicode);
+                bin.Patient_ID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientID, useUnicode);
+                bin.Study_Instance_UID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyInstanceUID, false);
+                bin.Series_Instance_UID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SeriesInstanceUID, false);
+                bin.Columns = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.Columns, false);
+                bin.Rows = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.Rows, false);
+                bin.Image_Type = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ImageType, false);
+                bin.Image_Orientation_Patient = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ImageOrientationPatient, false);
 
             }
             catch (Exception) { }

@@ -316,7 +316,7 @@ namespace DICOMCommon
                     try
                     {
                         #region patient folder
-                        el = obj.getElementByTag((int)DICOM_TAGS_ENUM.DICOM_Patient_ID);
+                        el = obj.getElementByTag((int)DICOM_TAGS_ENUM.PatientID);
                         currPatient = FindPatientInDestList(ListOfPatients, el.Value.ToString(), DestFldr);
                         if (!Directory.Exists(currPatient.PatientPath))
                         {
@@ -327,7 +327,7 @@ namespace DICOMCommon
                         {
 
                             #region study folder
-                            el = obj.getElementByTag((int)DICOM_TAGS_ENUM.DICOM_Study_Instance_UID);
+                            el = obj.getElementByTag((int)DICOM_TAGS_ENUM.StudyInstanceUID);
                             currStudy = currPatient.FindStudyInDestList(el.Value.ToString(),currPatient.PatientPath);
                             if (!Directory.Exists(currStudy.StudyPath))
                             {
@@ -396,7 +396,7 @@ namespace DICOMCommon
             while (!it.AtEnd())
             {
                 el = it.Get();
-                if (el.Tag == (int)DICOM_TAGS_ENUM.DICOM_Series_Instance_UID)
+                if (el.Tag == (int)DICOM_TAGS_ENUM.SeriesInstanceUID)
                 {
                     return el.Value.ToString();
                 }

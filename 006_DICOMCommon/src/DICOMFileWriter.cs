@@ -69,48 +69,48 @@ namespace DICOMCommon
         #region Insert DICOM Tags functions
         public static void InsertPatientsElements(DCXOBJ output, PatientInfo info)
         {
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_PATIENT_ID, _UseUnicode, info.Patient_ID);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_PATIENT_NAME, _UseUnicode, info.Patient_Name);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_PATIENT_BIRTH_DATE, false, info.PatientBirthDate);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_PATIENT_SEX, false, info.PatientSex);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PatientID, _UseUnicode, info.Patient_ID);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PatientName, _UseUnicode, info.Patient_Name);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PatientBirthDate, false, info.PatientBirthDate);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PatientSex, false, info.PatientSex);
         }
 
         public static void InsertStudyElements(DCXOBJ output, ProcedureInfo info)
         {
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_MANUFACTURERS_MODEL_NAME, false, "DALVONEX MODALIZERPLUS");
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_MANUFACTURER, false, "DALVONEX - Software Services");
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_MODALITY, false, info.Modality);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_ACCESSION_NUMBER, false, info.AccNo);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_STUDY_DATE, false, info.StudyDate);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_STUDY_TIME, false, info.StudyTime);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.ManufacturerModelName, false, "DALVONEX MODALIZERPLUS");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.Manufacturer, false, "DALVONEX - Software Services");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.Modality, false, info.Modality);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.AccessionNumber, false, info.AccNo);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.StudyDate, false, info.StudyDate);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.StudyTime, false, info.StudyTime);
             if (_UseUnicode)
-                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_SPECIFIC_CHARACTER_SET, false, "ISO_IR 192");//"ISO_IR 192" UTF-8
+                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SpecificCharacterSet, false, "ISO_IR 192");//"ISO_IR 192" UTF-8
             else
-                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_SPECIFIC_CHARACTER_SET, false, "ISO_IR 100");
+                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SpecificCharacterSet, false, "ISO_IR 100");
             if(info.ReferringPhysiciansName!="")
-                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_REFERRING_PHYSIANS_NAME, _UseUnicode, info.ReferringPhysiciansName);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_STUDY_INSTANCE_UID, false, info.StudyInstanceUID);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_STUDY_ID, false, info.StudyId);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_STUDY_DESCRIPTION, _UseUnicode, info.RequestedProcedureDescription);
+                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.ReferringPhysicianName, _UseUnicode, info.ReferringPhysiciansName);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.StudyInstanceUID, false, info.StudyInstanceUID);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.StudyID, false, info.StudyId);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.StudyDescription, _UseUnicode, info.RequestedProcedureDescription);
             InsertPatientsElements(output, info.PatientInfo);
         }
 
         public static void InsertSeriesElements(DCXOBJ output, MediaSeries ser)
         {
             //Series full information
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_SERIES_INSTANCE_UID, false, ser.SeriesInstanceUID);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_SERIES_NUMBER, false, ser.SeriesNumber);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SeriesInstanceUID, false, ser.SeriesInstanceUID);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SeriesNumber, false, ser.SeriesNumber);
         }
 
         public static void InsertInstanceElements(DCXOBJ output, int instanceNum)
         {
             //Image full information
             IDCXUID uid_creator = new minoVel.DCXUIDClass();
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_SOP_INSTANCE_UID, false, uid_creator.CreateUID(UID_TYPE.UID_TYPE_INSTANCE));
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_INSTANCE_NUMBER, false, instanceNum.ToString());
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_INSTANCE_CREATION_DATE, false, DateTime.Now.Date.ToString("yyyyMMdd"));
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_INSTANCE_CREATION_TIME, false, DateTime.Now.ToString("HHmmss.fff"));
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_PATIENT_ORIENTATION, false, "");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SOPInstanceUID, false, uid_creator.CreateUID(UID_TYPE.UID_TYPE_INSTANCE));
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.InstanceNumber, false, instanceNum.ToString());
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.InstanceCreationDate, false, DateTime.Now.Date.ToString("yyyyMMdd"));
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.InstanceCreationTime, false, DateTime.Now.ToString("HHmmss.fff"));
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PatientOrientation, false, "");
         }
 
         public static void InsertTemplate(DCXOBJ output, string TemplatePath, ref string Modality, ref string InstName, ref string BodyPart, ref string StudyDesc)
@@ -128,13 +128,13 @@ namespace DICOMCommon
                     {
                         switch ((DICOM_TAGS_ENUM)elm.Tag)
                         {
-                            case (DICOM_TAGS_ENUM.DCM_MODALITY):
+                            case (DICOM_TAGS_ENUM.Modality):
                                 Modality = elm.Value.ToString(); break;
-                            case (DICOM_TAGS_ENUM.DCM_INSTITUTION_NAME):
+                            case (DICOM_TAGS_ENUM.InstitutionName):
                                 InstName = elm.Value.ToString(); break;
-                            case (DICOM_TAGS_ENUM.DCM_BODY_PART_EXAMINED):
+                            case (DICOM_TAGS_ENUM.BodyPartExamined):
                                 BodyPart = elm.Value.ToString(); break;
-                            case (DICOM_TAGS_ENUM.DCM_STUDY_DESCRIPTION):
+                            case (DICOM_TAGS_ENUM.StudyDescription):
                                 StudyDesc = elm.Value.ToString(); break;
                         }
                     }
@@ -145,10 +145,10 @@ namespace DICOMCommon
 
         public static void InsertPDF(DCXOBJ output, string PDFPath)
         {
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_SOP_CLASS_UID, false, "1.2.840.10008.5.1.4.1.1.104.1");
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_CONVERSION_TYPE, false, "WSD");
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_MIME_TYPE_OF_ENCAPSULATED_DOCUMENT, false, "application/pdf");
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_BURNED_IN_ANNOTATION, false, "YES");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SOPClassUID, false, "1.2.840.10008.5.1.4.1.1.104.1");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.ConversionType, false, "WSD");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.MIMETypeOfEncapsulatedDocument, false, "application/pdf");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.BurnedInAnnotation, false, "YES");
 
             DCXELM elm = new DCXELMClass();
             elm.Init((int)DICOM_TAGS_ENUM.EncapsulatedDocument);
@@ -219,17 +219,17 @@ namespace DICOMCommon
             if (isAnyComment)
             {
                 DCXELM framecomments = new DCXELMClass();
-                framecomments.Init((int)DICOM_TAGS_ENUM.DCM_PER_FRAME_FUNCTIONAL_GROUPS_SEQUENCE);
+                framecomments.Init((int)DICOM_TAGS_ENUM.PerFrameFunctionalGroupsSequence);
                 DCXOBJIterator it = new DCXOBJIteratorClass();
                 foreach (string comm in comments)
                 {
                     DCXOBJ itm = new DCXOBJClass();
                     DCXOBJIterator it_itm=new DCXOBJIteratorClass();
                     DCXOBJ sitm = new DCXOBJClass();
-                    DCXFunctions.InsertElement(sitm, DICOM_TAGS_ENUM.DCM_FRAME_COMMENTS, _UseUnicode, comm);
+                    DCXFunctions.InsertElement(sitm, DICOM_TAGS_ENUM.FrameComments, _UseUnicode, comm);
                     it_itm.Insert(sitm);
                     DCXELM el = new DCXELMClass();
-                    el.Init((int)DICOM_TAGS_ENUM.DCM_FRAME_CONTENT_SEQUENCE);
+                    el.Init((int)DICOM_TAGS_ENUM.FrameContentSequence);
                     el.Value = it_itm;
                     itm.insertElement(el);
                     it.Insert(itm);
@@ -269,7 +269,7 @@ namespace DICOMCommon
 
         public static void InsertOneImage(DCXOBJ output, string FilePath)
         {
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCM_CONVERSION_TYPE, false, "DRW");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.ConversionType, false, "DRW");
             Image orig = System.Drawing.Image.FromFile(FilePath);
             String fPath = FilePath;
             bool needsDelete = false;

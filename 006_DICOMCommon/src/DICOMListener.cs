@@ -178,14 +178,14 @@ namespace DICOMCommon
             DCXOBJ obj = new DCXOBJClass();
             obj.openFile(FileName);
 
-            String sStudyInstanceUID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_STUDY_INSTANCE_UID, false);
+            String sStudyInstanceUID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyInstanceUID, false);
             String sSeriesInstanceUID;
             
             
             try
             {
 
-                sSeriesInstanceUID = ((minoVel.IDCXELM)((minoVel.IDCXOBJ)obj).getElementByTag((int)DICOM_TAGS_ENUM.DCM_SERIES_INSTANCE_UID)).Value.ToString();
+                sSeriesInstanceUID = ((minoVel.IDCXELM)((minoVel.IDCXOBJ)obj).getElementByTag((int)DICOM_TAGS_ENUM.SeriesInstanceUID)).Value.ToString();
 
             }
             catch (Exception)
@@ -194,9 +194,9 @@ namespace DICOMCommon
             }
             
 
-            string sSopInstanceUID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_SOP_INSTANCE_UID, false);
+            string sSopInstanceUID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SOPInstanceUID, false);
 
-            string sPatientId = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_PATIENT_ID, _useUnicode);
+            string sPatientId = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientID, _useUnicode);
             if (sPatientId == "<null>")
                 sPatientId = string.Empty;
 
@@ -219,23 +219,23 @@ namespace DICOMCommon
 
             rowInfo = new ArchiveItem(-1,
                    sPatientId,
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_PATIENT_NAME, _useUnicode),
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_PATIENT_SEX, false),
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_PATIENT_BIRTH_DATE, false),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientName, _useUnicode),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientSex, false),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientBirthDate, false),
                    sStudyInstanceUID,
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_STUDY_DATE, false),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyDate, false),
                    "",
                    DateTime.Now,
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_ACCESSION_NUMBER, false),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.AccessionNumber, false),
                    "",
                    "",
                    -1,
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_INSTITUTION_NAME, _useUnicode),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.InstitutionName, _useUnicode),
                    1,
                    1,
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_STUDY_DESCRIPTION, _useUnicode),
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_MODALITY, false),
-                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCM_BODY_PART_EXAMINED, false) // find body part
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyDescription, _useUnicode),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.Modality, false),
+                   DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.BodyPartExamined, false) // find body part
                    );
 
             ReleaseComObject(obj);

@@ -93,13 +93,13 @@ namespace DICOMCommon
             DCXOBJ obj = new minoVel.DCXOBJClass();
             DCXELM elm = new minoVel.DCXELMClass();
             //Query/retrive level (PATIENT->STUDY->SERIES->IMAGE)
-            elm.Init((int)DICOM_TAGS_ENUM.DCM_QUERY_RETRIEVE_LEVEL); elm.Value = "STUDY"; obj.insertElement(elm);
+            elm.Init((int)DICOM_TAGS_ENUM.QueryRetrieveLevel); elm.Value = "STUDY"; obj.insertElement(elm);
 
-            elm.Init((int)DICOM_TAGS_ENUM.DCM_PATIENT_NAME); elm.Value = _qe.PatientName; obj.insertElement(elm);
+            elm.Init((int)DICOM_TAGS_ENUM.PatientName); elm.Value = _qe.PatientName; obj.insertElement(elm);
 
-            elm.Init((int)DICOM_TAGS_ENUM.DCM_PATIENT_ID); elm.Value = _qe.PatientID; obj.insertElement(elm);
+            elm.Init((int)DICOM_TAGS_ENUM.PatientID); elm.Value = _qe.PatientID; obj.insertElement(elm);
 
-            elm.Init((int)DICOM_TAGS_ENUM.DCM_STUDY_INSTANCE_UID); elm.Value = _qe.StudyUID; obj.insertElement(elm);
+            elm.Init((int)DICOM_TAGS_ENUM.StudyInstanceUID); elm.Value = _qe.StudyUID; obj.insertElement(elm);
 
             return obj;
         }
@@ -124,9 +124,9 @@ namespace DICOMCommon
             }
             catch (System.Runtime.InteropServices.COMException)
             {
-                obj.getElementByTag((int)DICOM_TAGS_ENUM.DCM_SOP_CLASS_UID);
+                obj.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
             }
-            DCXELM elm = obj.getElementByTag((int)DICOM_TAGS_ENUM.DCM_SOP_INSTANCE_UID);
+            DCXELM elm = obj.getElementByTag((int)DICOM_TAGS_ENUM.SOPInstanceUID);
             if (elm != null)
             {
                 sInstanceUID = elm.Value.ToString();

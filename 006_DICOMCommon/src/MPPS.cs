@@ -52,21 +52,21 @@ namespace DICOMCommon
 
         public static void InsertCommonValuesForNSetSeries(DCXOBJ series_item)
         {
-            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.DCX_TAG_PERFORMINGPHYSICIANNAME, false, ""); //performing physician's name
-            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.DCX_TAG_PROTOCOLNAME, false, "MODALIZERPLUS"); //protocol name
-            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.DCX_TAG_OPERATORSNAME, false, ""); //operators' name
-            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.DCX_TAG_SERIESDESCRIPTION, false, ""); //series description
-            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.DCX_TAG_RETRIEVEAETITLE, false, ""); //retrieve ae title
+            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.PerformingPhysicianName, false, ""); //performing physician's name
+            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.ProtocolName, false, "MODALIZERPLUS"); //protocol name
+            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.OperatorsName, false, ""); //operators' name
+            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.SeriesDescription, false, ""); //series description
+            DCXFunctions.InsertElement(series_item, DICOM_TAGS_ENUM.RetrieveAETitle, false, ""); //retrieve ae title
 
         }
 
         public static void InsertCommonValuesForNSetPPS(DCXOBJ output)
         {
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_END_DATE, DateTime.Now); //performed procedure step end date
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_END_TIME, DateTime.Now); //performed procedure step end time
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDPROCEDURETYPEDESCRIPTION, false, ""); //performed procedure type description
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_PROCEDURECODESEQUENCE, false, ""); //procedure code sequence
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDPROTOCOLCODE, false, ""); //performed protocol code sequence
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureStepEndDate, DateTime.Now); //performed procedure step end date
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureStepEndTime, DateTime.Now); //performed procedure step end time
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureTypeDescription, false, ""); //performed procedure type description
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.ProcedureCodeSequence, false, ""); //procedure code sequence
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProtocolCodeSequence, false, ""); //performed protocol code sequence
         }
 
         public enum PPSState {IN_PROGRESS,COMPLETED,DICOUNTINUED};
@@ -94,8 +94,8 @@ namespace DICOMCommon
             {
                 RelationshipSeries rs = _MPPSRelationshipModule.AddInstance(bi.SeriesInstanceUID, bi.SOPInstanceUID, bi.SOPClassUID);
                 if (rs != null)
-                    rs.MySequenceTag = bi.Type == MediaTypes.Image? DICOM_TAGS_ENUM.DCX_TAG_REFERENCEDIMAGESEQUENCE :
-                                        DICOM_TAGS_ENUM.DCX_TAG_REFERENCEDNONIMAGECOMPOSITESEQUENCE;
+                    rs.MySequenceTag = bi.Type == MediaTypes.Image? DICOM_TAGS_ENUM.ReferencedImageSequence :
+                                        DICOM_TAGS_ENUM.ReferencedNonImageCompositeSOPInstanceSequence;
             }
         }
 
@@ -152,45 +152,45 @@ namespace DICOMCommon
             DCXOBJ rp_item = new DCXOBJ();
             DCXELM elm = new DCXELM();
             DCXUID uid = new DCXUID();
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_STUDYINSTANCEUID, false, _StudyUID); //studyInstanceUID
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_REFERENCEDSTUDYSEQUENCE, false, ""); //referenced Study Sequence
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_ACCESSION_NUMBER, false, _AccessionNumber); //Accession number
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_ID, false, _RequestedProcedureID); //requestedProcedureID
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_DESCRIPTION, _UseUnicode, _RequestedProcedureDescription); //requestedProcedureDescription
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_SPS_ID, false, _ScheduledProcedureStepID); //SPS id
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_SPS_DESCRIPTION, _UseUnicode,_ScheduledProcedureStepDescription); //sps description
-            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_ACTION_ITEM_CODE_SEQUENCE, false, "");
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.StudyInstanceUID, false, _StudyUID); //studyInstanceUID
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.ReferencedStudySequence, false, ""); //referenced Study Sequence
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.AccessionNumber, false, _AccessionNumber); //Accession number
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.RequestedProcedureID, false, _RequestedProcedureID); //requestedProcedureID
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.RequestedProcedureDescription, _UseUnicode, _RequestedProcedureDescription); //requestedProcedureDescription
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.ScheduledProcedureStepID, false, _ScheduledProcedureStepID); //SPS id
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.ScheduledProcedureStepDescription, _UseUnicode,_ScheduledProcedureStepDescription); //sps description
+            DCXFunctions.InsertElement(rp_item, DICOM_TAGS_ENUM.ScheduledProtocolCodeSequence, false, "");
 
             DCXOBJIterator iter = new DCXOBJIterator();
             iter.Insert(rp_item);
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULEDSTEPATTRIBUTESSEQUENCE);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledStepAttributesSequence);
             elm.Value = iter;
 
             DCXOBJ obj = new DCXOBJ();
             obj.insertElement(elm);
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.SpecificCharacterSet, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
 
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PATIENT_NAME, _UseUnicode, _PatientName); //Patient's name
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PATIENT_ID, _UseUnicode, _PatientID); //Patient ID
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENT_BIRTHDATE, false, _PatientBirthdate); //Patient's birth date
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTSEX, false, _PatientSex); //Patient's Sex
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_REFERENCEDPATIENTSEQUENCE, false, ""); //referenced patient sequence
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDPROCEDURESTEPID, false, DateTime.Now.ToString("yyyymmddhhmmssttt")); //pps id
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDSTATIONAETITLE, false, _NetConnectionInfo.CallingAETitle); //performed station ae title
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDSTATIONNAME, _UseUnicode, _StationName); //performed station name
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDLOCATION, false, ""); //performed location
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_STATUS, false, "IN PROGRESS"); //status
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_DESCRIPTION, false, ""); //pps description
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_START_DATE, DateTime.Now); //pps start date
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_START_TIME, DateTime.Now); //pps start time
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDPROCEDURETYPEDESCRIPTION, false, ""); //performed procedure type description
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PROCEDURECODESEQUENCE, false, ""); //procedure code sequence
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_END_DATE, false, ""); //performed procedure step end date
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_END_TIME, false, ""); //performed procedure step end time
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_MODALITY, false, _Modality); //modality
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_STUDYID, false, "");//study id
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDPROTOCOLCODE, false, ""); //performed protocol code sequence
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDSERIESSEQUENCE, false, ""); //performed series sequence
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientName, _UseUnicode, _PatientName); //Patient's name
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientID, _UseUnicode, _PatientID); //Patient ID
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientBirthDate, false, _PatientBirthdate); //Patient's birth date
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientSex, false, _PatientSex); //Patient's Sex
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.ReferencedPatientSequence, false, ""); //referenced patient sequence
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepID, false, DateTime.Now.ToString("yyyymmddhhmmssttt")); //pps id
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedStationAETitle, false, _NetConnectionInfo.CallingAETitle); //performed station ae title
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedStationName, _UseUnicode, _StationName); //performed station name
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedLocation, false, ""); //performed location
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepStatus, false, "IN PROGRESS"); //status
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepDescription, false, ""); //pps description
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepStartDate, DateTime.Now); //pps start date
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepStartTime, DateTime.Now); //pps start time
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureTypeDescription, false, ""); //performed procedure type description
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.ProcedureCodeSequence, false, ""); //procedure code sequence
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepEndDate, false, ""); //performed procedure step end date
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepEndTime, false, ""); //performed procedure step end time
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.Modality, false, _Modality); //modality
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.StudyID, false, "");//study id
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProtocolCodeSequence, false, ""); //performed protocol code sequence
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedSeriesSequence, false, ""); //performed series sequence
 
 
             return obj;
@@ -200,8 +200,8 @@ namespace DICOMCommon
         private DCXOBJ BuildNSetCOMPLETEDObject()
         {
             DCXOBJ output = new DCXOBJ();
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_DESCRIPTION, _UseUnicode, _ScheduledProcedureStepDescription);
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureStepDescription, _UseUnicode, _ScheduledProcedureStepDescription);
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SpecificCharacterSet, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
             _MPPSRelationshipModule.ToDICOM(output);
             return output;
         }
@@ -210,18 +210,18 @@ namespace DICOMCommon
         {
             DCXOBJ output = new DCXOBJ();
             DCXELM seqs = new DCXELM();
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_STATUS, false, "DISCONTINUED");//performed procedure step status
-            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.DCX_TAG_MPPS_PPS_DESCRIPTION, _UseUnicode, _ScheduledProcedureStepDescription);//description
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.SpecificCharacterSet, false, _UseUnicode ? "ISO_IR 192" : "ISO_IR 100");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureStepStatus, false, "DISCONTINUED");//performed procedure step status
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureStepDescription, _UseUnicode, _ScheduledProcedureStepDescription);//description
             InsertCommonValuesForNSetPPS(output);
             DCXOBJIterator iter = new DCXOBJIterator();
 
             DCXOBJ series = new DCXOBJ();
-            DCXFunctions.InsertElement(series, DICOM_TAGS_ENUM.DCX_TAG_SERIESINSTANCEUID, false, (new DCXUID() as DCXUID).CreateUID(UID_TYPE.UID_TYPE_SERIES));//series instance uid
+            DCXFunctions.InsertElement(series, DICOM_TAGS_ENUM.SeriesInstanceUID, false, (new DCXUID() as DCXUID).CreateUID(UID_TYPE.UID_TYPE_SERIES));//series instance uid
             InsertCommonValuesForNSetSeries(series);
 
             iter.Insert(series);
-            seqs.Init((int)DICOM_TAGS_ENUM.DCX_TAG_PERFORMEDSERIESSEQUENCE);
+            seqs.Init((int)DICOM_TAGS_ENUM.PerformedSeriesSequence);
             seqs.Value = iter;
 
             output.insertElement(seqs);

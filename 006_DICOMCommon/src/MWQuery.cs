@@ -104,7 +104,7 @@ namespace DICOMCommon
             elm = new DCXELM();
 
             //Scheduled Station AE Title
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_STATION_AETITLE);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledStationAETitle);
             if (AdvancedFilter)
             {
                 elm.Value = StationName;
@@ -116,7 +116,7 @@ namespace DICOMCommon
             retVal.insertElement(elm);
 
             //Modality
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_MODALITY);
+            elm.Init((int)DICOM_TAGS_ENUM.Modality);
             if (AdvancedFilter)
             {
                 elm.Value = Modality;
@@ -124,7 +124,7 @@ namespace DICOMCommon
             retVal.insertElement(elm);
 
             //Date
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_PROCEDURE_STEP_START_DATE);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepStartDate);
             if (!AdvancedFilter)
             {
                 if (IsToday)
@@ -139,7 +139,7 @@ namespace DICOMCommon
             retVal.insertElement(elm);
 
             //Time
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SCHED_PROC_START_TIME);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepStartTime);
             if (AdvancedFilter)
             {
                 elm.Value = TimeRange;
@@ -147,11 +147,11 @@ namespace DICOMCommon
             retVal.insertElement(elm); 
             
             //SPS description 
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SPS_DESCRIPTION);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepDescription);
             retVal.insertElement(elm);
 
             //SPS Id
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SPS_ID);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepID);
             retVal.insertElement(elm);
             
             //SPSITEM, if more than one is provided, then change this part
@@ -159,7 +159,7 @@ namespace DICOMCommon
             iterWrapper.Insert(retVal);
 
             //SPS
-            elm.Init((int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_PROCEDURE_STEP_SEQUENCE);
+            elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence);
             elm.Value = iterWrapper;
 
             basic_query.insertElement(elm);

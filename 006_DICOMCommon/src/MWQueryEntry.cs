@@ -155,9 +155,9 @@ namespace DICOMCommon
 
         public MWQueryEntry(DCXOBJ study)
         {
-            bool UNICODE = DCXFunctions.GetElementValueAsString(study,(int)DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false).Contains("192");
-            PatientID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTID,UNICODE);
-            PatientName = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTNAME, UNICODE);
+            bool UNICODE = DCXFunctions.GetElementValueAsString(study,(int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
+            PatientID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientID,UNICODE);
+            PatientName = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientName, UNICODE);
             LastName = PatientName;
             FirstName = "";
             var names = PatientName.Split('^');
@@ -166,7 +166,7 @@ namespace DICOMCommon
                 LastName = names[0];
                 FirstName = names[1];
             }
-            string pbd = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENT_BIRTHDATE, false);
+            string pbd = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientBirthDate, false);
             OriginalPatientBirthDate = pbd;
             try
             {
@@ -174,12 +174,12 @@ namespace DICOMCommon
             }
             catch (Exception) { }
             PatientBirthDate = pbd;
-            PatientSex = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTSEX, false);
-            AccessionNumber = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAG_ACCESSION_NUMBER, false);
-            StudyUID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAGLIST_STUDYINSTANCEUID, false);
-            RequestedProcedureID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_ID, false);
-            RequestedProcedureDescription = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_DESCRIPTION, UNICODE);
-            ReferringPhysiciansName = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAG_REFERRINGPHYSICIANNAME, UNICODE);
+            PatientSex = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientSex, false);
+            AccessionNumber = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.AccessionNumber, false);
+            StudyUID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.StudyInstanceUID, false);
+            RequestedProcedureID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.RequestedProcedureID, false);
+            RequestedProcedureDescription = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.RequestedProcedureDescription, UNICODE);
+            ReferringPhysiciansName = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.ReferringPhysicianName, UNICODE);
             try
             {
                 ParseProcedureStep(study);
@@ -190,16 +190,16 @@ namespace DICOMCommon
 
         private void ParseProcedureStep(DCXOBJ study)
         {
-            bool UNICODE = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false).Contains("192");
-            DCXOBJIterator ifa = (study.getElementByTag((int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_PROCEDURE_STEP_SEQUENCE).Value) as DCXOBJIterator;
+            bool UNICODE = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
+            DCXOBJIterator ifa = (study.getElementByTag((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence).Value) as DCXOBJIterator;
             while (!ifa.AtEnd())
             {
                 DCXOBJ obj = ifa.Get();
-                ScheduledProcedureStepID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCX_TAG_SPS_ID, false);
-                ScheduledProcedureStepDescription = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCX_TAG_SPS_DESCRIPTION, UNICODE);
-                Modality = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCX_TAG_MODALITY, false);
-                StationName = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_STATION_AETITLE, false);
-                string scheduledDate =DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCX_TAG_SCHEDULED_PROCEDURE_STEP_START_DATE, false);
+                ScheduledProcedureStepID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepID, false);
+                ScheduledProcedureStepDescription = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepDescription, UNICODE);
+                Modality = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.Modality, false);
+                StationName = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledStationAETitle, false);
+                string scheduledDate =DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepStartDate, false);
                 if (scheduledDate != "")
                 {
                     OriginalProcedureStartDate = scheduledDate;
@@ -219,7 +219,7 @@ namespace DICOMCommon
                     } 
                     ProcedureStartDate = scheduledDate;
                 }
-                string scheduledTime = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.DCX_TAG_SCHED_PROC_START_TIME, false);
+                string scheduledTime = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepStartTime, false);
                 if (scheduledTime != "")
                 {
                     OriginalProcedureStartTime = scheduledTime;
@@ -257,36 +257,36 @@ namespace DICOMCommon
             DCXELM elm = new DCXELM() as DCXELM;
             DCXOBJ obj = new DCXOBJ() as DCXOBJ;
             if (qr.UseUnicode)
-                DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET,false,"ISO_IR 192");
+                DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.SpecificCharacterSet,false,"ISO_IR 192");
             else
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_RESPONSE_CHARSET, false, "ISO_IR 100");
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.SpecificCharacterSet, false, "ISO_IR 100");
             //patient section
             if (qr.AdvancedFilter)
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTID,qr.UseUnicode,qr.PatientID);
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientID,qr.UseUnicode,qr.PatientID);
             else
-                DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTID, false, "");
+                DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.PatientID, false, "");
             if(qr.AdvancedFilter)
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTNAME, qr.UseUnicode, qr.PatientName);
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientName, qr.UseUnicode, qr.PatientName);
             else
-                DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTNAME, false, "");
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENT_BIRTHDATE, false, "");
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_PATIENTSEX, false,"");
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAGLIST_STUDYINSTANCEUID,false, "");
+                DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.PatientName, false, "");
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientBirthDate, false, "");
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientSex, false,"");
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.StudyInstanceUID,false, "");
             if(qr.AdvancedFilter)
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_ACCESSION_NUMBER, false, qr.AccessionNumber);
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.AccessionNumber, false, qr.AccessionNumber);
             else
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_ACCESSION_NUMBER, false, "");
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.AccessionNumber, false, "");
             if(qr.AdvancedFilter)
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_ID, false, qr.RequestedProcedureID);
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.RequestedProcedureID, false, qr.RequestedProcedureID);
             else
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_ID, false, "");
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_REFERRINGPHYSICIANNAME, false, "");        
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_REQUESTED_PROCEDURE_DESCRIPTION, false, "");
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.RequestedProcedureID, false, "");
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.ReferringPhysicianName, false, "");        
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.RequestedProcedureDescription, false, "");
 
 
             //MWL section
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_SPS_ID, false, "");
-                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.DCX_TAG_SPS_DESCRIPTION, false, "");
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.ScheduledProcedureStepID, false, "");
+                DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.ScheduledProcedureStepDescription, false, "");
 
             return obj;
         }

@@ -276,7 +276,7 @@ namespace USRegions
                 try
                 {
                     el = dcxIt.Get();
-                    if (el.Tag == (int)DICOM_TAGS_ENUM.DCX_TAG_SEQUENCE_OF_ULTRASOUND_REGIONS)
+                    if (el.Tag == (int)DICOM_TAGS_ENUM.SequenceOfUltrasoundRegions)
                     { 
                         this.LoadFromRegionIterator(el, tblRegions, FileID);
                     }
@@ -319,80 +319,80 @@ namespace USRegions
 
                             switch (tag)
                             {
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MIN_X0:
+                                case DICOM_TAGS_ENUM.RegionLocationMinX0:
                                     reg.RegionLocationMinX0 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MIN_Y0:
+                                case DICOM_TAGS_ENUM.RegionLocationMinY0:
                                     reg.RegionLocationMinY0 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MAX_X1:
+                                case DICOM_TAGS_ENUM.RegionLocationMaxX1:
                                     reg.RegionLocationMaxX1 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_LOCATION_MAX_Y1:
+                                case DICOM_TAGS_ENUM.RegionLocationMaxY1:
                                     reg.RegionLocationMaxY1 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_UNITS_X_DIRECTION:
+                                case DICOM_TAGS_ENUM.PhysicalUnitsXDirection:
                                     reg.PhysicalUnitsXDirection = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_UNITS_Y_DIRECTION:
+                                case DICOM_TAGS_ENUM.PhysicalUnitsYDirection:
                                     reg.PhysicalUnitsYDirection = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_DELTA_X:
+                                case DICOM_TAGS_ENUM.PhysicalDeltaX:
                                     reg.PhysicalDeltaX = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_PHYSICAL_DELTA_Y:
+                                case DICOM_TAGS_ENUM.PhysicalDeltaY:
                                     reg.PhysicalDeltaY = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_X0:
+                                case DICOM_TAGS_ENUM.ReferencePixelX0:
                                     reg.ReferencePixelX0 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_Y0:
+                                case DICOM_TAGS_ENUM.ReferencePixelY0:
                                     reg.ReferencePixelY0 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_PHYSICAL_VALUE_X:
+                                case DICOM_TAGS_ENUM.ReferencePixelPhysicalValueX:
                                     reg.ReferencePixelPhysicalValueX = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REFERENCE_PIXEL_PHYSICAL_VALUE_Y:
+                                case DICOM_TAGS_ENUM.ReferencePixelPhysicalValueY:
                                     reg.ReferencePixelPhysicalValueY = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_SPATIAL_FORMAT:
+                                case DICOM_TAGS_ENUM.RegionSpatialFormat:
                                     reg.RegionSpatialFormat = Convert.ToInt32(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_DATA_TYPE:
+                                case DICOM_TAGS_ENUM.RegionDataType:
                                     reg.RegionDataType = Convert.ToInt32(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_TRANSDUCER_FREQUENCY:
+                                case DICOM_TAGS_ENUM.TransducerFrequency:
                                     reg.TransducerFrequency = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_PULSE_REPETITION_FREQUENCY:
+                                case DICOM_TAGS_ENUM.PulseRepetitionFrequency:
                                     reg.PulseRepetitionFrequency = Convert.ToDouble(el.Value);
                                     break;
 
-                                case DICOM_TAGS_ENUM.DCX_TAG_DOPPLER_CORRECTION_ANGLE:
+                                case DICOM_TAGS_ENUM.DopplerCorrectionAngle:
                                     reg.DopplerCorrectionAngle = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_REGION_FLAGS:
+                                case DICOM_TAGS_ENUM.RegionFlags:
                                     reg.RegionFlags = Convert.ToInt32(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_STEERING_ANGLE:
+                                case DICOM_TAGS_ENUM.SteeringAngle:
                                     reg.SteeringAngle = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_DOPPLER_SAMPLE_VOLUME_X_POSITION:
+                                case DICOM_TAGS_ENUM.DopplerSampleVolumeXPosition:
                                     reg.DopplerSampleVolumeXPosition = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_DOPPLER_SAMPLE_VOLUME_Y_POSITION:
+                                case DICOM_TAGS_ENUM.DopplerSampleVolumeYPosition:
                                     reg.DopplerSampleVolumeYPosition = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_X0:
+                                case DICOM_TAGS_ENUM.TMLinePositionX0:
                                     reg.TMLinePositionX0 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_Y0:
+                                case DICOM_TAGS_ENUM.TMLinePositionY0:
                                     reg.TMLinePositionY0 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_X1:
+                                case DICOM_TAGS_ENUM.TMLinePositionX1:
                                     reg.TMLinePositionX1 = Convert.ToDouble(el.Value);
                                     break;
-                                case DICOM_TAGS_ENUM.DCX_TAG_TM_LINE_POSITION_Y1:
+                                case DICOM_TAGS_ENUM.TMLinePositionY1:
                                     reg.TMLinePositionY1 = Convert.ToDouble(el.Value);
                                     break;
                                 default:
