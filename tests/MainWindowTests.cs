@@ -17,7 +17,7 @@ namespace DICOMViewer.Tests {
 
         public void Dispose() { form.Dispose(); files.Dispose(); }
 
-        static T Field<T>(object o, string name) {
+        internal static T Field<T>(object o, string name) {
             for (Type t = o.GetType(); t != null; t = t.BaseType) {
                 FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 if (f != null) return (T)f.GetValue(o);
