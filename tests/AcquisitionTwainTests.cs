@@ -38,19 +38,28 @@ namespace DICOMViewer.Tests {
             Assert.Empty(Directory.GetFiles(files.Folder("out")));
         }
 
+        /// <summary>Behind the licence check: the device holds an image made here, and the project's transfer handler runs as the device's event would call it.</summary>
         [Fact]
         public void EachTransferredImageIsSavedAsJpegAndReported() {
             acquisition.StartAcquisitionProcess();
             Assert.True(acquisition.SetImageSource(0, out string error), error);
-            dynamic device = typeof(TWAINImagesAcquisition).GetField("dynamicDotNetTwain", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(acquisition);
-            device.OpenSource();
-            device.TransferImage();
-            device.TransferImage();
+            object device = typeof(TWAINImagesAcquisition).GetField("dynamicDotNetTwain", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(acquisition);
+            var buffer = (List<Bitmap>)device.GetType().GetField("_buffer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(device);
+            MethodInfo transferred = typeof(TWAINImagesAcquisition).GetMethod("OnTakeImageEnded", BindingFlags.Instance | BindingFlags.NonPublic);
+            foreach (Color color in new[] { Color.Red, Color.Blue }) {
+                var image = new Bitmap(40, 30);
+                using (Graphics g = Graphics.FromImage(image)) g.Clear(color);
+                buffer.Add(image);
+                transferred.Invoke(acquisition, null);
+            }
 
             string first = Path.Combine(files.Folder("out"), "IMAGE_1.jpg"), second = Path.Combine(files.Folder("out"), "IMAGE_2.jpg");
             Assert.Equal(new[] { "start True", "end " + first, "end " + second }, events);
-            using (Image jpeg = Image.FromFile(first)) Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, jpeg.RawFormat.Guid);
-            Assert.True(File.Exists(second));
+            using (var jpeg = new Bitmap(first)) {
+                Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, jpeg.RawFormat.Guid);
+                Assert.True(jpeg.GetPixel(20, 15).R > 200 && jpeg.GetPixel(20, 15).B < 60);
+            }
+            using (var jpeg = new Bitmap(second)) Assert.True(jpeg.GetPixel(20, 15).B > 200 && jpeg.GetPixel(20, 15).R < 60);
         }
     }
 }

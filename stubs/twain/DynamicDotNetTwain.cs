@@ -1,4 +1,4 @@
-// Stands in for Dynamsoft.DotNet.TWAIN.DynamicDotNetTwain: virtual scanner and camera sources that deliver an image; there is no licence here, so acquisition is refused.
+// Stands in for Dynamsoft.DotNet.TWAIN.DynamicDotNetTwain: virtual scanner and camera sources; there is no licence here, so acquisition is refused and no image is transferred.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -35,7 +35,6 @@ namespace Dynamsoft.DotNet.TWAIN
 
         private readonly List<Bitmap> _buffer = new List<Bitmap>();
         private VirtualSource _source;
-        private bool _sourceOpen;
         private CamResolution _camResolution;
         private Control _videoContainer;
 
@@ -90,13 +89,11 @@ namespace Dynamsoft.DotNet.TWAIN
         {
             if (_source == null)
                 return Fail("No source is selected.");
-            _sourceOpen = true;
             return true;
         }
 
         public bool CloseSource()
         {
-            _sourceOpen = false;
             return true;
         }
 
@@ -108,31 +105,6 @@ namespace Dynamsoft.DotNet.TWAIN
             if (IfThrowException)
                 throw new LicenseException(typeof(DynamicDotNetTwain), this, "The image acquisition is not licensed.");
             return false;
-        }
-
-        /// <summary>
-        /// Transfers the image the open source delivers into the buffer and raises OnPostTransfer.
-        /// </summary>
-        public bool TransferImage()
-        {
-            if (_source == null || !_sourceOpen)
-                return Fail("No source is open.");
-            Size size = (_source.Resolutions != null) ? new Size(_camResolution.Width, _camResolution.Height) : new Size(850, 1100);
-            Bitmap image = new Bitmap(size.Width, size.Height);
-            using (Graphics g = Graphics.FromImage(image))
-            using (Font font = new Font(FontFamily.GenericSansSerif, 20))
-            {
-                g.Clear(Color.White);
-                g.DrawRectangle(Pens.Black, 10, 10, size.Width - 21, size.Height - 21);
-                g.DrawString(_source.Name + " " + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), font, Brushes.Black, 20, 20);
-            }
-            _buffer.Add(image);
-            while (_buffer.Count > Math.Max((int)MaxImagesInBuffer, 1))
-                RemoveImage(0);
-            if (IfDisableSourceAfterAcquire && _source.Resolutions == null)
-                CloseSource();
-            OnPostTransfer?.Invoke();
-            return true;
         }
 
         public bool SaveAsJPEG(string fileName, short index)
