@@ -9,7 +9,7 @@ using System.Linq;
 using Xunit;
 
 namespace DICOMViewer.Tests {
-    /// <summary>Images as the viewer shows them: window, LUT, zoom, pan, flips, rotation, grid, frames, tools,
+    /// <summary>Images as the viewer shows them: window, zoom, pan, flips, rotation, grid, frames, tools,
     /// thumbnails, snapshots, annotations, JPEG and ECG.</summary>
     public class ImageTests : IDisposable {
         readonly TestFiles files = new TestFiles();
@@ -151,25 +151,6 @@ namespace DICOMViewer.Tests {
             view.M.RotateMinus90(ref view.Bmp);
             Assert.Equal(new[] { 64, 255, 26, 128 }, view.Quarters());
             Assert.Equal(270, view.M.CurrentDisplayParameters.Rotate);
-        }
-
-        [Fact]
-        public void ShowsThroughTheVoiLutOfTheFile() {
-            string[] lut = ViewerFiles.Seq("0028,3010", new[] { "(0028,3002) US 4\\0\\8", "(0028,3003) LO [Steps]", "(0028,3006) US 0\\85\\170\\255" }).ToArray();
-            string file = files.Grey("in/lut.dcm", 2, 2, new ushort[] { 0, 1, 2, 3 }, ViewerFiles.Ids("PA", "1.9.1", "1.9.1.3", "1.9.1.3.1").Concat(lut).ToArray());
-            Viewport view = new Viewport(2, 2).Show(Images(file));
-
-            Assert.Equal(new[] { "Steps" }, view.M.GetLUTS());
-            Assert.True(view.M.LUTSelected);
-            Assert.Equal(new[] { 0, 85, 170, 255 }, new[] { view.Grey(0, 0), view.Grey(1, 0), view.Grey(0, 1), view.Grey(1, 1) });
-            view.M.CurrentDisplayParameters.WindowCenter = 2;
-            view.M.CurrentDisplayParameters.WindowWidth = 1;
-            view.M.SetWindow();
-            view.Redraw();
-            Assert.Equal(new[] { 0, 0, 255, 255 }, new[] { view.Grey(0, 0), view.Grey(1, 0), view.Grey(0, 1), view.Grey(1, 1) });
-            view.M.SelectLUT(0);
-            view.Redraw();
-            Assert.Equal(new[] { 0, 85, 170, 255 }, new[] { view.Grey(0, 0), view.Grey(1, 0), view.Grey(0, 1), view.Grey(1, 1) });
         }
 
         // J10 grid

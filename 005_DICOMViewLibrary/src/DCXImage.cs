@@ -1,14 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Runtime.InteropServices;
 using DICOMViewerDAL;
 
 namespace DICOMViewLibrary
 {
     /// <summary>
-    ///     DICOM image rendered by the toolkit's image class (DCXIMG): rescale, window or VOI LUT, MONOCHROME1/2, colour,
-    ///     multi-frame. Without a loaded file it shows nothing and ignores the calls.</summary>
+    ///     DICOM image rendered by the toolkit's image class (DCXIMG): rescale, window, MONOCHROME1/2, colour, multi-frame;
+    ///     no VOI LUTs. Without a loaded file it shows nothing and ignores the calls.</summary>
     public class DCXImage : IBaseImage
     {
         #region IBaseImage Members
@@ -28,8 +29,6 @@ namespace DICOMViewLibrary
         private String _SOPInstanceUID;
 
         private bool _IsBlackWhite = true;
-
-        private bool _IsLUT = false;
 
         /// <summary>
         ///     Gets or sets if the image is grey (MONOCHROME1/2): only then the window is applied.</summary>
@@ -68,17 +67,15 @@ namespace DICOMViewLibrary
             }
         }
 
-        /// <summary>
-        ///     Gets or sets if the image is first shown through a VOI LUT of the file (it has no window of its own).</summary>
         public bool IsLUT
         {
             get
             {
-                return _IsLUT;
+                return false;
             }
             set
             {
-                _IsLUT = value;
+
             }
         }
 
@@ -87,7 +84,6 @@ namespace DICOMViewLibrary
             minoVel.DCXIMGClass img = new minoVel.DCXIMGClass();
             img.LoadFile(imgPath);
             _InitImg = img;
-            _IsLUT = img.SelectedLUT >= 0;
 
             _DICOMPresentationModules = resModule;
             _SOPInstanceUID = SOPInstanceUID;
@@ -131,8 +127,8 @@ namespace DICOMViewLibrary
         }
 
         /// <summary>
-        ///     Renders the frame with the current window or LUT and draws the presentation states on it; null when there is
-        ///     no image or the frame cannot be rendered.</summary>
+        ///     Renders the frame with the current window (saved by the toolkit as a bitmap file) and draws the presentation
+        ///     states on it; null when there is no image or the frame cannot be rendered.</summary>
         private Bitmap ExtractFrameImage(int FrameNum)
         {
             if (_InitImg == null)
@@ -147,13 +143,19 @@ namespace DICOMViewLibrary
             }
             _LastExtractedFrameNum = -1;
 
+            string bmpPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".bmp");
             try
             {
-                bitmap = _InitImg.GetFrameBitmap(FrameNum);
+                _InitImg.SaveBitmap(FrameNum, bmpPath);
+                bitmap = new Bitmap(new MemoryStream(File.ReadAllBytes(bmpPath)), false);
             }
             catch (COMException)
             {
                 return null;
+            }
+            finally
+            {
+                File.Delete(bmpPath);
             }
 
             _LastExtractedFrameNum = FrameNum;
@@ -175,7 +177,7 @@ namespace DICOMViewLibrary
             {
                 double wc, ww;
                 _InitImg.GetWindow(out wc, out ww);
-                if (wc != WC || ww != WW || _InitImg.SelectedLUT >= 0)
+                if (wc != WC || ww != WW)
                 {
                     _InitImg.SetWindow(WC, WW);
                     _LastExtractedFrameNum = -1;
@@ -218,21 +220,14 @@ namespace DICOMViewLibrary
             return "";
         }
 
-        /// <summary>
-        ///     Explanations of the VOI LUTs of the file, null when it has none.</summary>
         public string[] GetLUTS()
         {
-            string[] luts = _InitImg == null ? null : _InitImg.GetLUTs();
-            return luts != null && luts.Length > 0 ? luts : null;
+            return null;
         }
 
         public void SelectLUT(int LUTIndex)
         {
-            if (_InitImg != null)
-            {
-                _InitImg.SelectLUT(LUTIndex);
-                _LastExtractedFrameNum = -1;
-            }
+
         }
 
         #endregion

@@ -12,11 +12,11 @@ namespace minoVel
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// Renders the frames of an image file as 24-bit RGB (PS3.3 C.7.6.3 Image Pixel, C.11.1 Modality LUT, C.11.2 VOI LUT):
+    /// Renders the frames of an image file as 24-bit RGB (PS3.3 C.7.6.3 Image Pixel, C.11.1 Modality LUT, C.11.2 window):
     /// native grey pixel data of 8 or 16 bits allocated, unsigned or signed, through the rescale (slope, intercept) and
-    /// the window, or a VOI LUT of the file; MONOCHROME1 inverted. Native RGB (interleaved or planar), YBR_FULL,
-    /// YBR_FULL_422 and PALETTE COLOR are shown as stored. Encapsulated JPEG frames are decoded by System.Drawing; grey
-    /// ones are windowed too. The first window is the file's first Window Center/Width, else the range of frame 0.
+    /// the window; MONOCHROME1 inverted. Native RGB (interleaved or planar), YBR_FULL, YBR_FULL_422 and PALETTE COLOR
+    /// are shown as stored. Encapsulated JPEG frames are decoded by System.Drawing; grey ones are windowed too. The
+    /// first window is the file's first Window Center/Width, else the range of frame 0.
     /// </summary>
     public class DCXIMGClass : IDCXIMG, _IDCXIMGEvents_Event, DCXIMG
     {
@@ -24,7 +24,6 @@ namespace minoVel
         {
             public int Entries, First, Bits;
             public int[] Data;
-            public string Explanation;
 
             public int Map(double v)
             {
@@ -38,10 +37,7 @@ namespace minoVel
         int rows, cols, frames, samples, bitsAllocated, bitsStored, highBit, planar;
         string photometric;
         double slope, intercept, center, width;
-        List<Lut> voiLuts = new List<Lut>();
-        int selectedLut = -1;
         Lut[] palette;
-        int scaledWidth, scaledHeight;
 
         public DCXIMGClass() { }
 
@@ -74,17 +70,6 @@ namespace minoVel
             slope = s.Length > 0 && s[0] != 0 ? s[0] : 1;
             intercept = i.Length > 0 ? i[0] : 0;
 
-            voiLuts.Clear();
-            selectedLut = -1;
-            DCXELMClass seq = o.Find(0x00283010);
-            if (seq != null && seq.Items != null)
-                foreach (DCXOBJClass item in seq.Items)
-                {
-                    Lut l = ReadLut(item.Find(0x00283002), item.Find(0x00283006));
-                    if (l == null) continue;
-                    l.Explanation = item.GetString(0x00283003) ?? ("LUT " + (voiLuts.Count + 1));
-                    voiLuts.Add(l);
-                }
             palette = null;
             if (photometric == "PALETTE COLOR")
             {
@@ -96,18 +81,13 @@ namespace minoVel
             double[] wc = Numbers(o.GetString(0x00281050)), ww = Numbers(o.GetString(0x00281051));
             if (!grey) { center = 128; width = 256; }
             else if (wc.Length > 0 && ww.Length > 0 && ww[0] >= 1) { center = wc[0]; width = ww[0]; }
-            else
-            {
-                if (voiLuts.Count > 0) selectedLut = 0;
-                HistogramWindow(0, 0, out center, out width);
-            }
+            else HistogramWindow(0, 0, out center, out width);
         }
 
         public virtual void SetWindow(double center, double width)
         {
             this.center = center;
             this.width = Math.Max(1, width);
-            selectedLut = -1;
         }
 
         public virtual void GetWindow(out double center, out double width)
@@ -116,30 +96,13 @@ namespace minoVel
             width = this.width;
         }
 
-        /// <summary>The window over the modality values of frame 0 that leaves out the given part of the pixels at each
-        /// end: a fraction below 1 (0.01 = 1 %), else percent.</summary>
-        public virtual void GetHistogramWindow(double threshold, out double center, out double width)
-        {
-            CheckLoaded();
-            if (!grey) { center = 128; width = 256; return; }
-            HistogramWindow(0, threshold >= 1 ? threshold / 100 : Math.Max(0, threshold), out center, out width);
-        }
-
-        /// <summary>The same image shown at another size: its frames are rendered and scaled to new_width x new_height.</summary>
-        public virtual DCXIMG ScaledImage(int new_width, int new_height)
-        {
-            CheckLoaded();
-            if (new_width <= 0 || new_height <= 0) throw DCXOBJClass.Fail("Bad image size " + new_width + "x" + new_height, 0x80070057);
-            var copy = (DCXIMGClass)MemberwiseClone();
-            copy.scaledWidth = new_width;
-            copy.scaledHeight = new_height;
-            return copy;
-        }
-
-        /// <summary>Saves a frame as an image file: PNG, JPEG or GIF by the extension, else BMP.</summary>
+        /// <summary>Saves a frame rendered with the current window as a 24-bit image file: PNG, JPEG or GIF by the
+        /// extension, else BMP. Throws COMException on a bad frame.</summary>
         public virtual void SaveBitmap(int frame, string filename)
         {
-            using (Bitmap b = GetFrameBitmap(frame))
+            CheckLoaded();
+            if (frame < 0 || frame >= frames) throw DCXOBJClass.Fail("Frame " + frame + " not found (" + frames + " frames)", 0x80070057);
+            using (Bitmap b = Render(frame))
             {
                 string ext = (Path.GetExtension(filename) ?? "").ToLowerInvariant();
                 ImageFormat f = ext == ".png" ? ImageFormat.Png : ext == ".jpg" || ext == ".jpeg" ? ImageFormat.Jpeg : ext == ".gif" ? ImageFormat.Gif : ImageFormat.Bmp;
@@ -148,49 +111,9 @@ namespace minoVel
             }
         }
 
-        /// <summary>Copies a frame to the caller's buffer as 24-bit BGR rows, top row first, each padded to 4 bytes.
-        /// The address is 32-bit: usable in a 32-bit process only; managed callers use GetFrameBitmap.</summary>
-        public virtual void GetBitmap(int frameNo, int bufferSizeInBytes, uint bufPtr)
-        {
-            if (bufPtr == 0) throw DCXOBJClass.Fail("No buffer", 0x80004003);
-            using (Bitmap b = GetFrameBitmap(frameNo))
-            {
-                byte[] bits = ReadBits(b);
-                Marshal.Copy(bits, 0, new IntPtr(bufPtr), Math.Min(bits.Length, Math.Max(0, bufferSizeInBytes)));
-            }
-        }
-
-        /// <summary>Not in the toolkit's interface: a frame rendered with the current window or LUT, as a new 24-bit RGB
-        /// bitmap (at the size given to ScaledImage, if this image came from it). Throws COMException on a bad frame.</summary>
-        public virtual Bitmap GetFrameBitmap(int frameNo)
-        {
-            CheckLoaded();
-            if (frameNo < 0 || frameNo >= frames) throw DCXOBJClass.Fail("Frame " + frameNo + " not found (" + frames + " frames)", 0x80070057);
-            Bitmap b = Render(frameNo);
-            if (scaledWidth <= 0 || (b.Width == scaledWidth && b.Height == scaledHeight)) return b;
-            var scaled = new Bitmap(scaledWidth, scaledHeight, PixelFormat.Format24bppRgb);
-            using (Graphics g = Graphics.FromImage(scaled))
-            {
-                g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                g.PixelOffsetMode = PixelOffsetMode.HighQuality;
-                g.DrawImage(b, new Rectangle(0, 0, scaledWidth, scaledHeight), 0, 0, b.Width, b.Height, GraphicsUnit.Pixel);
-            }
-            b.Dispose();
-            return scaled;
-        }
-
-        /// <summary>Not in the toolkit's interface: the explanations of the file's VOI LUTs (VOI LUT Sequence), in order.</summary>
-        public virtual string[] GetLUTs() { return voiLuts.Select(l => l.Explanation).ToArray(); }
-
-        /// <summary>Not in the toolkit's interface: shows the image through VOI LUT index instead of the window (until the
-        /// next SetWindow); a bad index is ignored.</summary>
-        public virtual void SelectLUT(int index)
-        {
-            if (index >= 0 && index < voiLuts.Count) selectedLut = index;
-        }
-
-        /// <summary>Not in the toolkit's interface: the index of the VOI LUT in use, -1 for the window.</summary>
-        public virtual int SelectedLUT { get { return selectedLut; } }
+        public virtual void GetHistogramWindow(double threshold, out double center, out double width) { throw new NotSupportedException(); }
+        public virtual DCXIMG ScaledImage(int new_width, int new_height) { throw new NotSupportedException(); }
+        public virtual void GetBitmap(int frameNo, int bufferSizeInBytes, uint bufPtr) { throw new NotSupportedException(); }
 
         void CheckLoaded()
         {
@@ -220,19 +143,16 @@ namespace minoVel
             return b;
         }
 
-        /// <summary>Grey output for every stored value (the low bitsStored bits of a pixel): sign, rescale, window or VOI LUT, inversion.</summary>
+        /// <summary>Grey output for every stored value (the low bitsStored bits of a pixel): sign, rescale, window, inversion.</summary>
         byte[] GreyTable()
         {
             int n = 1 << bitsStored;
             var t = new byte[n];
-            Lut lut = selectedLut >= 0 && selectedLut < voiLuts.Count ? voiLuts[selectedLut] : null;
-            double lutMax = lut == null ? 1 : (1 << Math.Min(16, Math.Max(1, lut.Bits))) - 1;
             double low = center - 0.5 - (width - 1) / 2, high = center - 0.5 + (width - 1) / 2;
             for (int i = 0; i < n; i++)
             {
                 double m = Modality(i), v;
-                if (lut != null) v = Math.Min(1, lut.Map(m) / lutMax) * 255;
-                else if (m <= low) v = 0;
+                if (m <= low) v = 0;
                 else if (m > high) v = 255;
                 else v = ((m - (center - 0.5)) / Math.Max(1, width - 1) + 0.5) * 255;
                 byte o = (byte)Math.Max(0, Math.Min(255, Math.Round(v)));
@@ -410,12 +330,6 @@ namespace minoVel
                     if (double.TryParse(p.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out v)) r.Add(v);
                 }
             return r.ToArray();
-        }
-
-        static byte[] ReadBits(Bitmap b)
-        {
-            int stride;
-            return ReadBits(b, out stride);
         }
 
         static byte[] ReadBits(Bitmap b, out int stride)
