@@ -1,4 +1,4 @@
-// Stand-in for AxWMPLib.AxWindowsMediaPlayer (Windows Media Player ActiveX control): plays nothing, shows the URL it was given and raises its mouse and key events.
+// Stand-in for AxWMPLib.AxWindowsMediaPlayer (Windows Media Player ActiveX control): plays nothing, shows the URL it was given (openPlayer in a window of its own) and raises its mouse and key events.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -41,10 +41,12 @@ namespace AxWMPLib
             return new MediaItem();
         }
 
-        /// <summary>There is no separate player window: the URL is taken as the control's own.</summary>
+        /// <summary>Opens the player's own window on the media: a window of its own that shows the URL.</summary>
         public void openPlayer(string bstrURL)
         {
-            URL = bstrURL;
+            Form player = new Form { Text = bstrURL, ClientSize = new Size(640, 480) };
+            player.Controls.Add(new AxWindowsMediaPlayer { URL = bstrURL, Dock = DockStyle.Fill });
+            player.Show();
         }
 
         protected override void OnPaint(PaintEventArgs e)
