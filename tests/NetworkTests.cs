@@ -286,6 +286,34 @@ namespace DICOMViewer.Tests {
         }
 
         [Fact]
+        public void SavedEditedFilesGoToTheLocalArchiveAndTheDefaultServer() {
+            GlobalObjects.PathToLogs = files.Folder("logs");
+            string received = files.Folder("received"), archive = files.Folder("archive"), original = Instance("1.2.3.14", "1.2.3.14.1", "1.2.3.14.1.1");
+            ushort port = Peer("storescp", "-od \"" + received + "\" {0}");
+            List<DICOMViewerDAL.HistoryItem> history = new List<DICOMViewerDAL.HistoryItem>();
+            DICOMViewerDAL.Study study = new DICOMViewerDAL.DICOMFilesCollection().LoadFiles(true, new[] { original }, ref history)[0];
+            DICOMViewerDAL.ChangedDICOMImage copy = new DICOMViewerDAL.ChangedDICOMImage(original, files.Folder("edited"), ++study.SeriesCount);
+            study.EditedFiles.Add(copy);
+            List<string> imports = new List<string>();
+            List<ServerInfo> servers = new List<ServerInfo> { new ServerInfo("OTHER", Host, FreePort(), "", false, "", false, "", 0, 0, 0),
+                new ServerInfo("PACS", Host, port, "", false, "", false, "", 0, 0, 0) };
+
+            using (var save = new DICOMViewControlLibrary.StudiesSaveForm(new List<DICOMViewerDAL.Study> { study }, true, servers, 1, Me, Timeout,
+                (from, delete, hook, rebuild) => { imports.Add(from + " " + delete + " " + rebuild); return 2; }, false, archive, null, false)) {
+                save.Show();
+                save.Controls.OfType<System.Windows.Forms.Panel>().SelectMany(p => p.Controls.OfType<System.Windows.Forms.Button>()).Single(b => b.Text == "Save").PerformClick();
+            }
+
+            Assert.Equal(new[] { archive + " False True" }, imports);
+            string[] saved = files.FilesUnder(archive);
+            Assert.Equal(2, saved.Length);
+            Assert.Contains("1.2.3.14/" + copy.SeriesUID + "/" + copy.SopInstanceUID + ".dcm", saved);
+            Assert.Contains(saved, f => TestFiles.Dump(Path.Combine(archive, f)).Contains("=KeyObjectSelectionDocumentStorage"));
+            Assert.Equal(saved.Select(f => TestFiles.Value(Path.Combine(archive, f), 0x00080018)).OrderBy(s => s, StringComparer.Ordinal),
+                Directory.GetFiles(received).Select(f => TestFiles.Value(f, 0x00080018)).OrderBy(s => s, StringComparer.Ordinal));
+        }
+
+        [Fact]
         public void ListenerFilesInstancesByStudyAndSeriesAnswersEchoAndRestarts() {
             string monitor = Path.Combine(files.Dir, "archive");
             ushort port = FreePort();

@@ -910,6 +910,9 @@ namespace DICOMViewerDAL
         /// </summary>
         private void ReadGSPSImages(DICOMPresentationModule dpm, Study st, int SerIdx, Series ser, string ReferencedSeries, string ReferencedSopUID, string ReferencedFrameNumber, List<ImageFile> res)
         {
+            // An image that several annotation items name is listed once.
+            if (res.Exists(f => f.SOPInstanceUID == ReferencedSopUID && f.MyGSPSInfo.FrameNumber == ReferencedFrameNumber))
+                return;
             string FilterRow = "(PatientID = '" + dpm.PatientID.Replace("'", "''") +
                 "') AND (StudyInstanceUID = '" + dpm.StudyInstanceUID +
                 "') AND (SeriesInstanceUID = '" + ReferencedSeries + "') AND (SopInstanceUID = '" + ReferencedSopUID + "')";

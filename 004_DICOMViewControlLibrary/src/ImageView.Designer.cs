@@ -482,6 +482,7 @@ namespace DICOMViewControlLibrary
             this.OpticalDensityToolStripMenuItem.Name = "OpticalDensityToolStripMenuItem";
             this.OpticalDensityToolStripMenuItem.Size = new System.Drawing.Size(283, 24);
             this.OpticalDensityToolStripMenuItem.Text = "Optical density measurement";
+            this.OpticalDensityToolStripMenuItem.Click += new System.EventHandler(this.OpticalDensityToolStripMenuItem_Click);
             // 
             // zoomToolStripMenuItem
             // 

@@ -385,6 +385,7 @@ namespace DICOMViewControlLibrary
         public void StartScroll()
         {
             ImageManipulator.StartScroll();
+            (ImageManipulator.CurrentUserTool as ScrollUserTool).ScrollImage = this.ScrollImage;
             pbDICOMImage.Cursor = new Cursor(ImageManipulator.CurrentUserTool.GetCursor());
         }
 

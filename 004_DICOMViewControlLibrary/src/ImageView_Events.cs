@@ -330,6 +330,14 @@ namespace DICOMViewControlLibrary
             }
         }
 
+        private void OpticalDensityToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (_ExecuteImageAction != null)
+            {
+                _ExecuteImageAction(ImageActions.StartOpticalDensity);
+            }
+        }
+
         private void openFoldertoolStripMenuItem_Click(object sender, EventArgs e)
         {
             string CurrentPath = ImageManipulator.CurrentImagePath;

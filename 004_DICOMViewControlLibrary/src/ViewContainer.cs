@@ -17,6 +17,16 @@ namespace DICOMViewControlLibrary
             set { _ContrastPanelVisible = value; }
         }
 
+        /// <summary>
+        /// Files dropped on the container are opened through the main window.
+        /// </summary>
+        public ViewContainer()
+        {
+            AllowDrop = true;
+            DragEnter += (s, e) => e.Effect = e.Data.GetDataPresent(DataFormats.FileDrop) ? DragDropEffects.Copy : DragDropEffects.None;
+            DragDrop += (s, e) => LoadFromDragDrop((string[])e.Data.GetData(DataFormats.FileDrop), false, false, null);
+        }
+
         private LoadDroppedFiles _LoadFromDragDrop = null;
         public LoadDroppedFiles LoadFromDragDropHandler
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using DICOMCommon;
 using DICOMViewControlLibrary;
@@ -31,6 +32,9 @@ namespace DICOMViewer
         public readonly SeriesView SeriesView = new SeriesView();
         public readonly ImageView ImageView = new ImageView();
         private readonly ViewContainer _Container = new ViewContainer();
+
+        // The measurement functions the shown image offers (ResetToolsByImageMode), -1 where it offers none.
+        private int _DistanceId = -1, _OpticalDensityId = -1, _AngleId = -1;
 
         public MainForm(string[] args)
         {
@@ -62,6 +66,9 @@ namespace DICOMViewer
             ImageView.CreateObserver(FilesCollection, _Container);
             ImageView.IsActive = true;
             ImageView.ExecuteImageAction = ExecuteImageAction;
+            ImageView.OnCineStopAction = reset => ImageView.ResetCurrentUserTool(UserTools.Cine, reset);
+            ImageView.ScrollImageThumbnailHandler = next => { if (next) SeriesView.NextObject(); else SeriesView.PreviousObject(); };
+            ImageView.AddSeriesToViewHandler = series => SeriesView.AddOneSeries(series, GlobalObjects.PathToLogs, false);
             ImageView.SetPACSParameters(Program.ProductName, servers, 30, GlobalObjects.PathToLogs, false);
             ImageView.CreateMediaPlayer();
 
@@ -69,14 +76,29 @@ namespace DICOMViewer
             SeriesView.CreateObserver(FilesCollection);
             SeriesView.dDisplayChildren = (obj, first, logs, reload) =>
             {
-                ImageView.ViewFirstFileInChild(obj, null);
+                ImageView.ViewFirstFileInChild(ImageOfState(obj), null);
+                ImageView.ResetToolsByImageMode(out bool cine, out bool layout, out _DistanceId, out _OpticalDensityId, out _AngleId, out bool reset);
                 if (!SeriesView.IsFirstThumbnailImageLoaded())
                     SeriesView.SetFirstThumbnailImage(ImageView.GetThumbnailFrame(ThumbnailsView.ThumbWidth, ThumbnailsView.ThumbHeight));
             };
+            SeriesView.dRefreshMainContainer = refresh => _Container.Refresh();
 
             PatientView.SetPACSParameters(Program.ProductName, servers, 0, 30, GlobalObjects.PathToLogs, false, "", false);
             PatientView.CreateObserver(FilesCollection);
             PatientView.dDisplayStudySeries = (st, logs, reload) => SeriesView.DisplayParentObject(st, logs, true);
+            PatientView.dCheckForEditedTags = ImageView.CheckForEditedTags;
+            PatientView.dRefreshMeasurements = ImageView.CurrentToolsHandler.RefreshStudyMeasurements;
+            PatientView.dDeleteStudyMeasurements = ImageView.CurrentToolsHandler.DeleteStudyMeasurements;
+            PatientView.dRemoveMeasurementsFromMemory = ImageView.CurrentToolsHandler.RemoveMeasurementsFromMemory;
+            PatientView.dCloseCurrentStudy = (patientId, studyUid, isCurrent) =>
+            {
+                if (!isCurrent) return;
+                // The header's edits are written first, so that the study's edited files are saved with them.
+                ImageView.CheckForEditedTags();
+                PatientView.OnCloseCurrentStudy();
+                ImageView.ClearImage();
+                SeriesView.ClearAll();
+            };
 
             _Container.LoadFromDragDropHandler = (files, first, second, state) => Open(files);
         }
@@ -109,22 +131,48 @@ namespace DICOMViewer
             return studies;
         }
 
+        /// <summary>
+        /// A presentation-state series is shown as the first image the state refers to, with the state applied.
+        /// </summary>
+        private IThumbnail ImageOfState(IThumbnail obj)
+        {
+            Series series = obj as Series;
+            DICOMPresentationModule dpm = series == null || series.Modality != "PR" ? null : FilesCollection.DICOMPresentationModules.Find(m => m.SeriesInstanceUID == series.SeriesInstanceUID);
+            ImageFile image = dpm == null ? null : FilesCollection.GetImagesByGSPS(dpm).FirstOrDefault();
+            if (image == null)
+                return obj;
+            ImageThumbnail shown = new ImageThumbnail(image.ParentInfo as Series, 0, image.FilePath, image.SOPInstanceUID, "", "", FilesCollection);
+            shown.dpm = dpm;
+            shown.FrameNumber = image.RepresentativeFrameNumber ?? 0;
+            return shown;
+        }
+
         private void ExecuteImageAction(ImageActions action)
         {
+            // Cine plays until the next action; a tool the mouse works replaces the one before it.
+            bool playing = ImageView.ImageManipulator.CurrentCineParameters.Playing;
+            if (playing)
+                ImageView.ResetCurrentUserTool(UserTools.Cine);
             switch (action)
             {
                 case ImageActions.ToggleAnnotations: ImageView.ToggleAnnotations(); break;
-                case ImageActions.StartContrast: ImageView.StartContrast(); break;
-                case ImageActions.StartZoom: ImageView.StartZoom(); break;
+                case ImageActions.StartContrast: ImageView.StopCurrentTool(false); ImageView.StartContrast(); break;
+                case ImageActions.StartZoom: ImageView.StopCurrentTool(false); ImageView.StartZoom(); break;
                 case ImageActions.ZoomIn2: ImageView.ZoomIn(); break;
                 case ImageActions.ZoomOut2: ImageView.ZoomOut(); break;
                 case ImageActions.OneToOne: ImageView.OneToOne(); break;
                 case ImageActions.FitToScreen: ImageView.FitToScreen(); break;
-                case ImageActions.StartPan: ImageView.StartPan(); break;
-                case ImageActions.StartScroll: ImageView.StartScroll(); break;
+                case ImageActions.StartPan: ImageView.StopCurrentTool(false); ImageView.StartPan(); break;
+                case ImageActions.StartScroll: ImageView.StopCurrentTool(false); ImageView.StartScroll(); break;
                 case ImageActions.ResetDisplayParams: ImageView.ResetDisplayParams(); break;
                 case ImageActions.FlipHorizontally: ImageView.FlipHorizontally(); break;
                 case ImageActions.FlipVertically: ImageView.FlipVertically(); break;
+                case ImageActions.Rotate90: ImageView.Rotate90(); break;
+                case ImageActions.RotateMinus90: ImageView.RotateMinus90(); break;
+                case ImageActions.StartCine: if (!playing) { ImageView.StartCine(ImageView.ImageManipulator.FrameRateFromCurrentFile); ImageView.PlayCine(); } break;
+                case ImageActions.StartDistance: ImageView.StopCurrentTool(false); ImageView.StartDistance(_DistanceId); break;
+                case ImageActions.StartOpticalDensity: ImageView.StopCurrentTool(false); ImageView.StartOpticalDensity(_OpticalDensityId); break;
+                case ImageActions.StartAngle: ImageView.StopCurrentTool(false); ImageView.StartAngle(_AngleId); break;
             }
         }
     }
