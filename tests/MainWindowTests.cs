@@ -81,6 +81,11 @@ namespace DICOMViewer.Tests {
                 Raise(box, what, new MouseEventArgs(MouseButtons.Left, 1, (int)Math.Round(view.StartPoint.X + x * zoom), (int)Math.Round(view.StartPoint.Y + y * zoom), 0));
         }
 
+        static void Click(DICOMThumbnail thumbnail) {
+            typeof(DICOMThumbnail).GetMethod("pbThumbImage_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(thumbnail, new object[] { thumbnail, EventArgs.Empty });
+            Application.DoEvents();
+        }
+
         /// <summary>Does what the user does in the dialog of type T once the window shows it; dispose to stop waiting.</summary>
         static IDisposable WhenShown<T>(Action<T> act) where T : Form {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
@@ -143,6 +148,8 @@ namespace DICOMViewer.Tests {
             Play();
             Menu(form.ImageView, "mnuCine");
             Assert.False(timer.Enabled || form.ImageView.ImageManipulator.CurrentCineParameters.Playing);
+            PictureBox box = Field<PictureBox>(form.ImageView, "pbDICOMImage");
+            Assert.Equal(box.Size, box.Image.Size);
             Play();
             form.ImageView.ScrollImage(true);
             Assert.False(timer.Enabled || form.ImageView.ImageManipulator.CurrentCineParameters.Playing);
@@ -188,12 +195,17 @@ namespace DICOMViewer.Tests {
             Raise(box, "MouseDown", new MouseEventArgs(MouseButtons.Left, 1, 100, 100, 0));
             Raise(box, "MouseMove", new MouseEventArgs(MouseButtons.Left, 1, 100, 130, 0));
             Assert.True(Slope() < -100, "a drag down shows image 2");
-            Raise(form.ImageView, "KeyDown", new KeyEventArgs(Keys.Right));
+            DICOMThumbnail next = Field<FlowLayoutPanel>(form.SeriesView, "pnlThumbs").Controls.OfType<DICOMThumbnail>().Single(t => !t.IsSelected);
+            Click(next);
             string other = form.ImageView.ImageManipulator.ImageInfo.SOPInstanceUID;
             Raise(form.ImageView, "KeyDown", new KeyEventArgs(Keys.Left));
+            string left = form.ImageView.ImageManipulator.ImageInfo.SOPInstanceUID;
+            Raise(form.ImageView, "KeyDown", new KeyEventArgs(Keys.Right));
 
-            Assert.Equal(new[] { first.Remove(first.Length - 1) + "1", "1.9.1." + (first[6] == '1' ? "2.1" : "1.1"), first },
-                new[] { first, other, form.ImageView.ImageManipulator.ImageInfo.SOPInstanceUID });
+            // Either series may be read, and shown, first.
+            Assert.Contains(first, new[] { "1.9.1.1.1", "1.9.1.2.1" });
+            Assert.Equal(new[] { first == "1.9.1.1.1" ? "1.9.1.2.1" : "1.9.1.1.1", first, other },
+                new[] { other, left, form.ImageView.ImageManipulator.ImageInfo.SOPInstanceUID });
         }
 
         [Fact]
@@ -252,8 +264,7 @@ namespace DICOMViewer.Tests {
             Application.DoEvents();
             DICOMThumbnail state = Field<FlowLayoutPanel>(form.SeriesView, "pnlThumbs").Controls.OfType<DICOMThumbnail>().Single(t => ((Series)t.ObjectInfo).Modality == "PR");
 
-            typeof(DICOMThumbnail).GetMethod("pbThumbImage_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(state, new object[] { state, EventArgs.Empty });
-            Application.DoEvents();
+            Click(state);
 
             Assert.Single(form.FilesCollection.GetImagesByGSPS(Assert.Single(form.FilesCollection.DICOMPresentationModules)));
             Assert.Equal("1.9.1.1.1", form.ImageView.ImageManipulator.ImageInfo.SOPInstanceUID);

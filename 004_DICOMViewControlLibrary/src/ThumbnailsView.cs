@@ -191,6 +191,8 @@ namespace DICOMViewControlLibrary
     protected void SelectChild(ViewerInfo info)
     {
       ResetAllObjects(false);
+      int clicked = _currentList.FindIndex(t => t.EqualTo(info.AdditionalInfo as IThumbnail));
+      if (clicked >= 0) _CurObjectIdx = clicked;
 
       dDisplayChildren.Invoke(info.AdditionalInfo as IThumbnail, false, info.PatientDisplayString, true);
     }

@@ -66,6 +66,7 @@ namespace DICOMViewer
             ImageView.CreateObserver(FilesCollection, _Container);
             ImageView.IsActive = true;
             ImageView.ExecuteImageAction = ExecuteImageAction;
+            ImageView.OnCinePauseAction = paused => ImageView.GoToFrame(ImageView.ImageManipulator.CurrentFrameIndex);
             ImageView.OnCineStopAction = reset => ImageView.ResetCurrentUserTool(UserTools.Cine, reset);
             ImageView.ScrollImageThumbnailHandler = next => { if (next) SeriesView.NextObject(); else SeriesView.PreviousObject(); };
             ImageView.AddSeriesToViewHandler = series => SeriesView.AddOneSeries(series, GlobalObjects.PathToLogs, false);
