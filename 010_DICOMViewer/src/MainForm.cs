@@ -78,7 +78,7 @@ namespace DICOMViewer
             SeriesView.dDisplayChildren = (obj, first, logs, reload) =>
             {
                 ImageView.ViewFirstFileInChild(ImageOfState(obj), null);
-                ImageView.ResetToolsByImageMode(out bool cine, out bool layout, out _DistanceId, out _OpticalDensityId, out _AngleId, out bool reset);
+                ImageView.ResetToolsByImageMode(out _, out _, out _DistanceId, out _OpticalDensityId, out _AngleId, out _);
                 if (!SeriesView.IsFirstThumbnailImageLoaded())
                     SeriesView.SetFirstThumbnailImage(ImageView.GetThumbnailFrame(ThumbnailsView.ThumbWidth, ThumbnailsView.ThumbHeight));
             };
