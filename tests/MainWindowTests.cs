@@ -2,6 +2,7 @@ using DICOMCommon;
 using DICOMViewControlLibrary;
 using DICOMViewerDAL;
 using DICOMViewLibrary;
+using minoVel;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -14,7 +15,8 @@ using Xunit;
 
 namespace DICOMViewer.Tests {
     /// <summary>The main window as a user meets it: open a folder or a DICOMDIR, see the patient, the series and the first image, scroll;
-    /// what the image view's menu and keys ask of the window, closing a study, presentation states and dropped files.</summary>
+    /// what the image view's menu and keys ask of the window, the window's own menu, closing a study, presentation states, dropped files,
+    /// video and ECG.</summary>
     public class MainWindowTests : IDisposable {
         readonly TestFiles files = new TestFiles();
         readonly MainForm form = new MainForm(new string[0]);
@@ -167,7 +169,7 @@ namespace DICOMViewer.Tests {
             Click(10, 9);
             Menu(form.ImageView, "OpticalDensityToolStripMenuItem");
             Click(8.5, 8.5);
-            form.ImageView.ExecuteImageAction(ImageActions.StartAngle);
+            Menu(form, "_Angle");
             Click(12, 4);
             Click(4, 4);
             Click(4, 12);
@@ -291,6 +293,86 @@ namespace DICOMViewer.Tests {
             Assert.Equal(new[] { DragDropEffects.None, DragDropEffects.Copy }, new[] { text.Effect, dropped.Effect });
             Assert.Contains("PA", Assert.Single(Field<TreeView>(form.PatientView, "tvPatients").Nodes.Cast<TreeNode>()).Text);
             Assert.True(Slope() > 100, "image 1 is shown");
+        }
+
+        [Fact]
+        public void AppliesAPresetOfTheCopiedPresetsFile() {
+            Image("in", 1);
+            form.Open(new[] { files.Folder("in") });
+            Application.DoEvents();
+            string presets = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MODALIZERPLUS", "ContrastPresets.xml");
+            string before = File.Exists(presets) ? File.ReadAllText(presets) : null;
+            Directory.CreateDirectory(Path.GetDirectoryName(presets));
+            ToolStripMenuItem image = (ToolStripMenuItem)form.MainMenuStrip.Items[0];
+            try {
+                File.WriteAllText(presets, "<ContrastPresets><Preset Name=\"Narrow\" WW=\"100\" WC=\"750\" /></ContrastPresets>");
+                image.ShowDropDown();
+            } finally {
+                if (before == null) File.Delete(presets); else File.WriteAllText(presets, before);
+            }
+            Assert.False(Field<ToolStripMenuItem>(form, "_LUTs").Enabled, "the image has no LUTs");
+            Bitmap shown = (Bitmap)Field<PictureBox>(form.ImageView, "pbDICOMImage").Image;
+            int y = shown.Height / 2, x = shown.Width / 2, d = Math.Min(shown.Width, shown.Height) / 4;
+            Assert.InRange(shown.GetPixel(x - d, y).G, 1, 254);
+
+            Assert.Single(Field<ToolStripMenuItem>(form, "_Presets").DropDownItems.Cast<ToolStripItem>(), i => i.Text == "Narrow").PerformClick();
+            image.HideDropDown();
+
+            shown = (Bitmap)Field<PictureBox>(form.ImageView, "pbDICOMImage").Image;
+            Assert.Equal(new[] { 0, 255 }, new int[] { shown.GetPixel(x - d, y).G, shown.GetPixel(x + d, y).G });
+        }
+
+        [Fact]
+        public void ShowsTheSeriesInTheLayoutChosenFromTheMenu() {
+            Image("in", 1);
+            Image("in", 2);
+            form.Open(new[] { files.Folder("in") });
+            Application.DoEvents();
+            SeriesLayoutSelector selector = Field<SeriesLayoutSelector>(form, "_Layout");
+            TableLayoutPanel grid = Field<TableLayoutPanel>(selector, "tblLayouts");
+
+            Menu(form, "_LayoutItem");
+            Assert.True(selector.Visible);
+            Raise(grid, "MouseMove", new MouseEventArgs(MouseButtons.None, 0, grid.Width * 3 / 8, grid.Height / 8, 0));
+            Raise(grid, "MouseUp", new MouseEventArgs(MouseButtons.Left, 1, grid.Width * 3 / 8, grid.Height / 8, 0));
+
+            Assert.False(selector.Visible);
+            Assert.Equal(new[] { 2, 1 }, new[] { form.ImageView.ImageManipulator.Columns, form.ImageView.ImageManipulator.Rows });
+            Bitmap shown = (Bitmap)Field<PictureBox>(form.ImageView, "pbDICOMImage").Image;
+            int Slope(int cell) {
+                int x = shown.Width * (2 * cell + 1) / 4, y = shown.Height / 2, d = shown.Width / 8;
+                return shown.GetPixel(x + d, y).G - shown.GetPixel(x - d, y).G;
+            }
+            Assert.True(Slope(0) > 50 && Slope(1) < -50, "image 1 left of image 2");
+        }
+
+        [Fact]
+        public void OpensVideoInThePlayersOwnWindow() {
+            string file = files.Dump2Dcm("in/video.dcm", ViewerFiles.Ids("PV", "1.9.8", "1.9.8.1", "1.9.8.1.1"));
+            DCXOBJ video = TestFiles.Open(file);
+            ((IDCXOBJ)video).SetVideoStream(files.Text("clip.mpg", "MPEG"), new ENCAPSULATED_VIDEO_PROPS { VideoFormat = VIDEO_FORMAT.MPEG2_AT_MAIN_LEVEL, width = 16, Height = 8, NumberOfFrames = 2 });
+            video.saveFile(file);
+
+            form.Open(new[] { file });
+            Application.DoEvents();
+
+            Form player = Assert.Single(Application.OpenForms.Cast<Form>(), f => f.Text.EndsWith("video.dcm.mpg"));
+            player.Dispose();
+            Assert.Equal("MPEG", File.ReadAllText(player.Text));
+            File.Delete(player.Text);
+        }
+
+        [Fact]
+        public void ShowsTheEcgAnnotationsInsideTheView() {
+            form.Open(new[] { files.Ecg("in/ecg.dcm", new short[500], Enumerable.Repeat((short)500, 500).ToArray(),
+                ViewerFiles.Ids("PE", "1.9.9", "1.9.9.1", "1.9.9.1.1", "ECG", "1.2.840.10008.5.1.4.1.1.9.1.1")) });
+            Application.DoEvents();
+
+            Panel annotations = Field<Panel>(form.ImageView, "pnlECGAnnotations");
+            Assert.True(annotations.Visible);
+            Assert.Contains("Heart rate: 72 /min", Field<Label>(form.ImageView, "lblECGData").Text);
+            // At the view's right edge and as high as the view, where its background, the image's corner, is taken from.
+            Assert.Equal(new Rectangle(form.ImageView.ClientSize.Width - annotations.Width, 0, annotations.Width, form.ImageView.ClientSize.Height), annotations.Bounds);
         }
     }
 }

@@ -12,6 +12,8 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
+using DICOMViewControlLibrary;
 using Xunit;
 
 namespace DICOMViewer.Tests {
@@ -305,6 +307,50 @@ namespace DICOMViewer.Tests {
 
             Assert.Equal(new[] { "True 1.2.3.9.1.1.dcm", "False missing.dcm", "True 1.2.3.9.1.2.dcm" }, sent);
             Assert.Equal(new[] { "1.2.3.9.1.1", "1.2.3.9.1.2" }, Directory.GetFiles(received).Select(f => TestFiles.Value(f, 0x00080018)).OrderBy(s => s, StringComparer.Ordinal));
+        }
+
+        /// <summary>In a domain of its own, whose config file holds the settings as the program's does: the main window opens the folder
+        /// and sends its series from the thumbnail's "Send to" menu to the second server; what the menus offer and the result are left
+        /// in the domain's data.</summary>
+        static void SendFromTheMainWindow() {
+            AppDomain domain = AppDomain.CurrentDomain;
+            GlobalObjects.PathToLogs = (string)domain.GetData("logs");
+            using (MainForm form = new MainForm(new string[0])) {
+                form.Show();
+                form.Open(new[] { (string)domain.GetData("folder") });
+                Application.DoEvents();
+                DICOMThumbnail series = MainWindowTests.Field<FlowLayoutPanel>(form.SeriesView, "pnlThumbs").Controls.OfType<DICOMThumbnail>().Single();
+                string result = null;
+                series.OnCloseFileSent = (ok, error) => result = ok + error;
+                ToolStripMenuItem[] menus = new Control[] { series, form.ImageView, form.PatientView }.Select(c => MainWindowTests.Field<ToolStripMenuItem>(c, "sendToPACSToolStripMenuItem")).ToArray();
+                domain.SetData("menus", string.Join(" ", menus.SelectMany(m => m.DropDownItems.Cast<ToolStripItem>()).Select(i => i.Text)));
+                menus[0].DropDownItems[1].PerformClick();
+                SpinWait.SpinUntil(() => result != null, Wait);
+                domain.SetData("sent", result);
+            }
+        }
+
+        [Fact]
+        public void MainWindowSendsASeriesToAServerOfTheSettings() {
+            string received = files.Folder("received");
+            ushort port = Peer("storescp", "-od \"" + received + "\" -xcr \"echo from #a to #c\" {0}");
+            foreach (string sop in new[] { "1.2.3.16.1.1", "1.2.3.16.1.2" })
+                files.Grey("series/" + sop, 2, 2, new ushort[4], ViewerFiles.Ids("PS", "1.2.3.16", "1.2.3.16.1", sop));
+            string config = files.Text("viewer.config", "<configuration><appSettings><add key=\"LocalAE\" value=\"" + Me + "\" /><add key=\"TimeOut\" value=\"" + Timeout
+                + "\" /><add key=\"Servers\" value=\"OTHER," + Host + "," + FreePort() + "; STORE," + Host + "," + port + "\" /></appSettings></configuration>");
+            AppDomain viewer = AppDomain.CreateDomain("viewer", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try {
+                viewer.SetData("folder", files.Folder("series"));
+                viewer.SetData("logs", files.Folder("logs"));
+                viewer.DoCallBack(SendFromTheMainWindow);
+                Assert.Equal("OTHER STORE OTHER STORE OTHER STORE", viewer.GetData("menus"));
+                Assert.Equal("True", viewer.GetData("sent"));
+            } finally {
+                AppDomain.Unload(viewer);
+            }
+
+            Assert.Equal(new[] { "1.2.3.16.1.1", "1.2.3.16.1.2" }, Directory.GetFiles(received).Select(f => TestFiles.Value(f, 0x00080018)).OrderBy(s => s, StringComparer.Ordinal));
+            Assert.True(SpinWait.SpinUntil(() => { lock (peerOutput) return peerOutput.ToString().Contains("from " + Me + " to STORE"); }, Wait), peerOutput.ToString());
         }
 
         [Fact]

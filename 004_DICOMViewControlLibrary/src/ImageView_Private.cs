@@ -109,6 +109,9 @@ namespace DICOMViewControlLibrary
 
         private void LoadECGAnnotations()
         {
+            // At the view's right edge, as high as the view, as its background (ResetImageSize) takes it: Mono leaves a hidden
+            // panel as it was when the view is resized, anchors or not.
+            pnlECGAnnotations.Bounds = new Rectangle(ClientSize.Width - pnlECGAnnotations.Width, 0, pnlECGAnnotations.Width, ClientSize.Height);
             pnlECGAnnotations.Visible = true;
             lblECGData.Text = ImageManipulator.GetPropertyInImage("ECGData");
             lblDiagnostics.Text = ImageManipulator.GetPropertyInImage("Diagnostics");

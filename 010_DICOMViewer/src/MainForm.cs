@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using DICOMCommon;
 using DICOMViewControlLibrary;
 using DICOMViewerDAL;
@@ -32,6 +34,11 @@ namespace DICOMViewer
         public readonly SeriesView SeriesView = new SeriesView();
         public readonly ImageView ImageView = new ImageView();
         private readonly ViewContainer _Container = new ViewContainer();
+        private readonly SeriesLayoutSelector _Layout = new SeriesLayoutSelector { Visible = false };
+
+        // The window's menu: what no control's menu offers.
+        private readonly ToolStripMenuItem _Angle = new ToolStripMenuItem("Angle"), _Presets = new ToolStripMenuItem("Presets"),
+            _LUTs = new ToolStripMenuItem("LUT"), _LayoutItem = new ToolStripMenuItem("Layout");
 
         // The measurement functions the shown image offers (ResetToolsByImageMode), -1 where it offers none.
         private int _DistanceId = -1, _OpticalDensityId = -1, _AngleId = -1;
@@ -62,7 +69,21 @@ namespace DICOMViewer
             Controls.Add(SeriesView);
             Controls.Add(PatientView);
 
-            List<ServerInfo> servers = new List<ServerInfo>();
+            ToolStripMenuItem image = new ToolStripMenuItem("Image", null, _Angle, _Presets, _LUTs, _LayoutItem);
+            image.DropDownOpening += (s, e) => FillImageMenu();
+            _Angle.Click += (s, e) => ExecuteImageAction(ImageActions.StartAngle);
+            _LayoutItem.Click += (s, e) => { _Layout.Location = _Container.Location; _Layout.Visible = true; _Layout.BringToFront(); };
+            _Layout.ResetSeriesLayout = ImageView.SetSeriesLayout;
+            Controls.Add(_Layout);
+            MainMenuStrip = new MenuStrip();
+            MainMenuStrip.Items.Add(image);
+            Controls.Add(MainMenuStrip);
+
+            // The settings of the program's config file: "Servers" holds "AE,host,port" of each server, separated by ";".
+            string localAE = ConfigurationManager.AppSettings["LocalAE"];
+            int timeOut = int.Parse(ConfigurationManager.AppSettings["TimeOut"]);
+            List<ServerInfo> servers = ConfigurationManager.AppSettings["Servers"].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split(','))
+                .Select(s => new ServerInfo(s[0].Trim(), s[1].Trim(), ushort.Parse(s[2]), "", false, "", false, "", 0, 0, 0)).ToList();
             ImageView.CreateObserver(FilesCollection, _Container);
             ImageView.IsActive = true;
             ImageView.ExecuteImageAction = ExecuteImageAction;
@@ -70,10 +91,10 @@ namespace DICOMViewer
             ImageView.OnCineStopAction = reset => ImageView.ResetCurrentUserTool(UserTools.Cine, reset);
             ImageView.ScrollImageThumbnailHandler = next => { if (next) SeriesView.NextObject(); else SeriesView.PreviousObject(); };
             ImageView.AddSeriesToViewHandler = series => SeriesView.AddOneSeries(series, GlobalObjects.PathToLogs, false);
-            ImageView.SetPACSParameters(Program.ProductName, servers, 30, GlobalObjects.PathToLogs, false);
+            ImageView.SetPACSParameters(localAE, servers, timeOut, GlobalObjects.PathToLogs, false);
             ImageView.CreateMediaPlayer();
 
-            SeriesView.SetPACSParameters(Program.ProductName, servers, 30, GlobalObjects.PathToLogs);
+            SeriesView.SetPACSParameters(localAE, servers, timeOut, GlobalObjects.PathToLogs);
             SeriesView.CreateObserver(FilesCollection);
             SeriesView.dDisplayChildren = (obj, first, logs, reload) =>
             {
@@ -84,7 +105,7 @@ namespace DICOMViewer
             };
             SeriesView.dRefreshMainContainer = refresh => _Container.Refresh();
 
-            PatientView.SetPACSParameters(Program.ProductName, servers, 0, 30, GlobalObjects.PathToLogs, false, "", false);
+            PatientView.SetPACSParameters(localAE, servers, 0, timeOut, GlobalObjects.PathToLogs, false, "", false);
             PatientView.CreateObserver(FilesCollection);
             PatientView.dDisplayStudySeries = (st, logs, reload) => SeriesView.DisplayParentObject(st, logs, true);
             PatientView.dCheckForEditedTags = ImageView.CheckForEditedTags;
@@ -146,6 +167,29 @@ namespace DICOMViewer
             shown.dpm = dpm;
             shown.FrameNumber = image.RepresentativeFrameNumber ?? 0;
             return shown;
+        }
+
+        /// <summary>
+        /// The presets are read from the copy of ContrastPresets.xml that GlobalObjects.OnStart made
+        /// (&lt;Preset Name="Lung" WW="1500" WC="-600" /&gt; each); the LUTs are the shown image's.
+        /// </summary>
+        private void FillImageMenu()
+        {
+            _Presets.DropDownItems.Clear();
+            string presets = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Program.ProductName, "ContrastPresets.xml");
+            foreach (XElement preset in XDocument.Load(presets).Root.Elements("Preset"))
+            {
+                int ww = (int)preset.Attribute("WW"), wc = (int)preset.Attribute("WC");
+                _Presets.DropDownItems.Add((string)preset.Attribute("Name"), null, (s, e) => ImageView.SelectPreset(ww, wc));
+            }
+            _LUTs.DropDownItems.Clear();
+            string[] luts = ImageView.ImageManipulator.HasImage ? ImageView.ImageManipulator.GetLUTS() : null;
+            for (int i = 0; luts != null && i < luts.Length; i++)
+            {
+                int index = i;
+                _LUTs.DropDownItems.Add(luts[i], null, (s, e) => ImageView.SelectLUT(index));
+            }
+            _LUTs.Enabled = _LUTs.HasDropDownItems;
         }
 
         private void ExecuteImageAction(ImageActions action)

@@ -1,4 +1,4 @@
-// Stand-in for AxWMPLib.AxWindowsMediaPlayer (Windows Media Player ActiveX control): plays nothing, shows the URL it was given (openPlayer in a window of its own) and raises its mouse and key events.
+// Stand-in for AxWMPLib.AxWindowsMediaPlayer (Windows Media Player ActiveX control): plays nothing, shows the URL it was given (openPlayer in the player's one window of its own) and raises its mouse and key events.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -41,12 +41,18 @@ namespace AxWMPLib
             return new MediaItem();
         }
 
-        /// <summary>Opens the player's own window on the media: a window of its own that shows the URL.</summary>
+        private static Form _Player;
+
+        /// <summary>Opens the player's own window on the media: one window, as the player has, that shows the URL.</summary>
         public void openPlayer(string bstrURL)
         {
-            Form player = new Form { Text = bstrURL, ClientSize = new Size(640, 480) };
-            player.Controls.Add(new AxWindowsMediaPlayer { URL = bstrURL, Dock = DockStyle.Fill });
-            player.Show();
+            if (_Player == null || _Player.IsDisposed)
+            {
+                _Player = new Form { ClientSize = new Size(640, 480) };
+                _Player.Controls.Add(new AxWindowsMediaPlayer { Dock = DockStyle.Fill });
+            }
+            _Player.Text = ((AxWindowsMediaPlayer)_Player.Controls[0]).URL = bstrURL;
+            _Player.Show();
         }
 
         protected override void OnPaint(PaintEventArgs e)
