@@ -81,7 +81,7 @@ namespace minoVel
             double[] wc = Numbers(o.GetString(0x00281050)), ww = Numbers(o.GetString(0x00281051));
             if (!grey) { center = 128; width = 256; }
             else if (wc.Length > 0 && ww.Length > 0 && ww[0] >= 1) { center = wc[0]; width = ww[0]; }
-            else HistogramWindow(0, 0, out center, out width);
+            else HistogramWindow(0, out center, out width);
         }
 
         public virtual void SetWindow(double center, double width)
@@ -269,11 +269,10 @@ namespace minoVel
             }
         }
 
-        /// <summary>Window from the modality values of a frame, the given part of the pixels left out at each end.</summary>
-        void HistogramWindow(int frame, double part, out double center, out double width)
+        /// <summary>Window over the range of the modality values of a frame.</summary>
+        void HistogramWindow(int frame, out double center, out double width)
         {
             var count = new long[1 << bitsStored];
-            long total;
             if (encapsulated)
             {
                 using (Bitmap b = Decode(frame))
@@ -282,20 +281,12 @@ namespace minoVel
                     byte[] bits = ReadBits(b, out stride);
                     for (int y = 0; y < b.Height; y++)
                         for (int x = 0; x < b.Width; x++) count[bits[y * stride + 3 * x]]++;
-                    total = (long)b.Width * b.Height;
                 }
             }
             else
-            {
                 foreach (int v in StoredValues(frame, rows * cols)) count[v]++;
-                total = (long)rows * cols;
-            }
-            var values = Enumerable.Range(0, count.Length).Where(v => count[v] > 0).Select(v => new { M = Modality(v), N = count[v] }).OrderBy(x => x.M).ToList();
-            long skip = (long)(total * Math.Min(0.49, part)), seen = 0;
-            double low = values[0].M, high = values[values.Count - 1].M;
-            foreach (var x in values) { seen += x.N; if (seen > skip) { low = x.M; break; } }
-            seen = 0;
-            for (int i = values.Count - 1; i >= 0; i--) { seen += values[i].N; if (seen > skip) { high = values[i].M; break; } }
+            var values = Enumerable.Range(0, count.Length).Where(v => count[v] > 0).Select(Modality).ToList();
+            double low = values.Min(), high = values.Max();
             width = Math.Max(1, high - low + 1);
             center = low + width / 2;
         }
