@@ -37,13 +37,19 @@ namespace DICOMViewer.Tests {
             return study.Measurements.Last();
         }
 
-        [Fact]
-        public void MeasuresCalibratedDistanceAndRightAngle() {
+        /// <summary>Shows a calibrated CT image and returns its study.</summary>
+        Study OpenCt(params string[] lines) {
             string ct = files.Grey("in/ct.dcm", 16, 16, Enumerable.Range(0, 256).Select(i => (ushort)(10 * i)).ToArray(),
-                ViewerFiles.Ids("PC", "1.9.5", "1.9.5.1", "1.9.5.1.1", "CT", ViewerFiles.CT).Concat(new[] { "(0028,0030) DS [0.5\\0.5]" }).ToArray());
+                ViewerFiles.Ids("PC", "1.9.5", "1.9.5.1", "1.9.5.1.1", "CT", ViewerFiles.CT).Concat(new[] { "(0028,0030) DS [0.5\\0.5]" }).Concat(lines).ToArray());
             Study study = form.Open(new[] { ct })[0];
             Application.DoEvents();
             box = (PictureBox)typeof(DICOMViewControlLibrary.ScaledImage).GetField("pbDICOMImage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form.ImageView);
+            return study;
+        }
+
+        [Fact]
+        public void MeasuresCalibratedDistanceAndRightAngle() {
+            Study study = OpenCt();
             form.ImageView.ResetToolsByImageMode(out bool cine, out bool layout, out int distance, out int density, out int angle, out bool reset);
 
             Measurement line = Draw(study, distance, new[] { 2.0, 3.0 }, new[] { 10.0, 9.0 });
@@ -52,6 +58,24 @@ namespace DICOMViewer.Tests {
             Assert.Equal(new[] { "PC", "1.9.5", "1.9.5.1.1" }, new[] { line.PatientID, line.StudyUID, line.SOPInstanceUID });
             Measurement right = Draw(study, angle, new[] { 12.0, 4.0 }, new[] { 4.0, 4.0 }, new[] { 4.0, 12.0 });
             Assert.Equal(90, right.Values[0].Value, 0);
+        }
+
+        [Fact]
+        public void StoredDensityMeasurementIsDrawnAgainAndFollowsZoomAndShift() {
+            Study study = OpenCt("(0028,1052) DS [-1024]", "(0028,1053) DS [1]");
+            form.ImageView.ResetToolsByImageMode(out bool cine, out bool layout, out int distance, out int density, out int angle, out bool reset);
+            Measurement stored = Draw(study, density, new[] { 5.0, 6.0 });
+
+            DrawingToolsLibrary.DensityTool tool = ((System.Collections.Generic.List<DrawingToolsLibrary.UIToolInterface>)typeof(DrawingToolsLibrary.ToolsHandler)
+                .GetField("_AllMesTools", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form.ImageView.CurrentToolsHandler)).OfType<DrawingToolsLibrary.DensityTool>().First();
+            object Field(string name) => typeof(DrawingToolsLibrary.UIToolBase).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tool);
+            var loaded = new DrawingToolsLibrary.DensityMeasurement(stored, tool, (DrawingToolsLibrary.MeasurementCommonInfo)Field("MCI"), 2,
+                (DrawingToolsLibrary.ToolCurrentData)Field("myCurrentData"));
+            Assert.Equal(new System.Drawing.Point(10, 12), loaded.CrossPoint.AbsolutePoint);
+            loaded.Zoom(1.5);
+            loaded.Shift(3, 4);
+            loaded.ResetScale(1);
+            Assert.Equal(new System.Drawing.Point(18, 22), loaded.CrossPoint.AbsolutePoint);
         }
     }
 }

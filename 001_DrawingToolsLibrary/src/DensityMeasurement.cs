@@ -53,12 +53,27 @@ namespace DrawingToolsLibrary
             base(MCI, mes,pDensityTool, Zoom,pCurrentData)
         {
             _DrawingClicksAmount = 1;
+
+            _ValueText = this.MCI.GraphicHandler.CreateLabel(System.Drawing.Color.Cyan, _shapes);
+            _ValueText.UpdatePosition(new System.Drawing.Point(_crossPoint.RealPoint.X + 2, _crossPoint.RealPoint.Y - 15));
         }
 
         #endregion
 
 
         #region methods
+
+        protected override void BuildFiguresFromDB(Measurement mes)
+        {
+            if (_Points != null && _Points.Count > 0)
+            {
+                _crossPoint = _Points[0];
+
+                _cross = MCI.GraphicHandler.CreateCross(_crossPoint.RealPoint, _shapes, new ShapeInfo("Main", _mesTool, System.Drawing.Color.Yellow), System.Drawing.Color.Violet);
+                _catchingCross = MCI.GraphicHandler.CreateSquare(_crossPoint.RealPoint, System.Drawing.Color.Transparent, _catchingShapes, new ShapeInfo("Main", _mesTool, System.Drawing.Color.Transparent), StaticRepository.CatchingRectangleSize);
+                _catchingShapes[0].Enabled = true;
+            }
+        }
 
         public override void ResetScale(double Factor)
         {
