@@ -405,12 +405,10 @@ namespace USRegions
                     if (System.Runtime.InteropServices.Marshal.IsComObject(dcxIt)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dcxIt);
                     tblRegions.Rows.Add(reg);
                 }
-
+                if (System.Runtime.InteropServices.Marshal.IsComObject(regionObj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(regionObj);
 
                 it.Next();
             }
-            if (regionObj != null)
-                if (System.Runtime.InteropServices.Marshal.IsComObject(regionObj)) System.Runtime.InteropServices.Marshal.ReleaseComObject(regionObj);
             if (System.Runtime.InteropServices.Marshal.IsComObject(it)) System.Runtime.InteropServices.Marshal.ReleaseComObject(it);
         }
         #endregion
