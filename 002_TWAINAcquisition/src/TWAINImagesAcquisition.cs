@@ -271,6 +271,9 @@ namespace TWAINAcquisition
             }
             catch
             { }
+
+            // executes the handler for ending the acquisition process
+            OnAcquisitionProcessEndHandler?.Invoke(_TakenImagesCounter > 0);
         }
         public void AcquireFile()
         {
