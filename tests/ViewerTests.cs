@@ -74,6 +74,8 @@ namespace DICOMViewer.Tests {
             Image("cd/IMG/IM1DCM", "PC", "1.9.3", "1.9.3.1", "1.9.3.1.1");
             Image("cd/IMG/IM2", "PC", "1.9.3", "1.9.3.1", "1.9.3.1.2");
             Image("cd/IMG/IM3XDCM", "PC", "1.9.3", "1.9.3.1", "1.9.3.1.3");
+            // IM4DCM keeps its name: a file has it.
+            Image("cd/IMG/IM4DCM", "PC", "1.9.3", "1.9.3.1", "1.9.3.1.4");
             string dicomdir = Path.Combine(files.Folder("cd"), "DICOMDIR");
             Dicomdir(files.Folder("cd"));
             // A file ID with a dot (as some media carry) stands in for IM3XDCM, at the same length.
@@ -84,7 +86,7 @@ namespace DICOMViewer.Tests {
 
             List<string> paths = form.FilesCollection.LoadDICOMDIR(dicomdir, files.Folder("cd"));
 
-            Assert.Equal(new[] { "IM1.DCM", "IM2", "IM3.DCM" }, paths.Select(Path.GetFileName).OrderBy(p => p));
+            Assert.Equal(new[] { "IM1.DCM", "IM2", "IM3.DCM", "IM4DCM" }, paths.Select(Path.GetFileName).OrderBy(p => p));
             Assert.All(paths, p => Assert.True(File.Exists(p), p));
         }
 
@@ -142,6 +144,15 @@ namespace DICOMViewer.Tests {
             Assert.Equal(new[] { "1.9.5.2.1", "1.9.5.2.2" }, series[1].GetImages().Select(i => i.SOPInstanceUID));
             ImageFile image = sequences[1].GetImages()[0];
             Assert.Equal(new[] { "R", "L", "A", "P" }, new[] { image.ImgOrientXLeft, image.ImgOrientXRight, image.ImgOrientYUp, image.ImgOrientYDown });
+        }
+
+        [Fact]
+        public void KeepsASmallOrientationComponent() {
+            string tilted = Ct("in/c1.dcm", "1.9.5.1", "1.9.5.1.1", "(0020,0037) DS [1\\0\\0\\0\\0.05\\-0.99875]");
+
+            ImageFile image = Assert.Single(form.Open(new[] { tilted })[0].GetImages());
+
+            Assert.Equal(new[] { "HA", "FP" }, new[] { image.ImgOrientYUp, image.ImgOrientYDown });
         }
 
         [Fact]
@@ -406,6 +417,48 @@ namespace DICOMViewer.Tests {
                 "(fffe,e000) na (Item with undefined length #=3)", "(0008,0082) SQ (Sequence with undefined length #=1)",
                 "(fffe,e000) na (Item with undefined length #=1)", "(0008,0100) SH [X]", "(fffe,e00d) na (ItemDelimitationItem)",
                 "(fffe,e0dd) na (SequenceDelimitationItem)", "(0008,1150) UI (no value available)", "(0008,1155) UI [1.3]", "(fffe,e00d) na (ItemDelimitationItem)" }, dump);
+        }
+
+        [Fact]
+        public void SavesWithADeletionNotYetAccepted() {
+            string file = files.Dump2Dcm("in/a.dcm", new[] { "(0008,0018) UI [1.9.1.1.1]" }
+                .Concat(ViewerFiles.Seq("0008,1140", new[] { "(0008,1150) UI [1.1]", "(0008,1155) UI [1.2]" })).ToArray());
+            TagsListHandler tags = new TagsListHandler();
+            tags.LoadTemplate(file, false, false, false, false);
+
+            tags.DeleteTag((int)Row(tags, "1> (0008,1155)")["RowIndex"], false);
+            tags.DICOMObjectSaveTags(files.PathOf("out.dcm"), false);
+
+            string dump = TestFiles.Dump(files.PathOf("out.dcm"));
+            Assert.Contains("(0008,1150) UI [1.1]", dump);
+            Assert.DoesNotContain("(0008,1155)", dump);
+        }
+
+        [Fact]
+        public void AddsATagToACopiedSequence() {
+            string file = files.Dump2Dcm("in/a.dcm", new[] { "(0008,0018) UI [1.9.1.1.1]" }
+                .Concat(ViewerFiles.Seq("0008,1115", new[] { "(0020,000e) UI [1.4]" })).Concat(new[] { "(0010,0010) PN [PA^Test]" }).ToArray());
+            TagsListHandler tags = new TagsListHandler();
+            tags.LoadTemplate(file, false, false, false, false);
+
+            tags.DuplicateSequence((int)Row(tags, "(0008,1115)")["RowIndex"]);
+            DataRow copy = tags.TagsTable.Rows.Cast<DataRow>().Last(r => (string)r["Tag enum"] == "(0008,1115)");
+            tags.AddTag(0x00081150, (int)copy["RowIndex"]);
+
+            Assert.Equal(new[] { "(0008,0018)", "(0008,1115)", "1> (0020,000E)", "(0008,1115)", "1> (0020,000E)", "1> (0008,1150)", "(0010,0010)" },
+                tags.TagsTable.Rows.Cast<DataRow>().Select(r => (string)r["Tag enum"]));
+        }
+
+        [Fact]
+        public void AddsAnItemAfterTheTenth() {
+            string file = files.Dump2Dcm("in/a.dcm", new[] { "(0008,0018) UI [1.9.1.1.1]" }
+                .Concat(ViewerFiles.Seq("0008,1140", Enumerable.Range(1, 10).Select(i => new[] { "(0008,1155) UI [1.2." + i + "]" }).ToArray())).ToArray());
+            TagsListHandler tags = new TagsListHandler();
+            tags.LoadTemplate(file, false, false, false, false);
+
+            int added = tags.AddTag(0x00081155, (int)Row(tags, "(0008,1140)")["RowIndex"]);
+
+            Assert.Equal("11> (0008,1155)", tags.TagsTable.Rows.Cast<DataRow>().Single(r => (int)r["RowIndex"] == added)["Tag enum"]);
         }
 
         // J8

@@ -519,13 +519,14 @@ namespace DICOMViewerDAL
                             {
                                 // The referenced path is joined to the folder with the platform
                                 // separator, which also replaces the backslashes between its
-                                // components. It is not checked for existence here, because
-                                // ReadFilesToDataSet does that.
+                                // components. A file that is missing is skipped later, by
+                                // ReadFilesToDataSet.
                                 string filePath = Folder + System.IO.Path.DirectorySeparatorChar + dicomFile.Replace('\\', System.IO.Path.DirectorySeparatorChar);
-                                // If the last three characters are "DCM" in any case and no dot
-                                // precedes them, they are rewritten as ".DCM". For example,
-                                // "IMG\IM1DCM" becomes "IMG\IM1.DCM", and "IMG\IM1.DCM" stays.
-                                if (filePath.Substring(filePath.Length - 3, 3).ToUpper() == "DCM" && filePath[filePath.Length - 4] != '.')
+                                // If the last three characters are "DCM" in any case, no dot
+                                // precedes them and no file has the name as given, they are
+                                // rewritten as ".DCM". For example, "IMG\IM1DCM" becomes
+                                // "IMG\IM1.DCM" where only that file exists, and "IMG\IM1.DCM" stays.
+                                if (filePath.Substring(filePath.Length - 3, 3).ToUpper() == "DCM" && filePath[filePath.Length - 4] != '.' && !File.Exists(filePath))
                                 {
                                     filePath = filePath.Substring(0, filePath.Length - 3) + ".DCM";
                                 }
@@ -1140,9 +1141,10 @@ namespace DICOMViewerDAL
                 newRow.SliceLocation = DCXFunctions.GetElementValueAsString(dicomObject, 0x201041, false);
 
                 newRow.ImageOrientationPatient = DCXFunctions.GetElementValueAsString(dicomObject, 0x200037, false);
-                // Shortens trailing zeros so the same orientation written two ways groups as one.
-                // For example, "1.0\0.0\0.0\0.0\1.0\0.0" becomes "1\0\0\0\1\0".
-                newRow.ImageOrientationPatient = newRow.ImageOrientationPatient.Replace("1.00", "1").Replace("1.0", "1").Replace("0.00", "0").Replace("0.0", "0");
+                // Shortens the trailing zeros of components that are 0 or 1 so the same orientation
+                // written two ways groups as one. For example, "1.0\0.0\0.0\0.0\1.0\0.0" becomes
+                // "1\0\0\0\1\0", and "0.05" stays.
+                newRow.ImageOrientationPatient = System.Text.RegularExpressions.Regex.Replace(newRow.ImageOrientationPatient, @"(?<=^|\\)(-?[01])\.0+(?=\\|$)", "$1");
 
                 newRow.BlackAndWhite = IsImageBlackAndWhite(DCXFunctions.GetElementValueAsString(dicomObject, 0x280004, false));
 
@@ -1179,6 +1181,8 @@ namespace DICOMViewerDAL
                                 MemoryStream ms = new MemoryStream(buffer);
                                 System.Drawing.Bitmap MyBitmap = new System.Drawing.Bitmap(ms, false);
                                 newRow.FrameImage = buffer;
+                                MyBitmap.Dispose();
+                                ms.Dispose();
                             }
                         }
                     }

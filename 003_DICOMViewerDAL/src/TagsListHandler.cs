@@ -222,7 +222,7 @@ namespace DICOMViewerDAL
                     var InnerStr = Trimmed.LastIndexOf(">");
                     if (InnerStr >= 0)
                         Trimmed = Trimmed.Substring(InnerStr + 1);
-                    prefixFinal = PreviousPrefix.Substring(0, PreviousStr - 1) +
+                    prefixFinal = PreviousPrefix.Substring(0, PreviousStr - Trimmed.TrimStart().Length) +
                                  (Convert.ToInt32(Trimmed) + 1).ToString() + ">";
                 }
 
@@ -318,6 +318,8 @@ namespace DICOMViewerDAL
             }
 
             DataRow newRow;
+            int FirstCopyIdx = ParentEndRowIdx > 0 ? ParentEndRowIdx : t.Rows.Count;
+            int FirstCopyRowIndex = ParentEndRowIdx > 0 ? Convert.ToInt32(t.Rows[ParentEndRowIdx]["RowIndex"]) : _RowIndex;
             for (int i = 0; i < foundRows.Count; i++)
             {
                 newRow = t.NewRow();
@@ -326,6 +328,18 @@ namespace DICOMViewerDAL
                     t.Rows.InsertAt(newRow, ParentEndRowIdx + i);
                 else t.Rows.Add(newRow);
             }
+
+            // The copies take the row indexes from the place they are put in; the rows after them move on.
+            SetOneColumnReadOnlyState("RowIndex", false);
+            for (int i = FirstCopyIdx; i < t.Rows.Count; i++)
+            {
+                if (i < FirstCopyIdx + foundRows.Count)
+                    t.Rows[i]["RowIndex"] = FirstCopyRowIndex + i - FirstCopyIdx;
+                else
+                    t.Rows[i]["RowIndex"] = Convert.ToInt32(t.Rows[i]["RowIndex"]) + foundRows.Count;
+            }
+            SetOneColumnReadOnlyState("RowIndex", true);
+            _RowIndex += foundRows.Count;
             t.AcceptChanges();
         }
 
@@ -493,10 +507,10 @@ namespace DICOMViewerDAL
                 foreach (DataRow r in t.Rows)
                 {
                     rIndx++;
-                    if (Convert.ToBoolean(r["MetaInfo"]))
+                    if (r.RowState == DataRowState.Deleted)
                         continue;
 
-                    if (r.RowState == DataRowState.Deleted)
+                    if (Convert.ToBoolean(r["MetaInfo"]))
                         continue;
 
                     NumInserts++;
@@ -543,6 +557,9 @@ namespace DICOMViewerDAL
             int LastCmp = 1;
             for (int i = rowIndx + 1; i < t.Rows.Count; i++)
             {
+                if (t.Rows[i].RowState == DataRowState.Deleted)
+                    continue;
+
                 int NumPrntSpaces = t.Rows[i]["Tag enum"].ToString().Count(c => c == '>');
                 if (NumPrntSpaces <= Level)
                 {
