@@ -13,7 +13,7 @@ namespace DICOMViewerDAL
 
         public AngleCalculation()
         {
-            MyType = CalculationType.NonCalibratedDistance;
+            MyType = CalculationType.Angle;
         }
         public virtual double Calculate(PointF imagePoint)
         {

@@ -516,7 +516,7 @@ namespace DICOMViewerDAL
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ID > 0 ? ID : tempID;
         }
 
         public override bool Equals(Object obj)

@@ -168,6 +168,7 @@ namespace DICOMViewerDAL
             newPresentation.PatientSex = PatientInfo.PatientSex;
             DCXUID UIDGenerator = new DCXUIDClass();
             newPresentation.SeriesInstanceUID = UIDGenerator.CreateUID(UID_TYPE.UID_TYPE_INSTANCE);
+            if (Marshal.IsComObject(UIDGenerator)) Marshal.ReleaseComObject(UIDGenerator);
             newPresentation.SeriesNumber = (++this.SeriesCount).ToString();
             foreach (Measurement item in Measurements)
             {
@@ -189,6 +190,7 @@ namespace DICOMViewerDAL
             if (NeedToBuildFileName)
                 writeToFileName = Path.Combine(writeToFileName, "GSPS_" + DICOMCommon.DCXFunctions.GetElementValueAsString(toSave, 0x00080018, false) + ".dcm");
             toSave.saveFile(writeToFileName);
+            if (Marshal.IsComObject(toSave)) Marshal.ReleaseComObject(toSave);
             return writeToFileName;
         }
         /// <summary>
