@@ -77,11 +77,23 @@ namespace DICOMViewer.Tests {
         }
 
         [Fact]
-        public void UnreadableFileEndsBatchWithoutThrowing() {
+        public void RemovingPrivateTagsKeepsStandardOverlayPlanes() {
+            string file = Image("overlay", "1.9.1.1.5", "(6000,0010) US 1", "(6000,0011) US 2", "(6000,0040) CS [G]");
+
+            Anonymizer.AnonymizeDICOMFiles(new List<string> { file }, true);
+
+            string dump = TestFiles.Dump(file);
+            Assert.DoesNotContain("(0009,", dump);
+            Assert.Contains("(6000,0010) US 1", dump);
+            Assert.Contains("(6000,0040) CS [G]", dump);
+        }
+
+        [Fact]
+        public void UnreadableFileEndsBatchWithItsError() {
             string file = Image("kept", "1.9.1.1.4");
             string text = files.Text("notes.dcm", "not DICOM");
 
-            Anonymizer.AnonymizeDICOMFiles(new List<string> { file, text }, false);
+            Assert.ThrowsAny<Exception>(() => Anonymizer.AnonymizeDICOMFiles(new List<string> { file, text }, false));
 
             Assert.Equal("YES", TestFiles.Value(file, 0x00120062));
             Assert.Equal("not DICOM", File.ReadAllText(text));

@@ -161,6 +161,22 @@ namespace DICOMViewer.Tests {
             Assert.Equal(image, procedure.GetMediaByFilePath(first).OutputPath);
         }
 
+        /// <summary>After a study's multi-frame image, the next study prepared by its procedure takes its own image size.</summary>
+        [Fact]
+        public void MultiFrameImageOfTheNextStudyMayHaveAnotherSize() {
+            ConversionParameters parameters = Parameters(ConversionFormat.JPEG);
+            parameters.isMultiframe = true;
+            DICOMFileWriter.WriteDICOMFiles(Procedure(null, files.Image("1.png", ImageFormat.Png), files.Image("2.png", ImageFormat.Png)), parameters, null);
+            ManualProcedure next = Procedure(null, files.Image("3.png", ImageFormat.Png, 8, 8), files.Image("4.png", ImageFormat.Png, 8, 8));
+            parameters.outputFolder = Path.Combine(files.Dir, "next");
+
+            next.PrepareStudy(parameters, null).WriteDICOMFiles();
+
+            string image = next.GetFilesToSend().Single();
+            Assert.Equal("8", TestFiles.Value(image, 0x00280011));
+            Assert.Equal("2", TestFiles.Value(image, 0x00280008));
+        }
+
         [Fact]
         public void CopiesTagTemplatesIntoOutputs() {
             string general = files.Dump2Dcm("general.dcm", "(0008,0060) CS [XC]", "(0008,0080) LO [General Hospital]");

@@ -1,7 +1,9 @@
 using DICOMCommon;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace DICOMViewer.Tests {
@@ -49,6 +51,22 @@ namespace DICOMViewer.Tests {
             Assert.Equal(3, dump.Split('\n').Count(l => l.Contains("(0004,1430) CS [IMAGE]")));
             Assert.True(GlobalObjects.ViewerOnly);
             Assert.True(GlobalObjects.FromCDViewer);
+        }
+
+        [Fact]
+        public void SortsSlicesByPositionWhereCommaIsTheDecimalSeparator() {
+            DICOMBin bin = new DICOMBin();
+            foreach (string z in new[] { "10", "1.5", "-2.25" })
+                bin.AddDICOMObject(TestFiles.Open(files.Dump2Dcm(z + ".dcm", "(0008,0016) UI =SecondaryCaptureImageStorage", "(0020,0032) DS [0\\0\\" + z + "]")));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try {
+                bin.SortDICOMObjects();
+            } finally {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal(new[] { "0\\0\\-2.25", "0\\0\\1.5", "0\\0\\10" }, Enumerable.Range(0, 3).Select(i => TestFiles.Value(bin.GetByIndex(i), 0x00200032)));
         }
 
         [Fact]

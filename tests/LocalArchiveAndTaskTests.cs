@@ -82,6 +82,17 @@ namespace DICOMViewer.Tests {
         }
 
         [Fact]
+        public void ContinuationAddedAfterTheActionEndedRuns() {
+            DICOMCommon.Task task = DICOMCommon.Task.Factory.StartNew(() => { });
+            task.Abort(5000); // waits for the action, which has ended long before
+            DICOMCommon.Task continued = null;
+
+            task.ContinueWith(t => continued = t);
+
+            Assert.Same(task, continued);
+        }
+
+        [Fact]
         public void AbortStopsActionStillRunningAfterWait() {
             ManualResetEvent started = new ManualResetEvent(false), aborted = new ManualResetEvent(false);
             bool continued = false;

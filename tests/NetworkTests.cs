@@ -176,6 +176,27 @@ namespace DICOMViewer.Tests {
             Assert.Contains("No certificate with a private key for \"" + keyless.Thumbprint + "\"", echo(keyless));
         }
 
+        /// <summary>The certificates of the user's store "My" are found as the settings name them: a client certificate by
+        /// thumbprint, a server certificate by subject name.</summary>
+        [Fact]
+        public void CertificatesAreFoundByThumbprintAndBySubjectName() {
+            string dir = files.Folder("certificates");
+            string output = TestFiles.Run("openssl", "req -x509 -newkey rsa:2048 -nodes -days 2 -subj /CN=certificator-test -keyout " + dir + "/c.key -out " + dir + "/c.crt", out int exit);
+            Assert.True(exit == 0, output);
+            var certificate = new X509Certificate2(Path.Combine(dir, "c.crt"));
+            var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(certificate);
+            try {
+                var certificator = new Certificator();
+                Assert.True(certificator.LoadClientCertificate(certificate.Thumbprint, StoreLocation.CurrentUser));
+                Assert.True(certificator.LoadServerCertificate(certificate.SubjectName.Name, StoreLocation.CurrentUser));
+            } finally {
+                store.Remove(certificate);
+                store.Close();
+            }
+        }
+
         [Fact]
         public void StudyQueryReportsEachMatchingStudy() {
             ushort port = Pacs(0, Instance("1.2.3.1", "1.2.3.1.1", "1.2.3.1.1.1"), Instance("1.2.3.2", "1.2.3.2.1", "1.2.3.2.1.1", "Roe^Rick", "Knee"));
@@ -415,6 +436,41 @@ namespace DICOMViewer.Tests {
             } finally {
                 listener.Stop();
             }
+        }
+
+        /// <summary>Opens an association for verification (an A-ASSOCIATE-RQ as PS3.8 lays it out) and returns the connection
+        /// once the listener has accepted it; no command follows.</summary>
+        static TcpClient OpenAssociation(ushort port) {
+            Func<byte, string, byte[]> item = (type, uid) => new byte[] { type, 0, 0, (byte)uid.Length }.Concat(Encoding.ASCII.GetBytes(uid)).ToArray();
+            byte[] context = item(0x30, "1.2.840.10008.1.1").Concat(item(0x40, "1.2.840.10008.1.2")).ToArray();
+            byte[] body = new byte[] { 0, 1, 0, 0 }.Concat(Encoding.ASCII.GetBytes(Me.PadRight(16) + "CALLER".PadRight(16))).Concat(new byte[32])
+                .Concat(item(0x10, "1.2.840.10008.3.1.1.1")).Concat(new byte[] { 0x20, 0, 0, (byte)(4 + context.Length), 1, 0, 0, 0 }).Concat(context).ToArray();
+            byte[] request = new byte[] { 1, 0, 0, 0, (byte)(body.Length >> 8), (byte)body.Length }.Concat(body).ToArray();
+            var caller = new TcpClient(Host, port);
+            caller.GetStream().Write(request, 0, request.Length);
+            Assert.Equal(2, caller.GetStream().ReadByte());
+            return caller;
+        }
+
+        /// <summary>Stopped and started again while a calling node holds an association open, the listener goes on with the one
+        /// worker that serves that association, and answers the next node once it ends.</summary>
+        [Fact]
+        public void ListenerRestartedDuringAnAssociationGoesOnWithOneWorker() {
+            ushort port = FreePort();
+            var errors = new ConcurrentQueue<string>();
+            IListener listener = ListenerFactory.CreateListener(Path.Combine(files.Dir, "archive"), Me, port, null, ex => errors.Enqueue(ex.ToString()), null, false);
+            listener.Start(false);
+            try {
+                using (OpenAssociation(port)) {
+                    Thread.Sleep(500); // the listener now waits for the association's first command
+                    listener.Stop();
+                    listener.Start(false);
+                }
+                Assert.True(SpinWait.SpinUntil(() => Echoscu(port) == 0, Wait), string.Join("\n", errors));
+            } finally {
+                listener.Stop();
+            }
+            Assert.Empty(errors);
         }
 
         /// <summary>The called AE title is not the peer's: each job reports the rejection its own way.</summary>

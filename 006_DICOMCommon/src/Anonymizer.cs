@@ -47,6 +47,7 @@ namespace DICOMCommon
             {
                 Console.Error.WriteLine(ex.Message);
                 Console.Error.WriteLine(ex.StackTrace);
+                throw;
             }
          
         }
@@ -169,9 +170,9 @@ namespace DICOMCommon
                 try
                 {
                     minoVel.DICOM_TAGS_ENUM tag = (minoVel.DICOM_TAGS_ENUM)el.Tag;
-                    if (Char.IsDigit(tag.ToString()[0]))
+                    if ((el.Tag & 0x10000) != 0)
                     {
-                        // private tag - don't handle
+                        // private tag (odd group) - don't handle
                         if(RemovePrivateTags)
                             obj.RemoveElement(el.Tag);
                     }

@@ -95,7 +95,7 @@ namespace DICOMCommon
             DCXELM el = obj.GetElement(0x200032);
             String[] vals = el.Value.ToString().Split('\\');
             double val = 0;
-            double.TryParse(vals[vals.Length - 1], out val);
+            double.TryParse(vals[vals.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val);
             return val;
 
         }

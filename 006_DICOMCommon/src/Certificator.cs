@@ -124,14 +124,14 @@ namespace DICOMCommon
                 X509Certificate2 current = storeEnum.Current;
                 if (IsThumb)
                 {
-                    if ((current.SubjectName.Name != null) && (current.SubjectName.Name == pCertificate))
+                    if ((current.Thumbprint != null) && (current.Thumbprint == pCertificate))
                     {
                         return current;
                     }
                 }
                 else
                 {
-                    if ((current.Thumbprint != null) && (current.Thumbprint == pCertificate))
+                    if ((current.SubjectName.Name != null) && (current.SubjectName.Name == pCertificate))
                     {
                         return current;
                     }

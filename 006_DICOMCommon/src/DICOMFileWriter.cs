@@ -187,6 +187,8 @@ namespace DICOMCommon
             string[] destinationfiles1 = new string[bitmaps.Length];
             int ClImage1 = 0;
             StringBuilder sb1 = new StringBuilder();
+            LastWidth = 0;
+            LastHeight = 0;
 
             foreach (string bmp in bitmaps)
             {
@@ -248,23 +250,25 @@ namespace DICOMCommon
                 imgFormat = ImageFormat.Jpeg;
                 ext = ".jpg";
             }
-            System.Drawing.Image img = System.Drawing.Image.FromFile(filename);
-            if (LastWidth == 0)
+            using (System.Drawing.Image img = System.Drawing.Image.FromFile(filename))
             {
-                LastWidth = img.Width;
-                LastHeight = img.Height;
+                if (LastWidth == 0)
+                {
+                    LastWidth = img.Width;
+                    LastHeight = img.Height;
+                }
+                else if (LastHeight != img.Height || LastWidth != img.Width)
+                    throw (new Exception("For multi-frame all images must be the same size"));
+                if (img.RawFormat.Guid != imgFormat.Guid)
+                {
+                    string fName = DestinationPath + System.IO.Path.DirectorySeparatorChar.ToString()
+                        + new FileInfo(filename).Name + ext;
+                    img.Save(fName, imgFormat);
+                    return fName;
+                }
+                else
+                    return filename;
             }
-            else if (LastHeight != img.Height || LastWidth != img.Width)
-                throw (new Exception("For multi-frame all images must be the same size"));
-            if (img.RawFormat.Guid != imgFormat.Guid)
-            {
-                string fName = DestinationPath + System.IO.Path.DirectorySeparatorChar.ToString()
-                    + new FileInfo(filename).Name + ext;
-                img.Save(fName, imgFormat);
-                return fName;
-            }
-            else
-                return filename;
         }
 
         public static void InsertOneImage(DCXOBJ output, string FilePath)
@@ -295,6 +299,7 @@ namespace DICOMCommon
                     ((minoVel.IDCXOBJ)output).SetBMPFrames(fPath);
                     break;
             }
+            orig.Dispose();
             if (needsDelete)
                 File.Delete(fPath);
         }

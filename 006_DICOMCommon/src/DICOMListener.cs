@@ -97,8 +97,8 @@ namespace DICOMCommon
             {
                 try
                 {
-                    Thread.CurrentThread.Join(1000);
-                    _WorkerThread = null;
+                    if (_WorkerThread.Join(1000))
+                        _WorkerThread = null;
                 }
                 catch (Exception)
                 {

@@ -283,7 +283,7 @@ namespace DICOMCommon
                         ((el.ValueRepresentation == VR_CODE.VR_CODE_OW ||
                         el.ValueRepresentation == VR_CODE.VR_CODE_OB)))
                     {
-                        if (el.ValueArray != null && el.Length != 0)
+                        if (el.ValueArray is ushort[] && el.Length != 0)
                         {
                             if ((el.ValueArray as ushort[]).Length != 0
                                 && (el.ValueArray as ushort[]).Length == (long)el.Length)
@@ -316,8 +316,9 @@ namespace DICOMCommon
                                     if (!Directory.Exists(BinaryFolder))
                                         Directory.CreateDirectory(BinaryFolder);
                                     // For example, while node 37 is being built, this file is
-                                    // "37.txt", which ties the file to that node's ID.
-                                    FilePath = Path.Combine(BinaryFolder, NodeId.ToString() + ".txt");
+                                    // "37_<unique part>.txt", which ties the file to that node's ID
+                                    // and keeps it apart from node 37 of a document loaded in the same second.
+                                    FilePath = Path.Combine(BinaryFolder, NodeId.ToString() + "_" + Guid.NewGuid().ToString("N") + ".txt");
                                     using (FileStream fs = new FileStream(FilePath, FileMode.OpenOrCreate, FileAccess.Write))
                                     using (BinaryWriter writer = new BinaryWriter(fs))
                                     {

@@ -11,12 +11,16 @@ namespace DICOMCommon
         private Action _action;
 
         private List<Action<Task>> _continuation;
+        private bool _finished;
+        private readonly object _continuationLock = new object();
 
         private void Run()
         {
 
             _action();
 
+            lock (_continuationLock)
+                _finished = true;
             if (_continuation != null)
             {
                 foreach (Action<Task> act in _continuation)
@@ -45,9 +49,17 @@ namespace DICOMCommon
 
         public Task ContinueWith(Action<Task> continuationAction)
         {
-            if (_continuation == null)
-                _continuation = new List<Action<Task>>();
-            _continuation.Add(continuationAction);
+            lock (_continuationLock)
+            {
+                if (!_finished)
+                {
+                    if (_continuation == null)
+                        _continuation = new List<Action<Task>>();
+                    _continuation.Add(continuationAction);
+                    return this;
+                }
+            }
+            continuationAction(this);
             return this;
         }
         public void Abort(int milisec)
