@@ -261,6 +261,7 @@ namespace DICOMCommon
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

@@ -184,6 +184,7 @@ namespace DICOMCommon
             // Blocks the calling thread for as long as the capture program stays open; its files
             // are collected only after that.
             proc.WaitForExit();
+            proc.Dispose();
 
             EndAcquisitionProcess();
         }

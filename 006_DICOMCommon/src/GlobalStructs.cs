@@ -446,7 +446,7 @@ namespace DICOMCommon
                             _AllStudies.Remove(_AllStudies[i]);
                             continue;
                         }
-                        else if (fltr.checkDateFrom || fltr.checkDateTo)
+                        else if (!fltr.checkDateExact && (fltr.checkDateFrom || fltr.checkDateTo))
                         {
                             if (fltr.checkDateFrom && dtStudyDate.Date < fltr.dateStartDate.Date)
                             {

@@ -138,13 +138,21 @@ namespace DICOMCommon
             DCXAPP logApp = new DCXAPP() as DCXAPP;
             logApp.LogLevel = GlobalObjects.LogLevel;
             logApp.StartLogging(Path.Combine(GlobalObjects.PathToLogs, "LastMPPSSet.log"));
-            logApp.ConnectionTimeout = _NetConnectionInfo.Timeout;
-            DCXOBJ nsetobj = ToSend == PPSState.COMPLETED ? (BuildNSetCOMPLETEDObject()) : (BuildNSetDISCONTINUEDObject());
-            DCXREQ req = new DCXREQ();
-            if (_NetConnectionInfo.UseTLS)
-                req.SecurityContext = _DicomSecurity.GetClientSecurityContext(SecurityType.MWLClient, _NetConnectionInfo.CalledETitle,
-                    _NetConnectionInfo.Host, _NetConnectionInfo.Port.ToString());
-            req.MPPS_Set(_NetConnectionInfo.CallingAETitle, _NetConnectionInfo.CalledETitle, _NetConnectionInfo.Host, _NetConnectionInfo.Port, nsetobj, _SOPInstanceUID);
+            try
+            {
+                logApp.ConnectionTimeout = _NetConnectionInfo.Timeout;
+                DCXOBJ nsetobj = ToSend == PPSState.COMPLETED ? (BuildNSetCOMPLETEDObject()) : (BuildNSetDISCONTINUEDObject());
+                DCXREQ req = new DCXREQ();
+                if (_NetConnectionInfo.UseTLS)
+                    req.SecurityContext = _DicomSecurity.GetClientSecurityContext(SecurityType.MWLClient, _NetConnectionInfo.CalledETitle,
+                        _NetConnectionInfo.Host, _NetConnectionInfo.Port.ToString());
+                req.MPPS_Set(_NetConnectionInfo.CallingAETitle, _NetConnectionInfo.CalledETitle, _NetConnectionInfo.Host, _NetConnectionInfo.Port, nsetobj, _SOPInstanceUID);
+            }
+            finally
+            {
+                logApp.FlushLog();
+                logApp.StopLogging();
+            }
         }
 
         private DCXOBJ BuildNCreateObject()
@@ -175,7 +183,7 @@ namespace DICOMCommon
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientBirthDate, false, _PatientBirthdate); //Patient's birth date
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PatientSex, false, _PatientSex); //Patient's Sex
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.ReferencedPatientSequence, false, ""); //referenced patient sequence
-            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepID, false, DateTime.Now.ToString("yyyymmddhhmmssttt")); //pps id
+            DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedProcedureStepID, false, DateTime.Now.ToString("yyyyMMddHHmmss")); //pps id
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedStationAETitle, false, _NetConnectionInfo.CallingAETitle); //performed station ae title
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedStationName, _UseUnicode, _StationName); //performed station name
             DCXFunctions.InsertElement(obj, DICOM_TAGS_ENUM.PerformedLocation, false, ""); //performed location

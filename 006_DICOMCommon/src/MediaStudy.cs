@@ -209,7 +209,10 @@ namespace DICOMCommon
                     eachMedia.OutputPath = fileName;
 
                     if (isMultiframe)
+                    {
+                        overallCounter++;
                         break;
+                    }
                     else
                     {
                         if(_UpdateProgressBar != null)
