@@ -210,6 +210,21 @@ namespace DICOMViewer.Tests {
         }
 
         [Fact]
+        public void ShowsAGridAndAGrowingSequenceWithoutAnnotations() {
+            string a = Frames("in/a.dcm", "1.9.1.2.1", 1, 100, 250, 500), b = Frames("in/b.dcm", "1.9.1.2.2", 2, 1500);
+            Viewport view = new Viewport(16, 8);
+            view.M.ShowTexts = true;
+            view.M.Columns = 2;
+            view.M.Rows = 1;
+            view.Show(Images(b));
+            Assert.Equal(new[] { 16, 255, 0 }, new[] { view.Bmp.Width, view.Grey(4, 4), view.Grey(12, 4) });
+
+            view.M.AddImageToSequenceCollection(Images(a, b));
+            view.Previous();
+            Assert.Equal(new[] { 0, 26, 64 }, new[] { view.M.CurrentFileIndex, view.Grey(4, 4), view.Grey(12, 4) });
+        }
+
+        [Fact]
         public void ScrollsAndKeepsCineParameters() {
             List<ImageFile> images = Images(Frames("in/a.dcm", "1.9.1.2.1", 1, 100, 250, 500));
             Viewport view = new Viewport(8, 8).Show(images);
@@ -297,6 +312,16 @@ namespace DICOMViewer.Tests {
                 Assert.Equal(ImageFormat.Bmp, bmp.RawFormat);
         }
 
+        [Fact]
+        public void DrawsTheThumbnailOfTheFileItShows() {
+            Viewport view = new Viewport(32, 32).Show(Images(Quarters()));
+            Bitmap thumbnail = new Bitmap(32, 32);
+
+            view.M.ViewCurrentFile(32, 32, false, true, null, ref thumbnail);
+
+            Assert.Equal(new byte[] { 26, 64, 128, 255 }, new[] { thumbnail.GetPixel(8, 8).G, thumbnail.GetPixel(24, 8).G, thumbnail.GetPixel(8, 24).G, thumbnail.GetPixel(24, 24).G });
+        }
+
         /// <summary>The number of near-white pixels in the rectangle.</summary>
         static int Bright(Bitmap b, int x, int y, int w, int h) {
             int n = 0;
@@ -338,6 +363,17 @@ namespace DICOMViewer.Tests {
             Assert.InRange(thumbnail.GetPixel(16, 16).R, 200, 255);
         }
 
+        [Fact]
+        public void SelectsNoPresentationStateFromAnEmptyList() {
+            string jpeg = files.Jpeg("in/j.dcm", Color.Red, 32, 16, "PatientID=PA", "StudyInstanceUID=1.9.1", "SeriesInstanceUID=1.9.1.4", "SOPInstanceUID=1.9.1.4.1");
+            foreach (KeyValuePair<IBaseImage, string> image in new Dictionary<IBaseImage, string> { { new JPEGImage(), jpeg }, { new DCXImage(), Quarters() } }) {
+                image.Key.LoadFile(image.Value, "1.9.1.4.1", new List<DICOMPresentationModule>());
+
+                Assert.False(image.Key.IsGSPSSelected());
+                Assert.Equal("", image.Key.GetGSPSFilePath());
+            }
+        }
+
         // J17
         [Fact]
         public void DrawsEcgWaveforms() {
@@ -373,6 +409,16 @@ namespace DICOMViewer.Tests {
                 Assert.False(view.M.HasImage);
                 Assert.Equal(new[] { 256, 64 }, new[] { view.Bmp.Width, thumbnail.Width });
             }
+        }
+
+        [Fact]
+        public void ShowsNoImageForAFileWithoutPixelsLoadedAlone() {
+            ImageFile sr = Images(files.Dump2Dcm("in/sr.dcm", ViewerFiles.Ids("PA", "1.9.1", "1.9.1.6", "1.9.1.6.1", "SR", "1.2.840.10008.5.1.4.1.1.88.11")))[0];
+            Bitmap shown = new Bitmap(100, 100);
+
+            new ImageManipulator(false).LoadDICOMFile(sr, 0, 100, 100, false, null, ref shown);
+
+            Assert.Equal(256, shown.Width);
         }
     }
 }

@@ -183,7 +183,7 @@ namespace DICOMViewLibrary
 
         public bool IsGSPSSelected()
         {
-            return (_DICOMPresentationModules != null);
+            return (_DICOMPresentationModules != null && _DICOMPresentationModules.Count > 0);
         }
 
         public string GetGSPSFilePath()

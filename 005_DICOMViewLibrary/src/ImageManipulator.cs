@@ -509,6 +509,7 @@ namespace DICOMViewLibrary
             //     |              |                 .
             // column=0    column=1   column=2      .
             // AnnotationPart     AnnotationPart     AnnotationPart.
+            if (_DICOMOnePartAnnotations == null) return;
             _DICOMOnePartAnnotations.Clear();
             if (_imgs == null || _imgs.Count == 0) return;
             DICOMOnePartAnnotations dopa = null;
@@ -672,9 +673,12 @@ namespace DICOMViewLibrary
 
                 _imgs = imgs;
 
-                foreach (DICOMOnePartAnnotations item in _DICOMOnePartAnnotations)
+                if (_DICOMOnePartAnnotations != null)
                 {
-                    item.SetFilesCount(_imgs.Count);
+                    foreach (DICOMOnePartAnnotations item in _DICOMOnePartAnnotations)
+                    {
+                        item.SetFilesCount(_imgs.Count);
+                    }
                 }
 
                 //if we have something to remap, do this.
@@ -818,8 +822,11 @@ namespace DICOMViewLibrary
                 {
                     _boxWidth = BoxWidht / _columns;
                     _boxHeight = BoxHeight / _rows;
-                    _ECGImageFromFile.Width = _boxWidth;
-                    _ECGImageFromFile.Height = _boxHeight;
+                    if (_ECGImageFromFile != null)
+                    {
+                        _ECGImageFromFile.Width = _boxWidth;
+                        _ECGImageFromFile.Height = _boxHeight;
+                    }
                 }
 
                 ScaleToFit(Thumbnail);
@@ -855,7 +862,7 @@ namespace DICOMViewLibrary
                     }
                     else//it is not thumbnail, big image - draw no image or PDF_Large
                     {
-                        if (_imgs.Count > 0 && _imgs[0].IsPDF)
+                        if (_imgs != null && _imgs.Count > 0 && _imgs[0].IsPDF)
                             BitmapToDraw = ImgResources.PDFLarge;
                         else
                             BitmapToDraw = ImgResources.no_image;
@@ -874,6 +881,10 @@ namespace DICOMViewLibrary
                         else if (_imgs.Count > 0 && _imgs[0].IsGSPS)
                         {
                             BitmapToDraw = ImgResources.GSPSLogo;
+                        }
+                        else
+                        {
+                            DrawImageAndAnnotations(_curFrameIdx, false, true, ref BitmapToDraw);
                         }
                     }
                     else
@@ -905,7 +916,7 @@ namespace DICOMViewLibrary
                 }
                 else
                 {
-                    if (_imgs.Count > 0 && _imgs[0].IsPDF)
+                    if (_imgs != null && _imgs.Count > 0 && _imgs[0].IsPDF)
                         BitmapToDraw = ImgResources.PDFLarge;
                     else
                         BitmapToDraw = ImgResources.no_image;
@@ -982,8 +993,11 @@ namespace DICOMViewLibrary
             {
                 _boxWidth = BoxWidht / _columns;
                 _boxHeight = BoxHeight / _rows;
-                _ECGImageFromFile.Width = _boxWidth;
-                _ECGImageFromFile.Height = _boxHeight;
+                if (_ECGImageFromFile != null)
+                {
+                    _ECGImageFromFile.Width = _boxWidth;
+                    _ECGImageFromFile.Height = _boxHeight;
+                }
             }
             if (BoxWidht > 0 && BoxHeight > 0)
             {
@@ -1779,7 +1793,7 @@ namespace DICOMViewLibrary
                                 }
                             }
 
-                            if (!IsECG && _ShowTexts && _curFileIdx < _imgs.Count)
+                            if (!IsECG && _ShowTexts && _DICOMAnnotations != null && _curFileIdx < _imgs.Count)
                             {
                                 _DICOMAnnotations.UpdateManipulatorValues();
                                 _DICOMAnnotations.CalculateRectangles(_imgs[_curFileIdx].BlackAndWhite, g, BitmapToDraw.Width, BitmapToDraw.Height);

@@ -94,12 +94,12 @@ namespace DICOMViewLibrary
 
         public bool IsGSPSSelected()
         {
-            return (_DICOMPresentationModules != null);
+            return (_DICOMPresentationModules != null && _DICOMPresentationModules.Count > 0);
         }
 
         public string GetGSPSFilePath()
         {
-            return _DICOMPresentationModules[0].FilePath;
+            return _DICOMPresentationModules != null && _DICOMPresentationModules.Count > 0 ? _DICOMPresentationModules[0].FilePath : "";
         }
 
         public Bitmap GetFrameBitmap(int FrameNum)
