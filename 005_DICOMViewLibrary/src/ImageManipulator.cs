@@ -544,7 +544,10 @@ namespace DICOMViewLibrary
                     (image as DCXImage).IsBlackWhite = _imgs[fileIdx].BlackAndWhite;
                 }
                 image.LoadFile(_imgs[fileIdx].FilePath, _imgs[fileIdx].SOPInstanceUID, null);
-                return image.GetFrameBitmap(frameIdx);
+                Bitmap frame = image.GetFrameBitmap(frameIdx);
+                if (frame != null) frame = new Bitmap(frame);
+                image.CleanMemory();
+                return frame;
             }
         }
 
@@ -1593,6 +1596,7 @@ namespace DICOMViewLibrary
         {
             if (scaledWidth != -1 && scaledHeight != -1)
             {
+                if (ScaledBitmap != null) ScaledBitmap.Dispose();
                 //limit image size for memory problems
                 if (scaledWidth * scaledHeight > 2560000)
                 {
@@ -1610,7 +1614,7 @@ namespace DICOMViewLibrary
             }
 
             //rotatte miniatures without re-drawing (on a copy: libgdiplus cannot rotate a bitmap that has been drawn on)
-            if (Rotate90 || RotateMinus90) ScaledBitmap = (Bitmap)ScaledBitmap.Clone();
+            if (Rotate90 || RotateMinus90) using (Bitmap drawn = ScaledBitmap) ScaledBitmap = (Bitmap)drawn.Clone();
             if (Rotate90) ScaledBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
             if (RotateMinus90) ScaledBitmap.RotateFlip(RotateFlipType.Rotate270FlipNone);
 
@@ -1705,9 +1709,10 @@ namespace DICOMViewLibrary
                                                     new Rectangle(0, 0, _f.Width, _f.Height),
                                                     GraphicsUnit.Pixel);
                                             }
+                                            if (curFileIdx != _curFileIdx) _f.Dispose();
 
                                             //we also need to perfirm 90/180/270 Rotations and Flips after scaling or before both will be right.
-                                            BiggerBitmap = (Bitmap)BiggerBitmap.Clone(); //libgdiplus cannot rotate a bitmap that has been drawn on
+                                            using (Bitmap drawn = BiggerBitmap) BiggerBitmap = (Bitmap)drawn.Clone(); //libgdiplus cannot rotate a bitmap that has been drawn on
                                             if (CurrentDisplayParameters.FlipHorizontally) BiggerBitmap.RotateFlip(RotateFlipType.RotateNoneFlipX);
                                             if (CurrentDisplayParameters.FlipVertically) BiggerBitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
                                             if (CurrentDisplayParameters.Rotate > 0)
@@ -1733,6 +1738,7 @@ namespace DICOMViewLibrary
                                                 new Rectangle(0, 0, BiggerBitmap.Width, BiggerBitmap.Height),
                                                 GraphicsUnit.Pixel);
                                         }
+                                        BiggerBitmap.Dispose();
                                     }
                                     g.FillRectangle(_BlackBrush, c * _boxWidth, r * _boxHeight, _boxWidth, _boxHeight);
                                     if (_imgs == null || curFileIdx < _imgs.Count && (FrameNo < _imgs[curFileIdx].NumberOfFrames || _imgs[curFileIdx].NumberOfFrames == 0))

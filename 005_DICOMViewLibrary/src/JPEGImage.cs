@@ -178,6 +178,8 @@ namespace DICOMViewLibrary
                 g.DrawImage(bitmap, new Rectangle((toDraw.Width - w) / 2, (toDraw.Height - h) / 2, w, h),
                         0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel);
             }
+            bitmap.Dispose();
+            istrImage.Dispose();
         }
 
 
