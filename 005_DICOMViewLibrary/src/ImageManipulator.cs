@@ -509,6 +509,7 @@ namespace DICOMViewLibrary
             //     |              |                 .
             // column=0    column=1   column=2      .
             // AnnotationPart     AnnotationPart     AnnotationPart.
+            if (_DICOMOnePartAnnotations == null) return;
             _DICOMOnePartAnnotations.Clear();
             if (_imgs == null || _imgs.Count == 0) return;
             DICOMOnePartAnnotations dopa = null;
@@ -543,7 +544,10 @@ namespace DICOMViewLibrary
                     (image as DCXImage).IsBlackWhite = _imgs[fileIdx].BlackAndWhite;
                 }
                 image.LoadFile(_imgs[fileIdx].FilePath, _imgs[fileIdx].SOPInstanceUID, null);
-                return image.GetFrameBitmap(frameIdx);
+                Bitmap frame = image.GetFrameBitmap(frameIdx);
+                if (frame != null) frame = new Bitmap(frame);
+                image.CleanMemory();
+                return frame;
             }
         }
 
@@ -672,9 +676,12 @@ namespace DICOMViewLibrary
 
                 _imgs = imgs;
 
-                foreach (DICOMOnePartAnnotations item in _DICOMOnePartAnnotations)
+                if (_DICOMOnePartAnnotations != null)
                 {
-                    item.SetFilesCount(_imgs.Count);
+                    foreach (DICOMOnePartAnnotations item in _DICOMOnePartAnnotations)
+                    {
+                        item.SetFilesCount(_imgs.Count);
+                    }
                 }
 
                 //if we have something to remap, do this.
@@ -818,8 +825,11 @@ namespace DICOMViewLibrary
                 {
                     _boxWidth = BoxWidht / _columns;
                     _boxHeight = BoxHeight / _rows;
-                    _ECGImageFromFile.Width = _boxWidth;
-                    _ECGImageFromFile.Height = _boxHeight;
+                    if (_ECGImageFromFile != null)
+                    {
+                        _ECGImageFromFile.Width = _boxWidth;
+                        _ECGImageFromFile.Height = _boxHeight;
+                    }
                 }
 
                 ScaleToFit(Thumbnail);
@@ -855,7 +865,7 @@ namespace DICOMViewLibrary
                     }
                     else//it is not thumbnail, big image - draw no image or PDF_Large
                     {
-                        if (_imgs.Count > 0 && _imgs[0].IsPDF)
+                        if (_imgs != null && _imgs.Count > 0 && _imgs[0].IsPDF)
                             BitmapToDraw = ImgResources.PDFLarge;
                         else
                             BitmapToDraw = ImgResources.no_image;
@@ -874,6 +884,10 @@ namespace DICOMViewLibrary
                         else if (_imgs.Count > 0 && _imgs[0].IsGSPS)
                         {
                             BitmapToDraw = ImgResources.GSPSLogo;
+                        }
+                        else
+                        {
+                            DrawImageAndAnnotations(_curFrameIdx, false, true, ref BitmapToDraw);
                         }
                     }
                     else
@@ -905,7 +919,7 @@ namespace DICOMViewLibrary
                 }
                 else
                 {
-                    if (_imgs.Count > 0 && _imgs[0].IsPDF)
+                    if (_imgs != null && _imgs.Count > 0 && _imgs[0].IsPDF)
                         BitmapToDraw = ImgResources.PDFLarge;
                     else
                         BitmapToDraw = ImgResources.no_image;
@@ -982,8 +996,11 @@ namespace DICOMViewLibrary
             {
                 _boxWidth = BoxWidht / _columns;
                 _boxHeight = BoxHeight / _rows;
-                _ECGImageFromFile.Width = _boxWidth;
-                _ECGImageFromFile.Height = _boxHeight;
+                if (_ECGImageFromFile != null)
+                {
+                    _ECGImageFromFile.Width = _boxWidth;
+                    _ECGImageFromFile.Height = _boxHeight;
+                }
             }
             if (BoxWidht > 0 && BoxHeight > 0)
             {
@@ -1579,6 +1596,7 @@ namespace DICOMViewLibrary
         {
             if (scaledWidth != -1 && scaledHeight != -1)
             {
+                if (ScaledBitmap != null) ScaledBitmap.Dispose();
                 //limit image size for memory problems
                 if (scaledWidth * scaledHeight > 2560000)
                 {
@@ -1596,7 +1614,7 @@ namespace DICOMViewLibrary
             }
 
             //rotatte miniatures without re-drawing (on a copy: libgdiplus cannot rotate a bitmap that has been drawn on)
-            if (Rotate90 || RotateMinus90) ScaledBitmap = (Bitmap)ScaledBitmap.Clone();
+            if (Rotate90 || RotateMinus90) using (Bitmap drawn = ScaledBitmap) ScaledBitmap = (Bitmap)drawn.Clone();
             if (Rotate90) ScaledBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
             if (RotateMinus90) ScaledBitmap.RotateFlip(RotateFlipType.Rotate270FlipNone);
 
@@ -1691,9 +1709,10 @@ namespace DICOMViewLibrary
                                                     new Rectangle(0, 0, _f.Width, _f.Height),
                                                     GraphicsUnit.Pixel);
                                             }
+                                            if (curFileIdx != _curFileIdx) _f.Dispose();
 
                                             //we also need to perfirm 90/180/270 Rotations and Flips after scaling or before both will be right.
-                                            BiggerBitmap = (Bitmap)BiggerBitmap.Clone(); //libgdiplus cannot rotate a bitmap that has been drawn on
+                                            using (Bitmap drawn = BiggerBitmap) BiggerBitmap = (Bitmap)drawn.Clone(); //libgdiplus cannot rotate a bitmap that has been drawn on
                                             if (CurrentDisplayParameters.FlipHorizontally) BiggerBitmap.RotateFlip(RotateFlipType.RotateNoneFlipX);
                                             if (CurrentDisplayParameters.FlipVertically) BiggerBitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
                                             if (CurrentDisplayParameters.Rotate > 0)
@@ -1719,6 +1738,7 @@ namespace DICOMViewLibrary
                                                 new Rectangle(0, 0, BiggerBitmap.Width, BiggerBitmap.Height),
                                                 GraphicsUnit.Pixel);
                                         }
+                                        BiggerBitmap.Dispose();
                                     }
                                     g.FillRectangle(_BlackBrush, c * _boxWidth, r * _boxHeight, _boxWidth, _boxHeight);
                                     if (_imgs == null || curFileIdx < _imgs.Count && (FrameNo < _imgs[curFileIdx].NumberOfFrames || _imgs[curFileIdx].NumberOfFrames == 0))
@@ -1779,7 +1799,7 @@ namespace DICOMViewLibrary
                                 }
                             }
 
-                            if (!IsECG && _ShowTexts && _curFileIdx < _imgs.Count)
+                            if (!IsECG && _ShowTexts && _DICOMAnnotations != null && _curFileIdx < _imgs.Count)
                             {
                                 _DICOMAnnotations.UpdateManipulatorValues();
                                 _DICOMAnnotations.CalculateRectangles(_imgs[_curFileIdx].BlackAndWhite, g, BitmapToDraw.Width, BitmapToDraw.Height);

@@ -94,12 +94,12 @@ namespace DICOMViewLibrary
 
         public bool IsGSPSSelected()
         {
-            return (_DICOMPresentationModules != null);
+            return (_DICOMPresentationModules != null && _DICOMPresentationModules.Count > 0);
         }
 
         public string GetGSPSFilePath()
         {
-            return _DICOMPresentationModules[0].FilePath;
+            return _DICOMPresentationModules != null && _DICOMPresentationModules.Count > 0 ? _DICOMPresentationModules[0].FilePath : "";
         }
 
         public Bitmap GetFrameBitmap(int FrameNum)
@@ -178,6 +178,8 @@ namespace DICOMViewLibrary
                 g.DrawImage(bitmap, new Rectangle((toDraw.Width - w) / 2, (toDraw.Height - h) / 2, w, h),
                         0, 0, bitmap.Width, bitmap.Height, GraphicsUnit.Pixel);
             }
+            bitmap.Dispose();
+            istrImage.Dispose();
         }
 
 
