@@ -34,6 +34,64 @@ namespace DICOMViewer.Tests {
                 Assert.Contains(shown, s => s.StartsWith(tag));
         }
 
+        /// <summary>The header of the shown image after its Edit button: the tags of an editable copy; the copy's path comes back.</summary>
+        TagViewer EditedHeader(out string copy) {
+            form.Open(new[] { Image() });
+            Application.DoEvents();
+            MainWindowTests.Field<ToolStripMenuItem>(form.ImageView, "toolStripMenuItem1").PerformClick();
+            MainWindowTests.Field<Button>(form.ImageView, "btnSaveTags").PerformClick();
+            Application.DoEvents();
+            copy = Assert.Single(MainWindowTests.Field<DICOMViewerDAL.Study>(form.ImageView, "_CurrentStudy").EditedFiles).NewPath;
+            return MainWindowTests.Field<TagViewer>(form.ImageView, "dicomTagsList");
+        }
+
+        static TreeNode Tag(TreeView tree, string tag) {
+            return tree.Nodes.Cast<TreeNode>().Single(n => n.Text.StartsWith(tag));
+        }
+
+        [Fact]
+        public void DoubleClickOnTheHeadingRowOfAnEditedHeaderChangesNothing() {
+            TagViewer header = EditedHeader(out string copy);
+            try {
+                TreeView tree = MainWindowTests.Field<TreeView>(header, "tvMain");
+                string heading = tree.Nodes[0].Text;
+                typeof(TagViewer).GetMethod("tvMain_NodeMouseDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(header, new object[] { header, new TreeNodeMouseClickEventArgs(tree.Nodes[0], MouseButtons.Left, 2, 0, 0) });
+                Assert.Equal(heading, tree.Nodes[0].Text);
+                Assert.False(header.Edited);
+            } finally {
+                System.IO.File.Delete(copy);
+            }
+        }
+
+        [Fact]
+        public void RightClickBesideARowsTextDeletesThatRow() {
+            TagViewer header = EditedHeader(out string copy);
+            try {
+                TreeView tree = MainWindowTests.Field<TreeView>(header, "tvMain");
+                TreeNode name = Tag(tree, "(0010,0010)"), id = Tag(tree, "(0010,0020)");
+                tree.SelectedNode = id;
+                typeof(TreeView).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Right, 1, name.Bounds.Right + 20, name.Bounds.Top + 2, 0) });
+                MainWindowTests.Field<ContextMenuStrip>(header, "cmTag").Close();
+                MainWindowTests.Field<ToolStripMenuItem>(header, "toolStripMenuItem3").PerformClick();
+
+                Assert.DoesNotContain(name, tree.Nodes.Cast<TreeNode>());
+                Assert.Contains(id, tree.Nodes.Cast<TreeNode>());
+            } finally {
+                System.IO.File.Delete(copy);
+            }
+        }
+
+        [Fact]
+        public void HeaderFiltersTheFirstFileItShows() {
+            TagViewer header = new TagViewer { Dock = DockStyle.Fill };
+            form.Controls.Add(header);
+            header.LoadTemplate(Image(), false, "PatientName", "");
+            TreeView tree = MainWindowTests.Field<TreeView>(header, "tvMain");
+            Assert.StartsWith("(0010,0010)  PatientName ", Assert.Single(tree.Nodes.Cast<TreeNode>().Skip(1)).Text);
+        }
+
         static DataGridViewRow Row(DataGridView grid, string tag) {
             return grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["Tag enum"].Value == tag);
         }
@@ -79,6 +137,21 @@ namespace DICOMViewer.Tests {
             Assert.Contains("(0008,0018) UI [1.9.1.1.1]", dump);
             Assert.DoesNotContain("(0008,0080)", dump);
             Assert.Contains("(7fe0,0010) OW 0000\\0064\\00c8\\012c", dump);
+        }
+
+        [Fact]
+        public void TagAddedUnderAFilterIsEditedInTheListsCharacterSet() {
+            DICOMTagsList list = new DICOMTagsList { Dock = DockStyle.Fill };
+            form.Controls.Add(list);
+            list.BringToFront();
+            DataGridView grid = list.Controls.OfType<DataGridView>().Single();
+
+            list.LoadTemplate(Image(), false, "", "", false, false);
+            list.LoadTemplate("", false, "Patient", "", false, false);
+            Assert.True(list.AddTag(0x00101005));
+            Type(grid, "M\u00fcller");
+            // Six bytes in ISO 8859-1, the list's character set; seven in UTF-8, padded to eight.
+            Assert.Equal("6", Row(grid, "(0010,1005)").Cells["Length"].Value);
         }
     }
 }

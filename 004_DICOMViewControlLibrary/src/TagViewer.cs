@@ -110,6 +110,7 @@ namespace DICOMViewControlLibrary
             if (!_ReadOnly && e.Button == MouseButtons.Right && node != null && node.Tag != null)
             {
                 XmlNode curNode = node.Tag as XmlNode;
+                tvMain.SelectedNode = node;
                
                 ContextMenuStrip cm = null;
                 if (DICOMStructure.GetAttributeText(curNode, "TagName") != "PixelData")
@@ -396,7 +397,7 @@ namespace DICOMViewControlLibrary
 
         private void tvMain_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
         {
-            if (!_ReadOnly)
+            if (!_ReadOnly && e.Node.Tag != null)
             {
                 XmlNode curNode = e.Node.Tag as XmlNode;
                 string vr = DICOMStructure.GetAttributeText(curNode, "VR");
@@ -517,6 +518,8 @@ namespace DICOMViewControlLibrary
 				
 				_doc = DICOMStructure.LoadStructure(PathToOriginal,ForEdit);
 				CurrentPath = PathToOriginal;
+				CurrentNameFilter = NameFilterText.Trim().ToUpper();
+				CurrentValueFilter = ValueFilterText.Trim().ToUpper();
 				forceRefresh = true;
 				
 				
