@@ -211,6 +211,31 @@ namespace DICOMViewer.Tests {
         }
 
         [Fact]
+        public void ReloadedStudyOfAPatientNotShownYetAppearsUnderItsPatient() {
+            List<HistoryItem> history = new List<HistoryItem>();
+            Study study = Assert.Single(new DICOMFilesCollection().LoadFiles(true, new[] { Image("in", 1) }, ref history));
+
+            form.PatientView.ReloadAllCollection(new List<Study> { study });
+
+            TreeNode patient = Assert.Single(Field<TreeView>(form.PatientView, "tvPatients").Nodes.Cast<TreeNode>());
+            Assert.Same(study, Assert.Single(patient.Nodes.Cast<TreeNode>()).Tag);
+        }
+
+        [Fact]
+        public void GoesToAnImageBeforeTheOneShown() {
+            Image("in", 2);
+            Image("in", 1);
+            form.Open(new[] { files.Folder("in") });
+            Application.DoEvents();
+            form.ImageView.NextFrame();
+            Assert.True(Slope() < -100, "image 2 is shown");
+
+            form.ImageView.GoToFile("1.9.1.1.1", 0);
+            Assert.True(Slope() > 100, "image 1 is shown");
+            Assert.Equal("1.9.1.1.1", form.ImageView.ImageManipulator.ImageInfo.SOPInstanceUID);
+        }
+
+        [Fact]
         public void ClosingTheShownStudySavesItsMeasurementsAndEditedFilesAndClearsTheViews() {
             GlobalObjects.ViewerOnly = false;
             string original = files.Grey("in/ct.dcm", 16, 16, Enumerable.Range(0, 256).Select(i => (ushort)(10 * i)).ToArray(),
@@ -360,6 +385,28 @@ namespace DICOMViewer.Tests {
             player.Dispose();
             Assert.Equal("MPEG", File.ReadAllText(player.Text));
             File.Delete(player.Text);
+        }
+
+        [Fact]
+        public void PlaysEachOfTwoVideosOfTheSameFileName() {
+            try {
+                foreach (string study in new[] { "1.9.8", "1.9.7" }) {
+                    string file = files.Dump2Dcm(study + "/video.dcm", ViewerFiles.Ids("PV", study, study + ".1", study + ".1.1"));
+                    DCXOBJ video = TestFiles.Open(file);
+                    ((IDCXOBJ)video).SetVideoStream(files.Text(study + "/clip.mpg", "MPEG " + study), new ENCAPSULATED_VIDEO_PROPS { VideoFormat = VIDEO_FORMAT.MPEG2_AT_MAIN_LEVEL, width = 16, Height = 8, NumberOfFrames = 2 });
+                    video.saveFile(file);
+
+                    form.Open(new[] { file });
+                    Application.DoEvents();
+
+                    Form player = Assert.Single(Application.OpenForms.Cast<Form>(), f => f.Text.EndsWith("video.dcm.mpg"));
+                    player.Dispose();
+                    Assert.Equal("MPEG " + study, File.ReadAllText(player.Text));
+                }
+            } finally {
+                foreach (string extracted in Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "MODALIZERPLUS", "EXTRACTED_PDF"), "*video.dcm.mpg"))
+                    File.Delete(extracted);
+            }
         }
 
         [Fact]

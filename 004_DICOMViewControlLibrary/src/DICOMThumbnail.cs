@@ -60,6 +60,7 @@ namespace DICOMViewControlLibrary
 
         public DisplayChildren dDisplayChildren = null;
         Task _sendTask = null;
+        readonly object _sendLock = new object();
 
         public DICOMThumbnail()
         {
@@ -250,7 +251,7 @@ namespace DICOMViewControlLibrary
             {
                 serv = (sender as ToolStripMenuItem).Tag as ServerInfo;
                 _sendTask = null;
-                _sendTask = DICOMCommon.Task.Factory.StartNewBackgroud(() => RunSend());
+                lock (_sendLock) _sendTask = DICOMCommon.Task.Factory.StartNewBackgroud(() => RunSend());
             }
         }
 
@@ -276,7 +277,7 @@ namespace DICOMViewControlLibrary
             {
                 msg = ex.Message;
             }
-            _sendTask = null;
+            lock (_sendLock) _sendTask = null;
 
             if (_OnCloseFileSent != null) _OnCloseFileSent(bSuccess, msg);
         }

@@ -103,6 +103,7 @@ namespace DICOMViewControlLibrary
         private ViewerInteractions _ViewerInteractions = null;
 
         private Task _sendTask = null;
+        private readonly object _sendLock = new object();
 
         private void AddFrameFromViewerInfo(ViewerInfo info)
         {

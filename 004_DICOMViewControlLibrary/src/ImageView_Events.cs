@@ -175,19 +175,29 @@ namespace DICOMViewControlLibrary
         /// <param name="FirstFrame">Frame number in the file.</param>
         public void GoToFile(string FirstSop, int FirstFrame)
         {
-            while (ImageManipulator.CurrentFileIndex < ImageManipulator.TotalFilesAmount - 1)
+            // The search starts at the first frame of the first file, as the one asked for may lie before the one shown.
+            Bitmap img = (Bitmap)this.pbDICOMImage.Image;
+            ImageManipulator.GoToStart();
+            while (ImageManipulator.CurrentFileIndex > 0)
+                ImageManipulator.PreviuosFrame(pbDICOMImage.Width, pbDICOMImage.Height, false, ref img);
+            if (!ImageManipulator.SetCurrentImage()) return;
+            for (int before = ImageManipulator.TotalFramesIndex - 1; before != ImageManipulator.TotalFramesIndex; )
             {
-                Bitmap img = (Bitmap)this.pbDICOMImage.Image;
-                bool rv = ImageManipulator.NextFrame(pbDICOMImage.Width, pbDICOMImage.Height, false, ref img);
                 if (ImageManipulator.ImageInfo.SOPInstanceUID == FirstSop)
                 {
                     if (ImageManipulator.CurrentFrameIndex == FirstFrame)
                     {
+                        // Loading the file shows its first frame; the frame asked for is shown then.
+                        ImageManipulator.GoToStart();
                         LoadCurrentImageFile(!ImageManipulator.LUTSelected, false, null, null);
                         _ToolsHandler.SetFileInfo();
+                        GoToFrame(FirstFrame);
                         return;
                     }
                 }
+                before = ImageManipulator.TotalFramesIndex;
+                bool rv = ImageManipulator.NextFrame(pbDICOMImage.Width, pbDICOMImage.Height, false, ref img);
+                if (!rv) ImageManipulator.SetCurrentImage();
             }
         }
 
@@ -299,7 +309,11 @@ namespace DICOMViewControlLibrary
                             _Parent.LoadFromDragDrop(new string[] { url }, false, false, null);
                         }
                     }
-                    catch (Exception ex) { }
+                    catch (Exception ex)
+                    {
+                        MessageForm mf = new MessageForm(ex.Message, MessageType.Error, MessageButtons.OK, "");
+                        mf.ShowDialog();
+                    }
                 }
                 finally
                 {

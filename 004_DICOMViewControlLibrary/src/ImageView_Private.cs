@@ -91,6 +91,7 @@ namespace DICOMViewControlLibrary
             else
             {
                 pbDICOMImage.ContextMenuStrip = mnuTools; // context menu for image
+                if (myDICOMObject != null && Marshal.IsComObject(myDICOMObject)) Marshal.ReleaseComObject(myDICOMObject);
             }
 
             if (ImageManipulator.IsECG)
@@ -242,7 +243,7 @@ namespace DICOMViewControlLibrary
                             Directory.CreateDirectory(tmpVideoFile);
                         }
 
-                        tmpVideoFile = System.IO.Path.Combine(tmpVideoFile, new FileInfo(ImageManipulator.CurrentImagePath).Name + ext);
+                        tmpVideoFile = System.IO.Path.Combine(tmpVideoFile, ImageManipulator.ImageInfo.SOPInstanceUID + "_" + new FileInfo(ImageManipulator.CurrentImagePath).Name + ext);
                         if (!File.Exists(tmpVideoFile))
                         {
                             int length = dicomObject.GetEncapsulatedFrameLength(0);
@@ -736,7 +737,7 @@ namespace DICOMViewControlLibrary
             {
                 serv = (sender as ToolStripMenuItem).Tag as ServerInfo;
                 _sendTask = null;
-                _sendTask = Task.Factory.StartNew(() => RunSend());
+                lock (_sendLock) _sendTask = Task.Factory.StartNew(() => RunSend());
             }
         }
 
@@ -762,7 +763,7 @@ namespace DICOMViewControlLibrary
                 err = exc.Message;
             }
 
-            _sendTask = null;
+            lock (_sendLock) _sendTask = null;
 
             if (_OnCloseFileSent != null)
                 _OnCloseFileSent(IsSent, err);

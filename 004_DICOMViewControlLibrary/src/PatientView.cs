@@ -71,6 +71,7 @@ namespace DICOMViewControlLibrary
 
         //Used for SendToPACS functionality
         private DICOMCommon.Task _sendTask = null;
+        private readonly object _sendLock = new object();
 
         public static bool _RequiredStudyLoaded = false;
 
@@ -703,7 +704,7 @@ namespace DICOMViewControlLibrary
             }
 
             _sendTask = null;
-            _sendTask = DICOMCommon.Task.Factory.StartNewBackgroud(() => RunSend());            
+            lock (_sendLock) _sendTask = DICOMCommon.Task.Factory.StartNewBackgroud(() => RunSend());            
         }
 
 
@@ -727,7 +728,7 @@ namespace DICOMViewControlLibrary
                 exceptionMessage = exc.Message;
             }
 
-            _sendTask = null;
+            lock (_sendLock) _sendTask = null;
 
             if (_OnCloseFileSent != null)
                 _OnCloseFileSent(res, exceptionMessage);

@@ -113,7 +113,7 @@ namespace DICOMViewControlLibrary
         {
             if (e.Row <= _SelectedRow && e.Column <= _SelectedColumn)
             {
-                e.Graphics.FillRectangle(new SolidBrush(Color.LightBlue), e.CellBounds);
+                e.Graphics.FillRectangle(Brushes.LightBlue, e.CellBounds);
             }
         }
     }

@@ -315,6 +315,7 @@ namespace DICOMViewControlLibrary
               }
               else
               {
+                foreach (DICOMThumbnail t in _ObjectThumbnails) t.Dispose();
                 pnlThumbs.Controls.Clear();
                 _ObjectThumbnails.Clear();
                 DisplayParentObject(parObject, pPathToLogs, true);
