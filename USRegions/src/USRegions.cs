@@ -222,18 +222,18 @@ namespace USRegions
 
         public static IUSRegion CreateUSRegion(US_REGIONSRow reg)
         {
-            IUSRegion rr = null;
+            IUSRegion region = null;
             switch ((RegionSpatialFormatEnum)reg.RegionSpatialFormat)
             {
                 case RegionSpatialFormatEnum.TwoD:
-                    rr = new TwoDUSRegion(reg); break;
+                    region = new TwoDUSRegion(reg); break;
                 case RegionSpatialFormatEnum.Spectral:
-                    rr = new DopplerUSRegion(reg); break;
+                    region = new DopplerUSRegion(reg); break;
                 case RegionSpatialFormatEnum.MMode:
-                    rr = new MModeUSRegion(reg); break;
+                    region = new MModeUSRegion(reg); break;
                 default: break;
             }
-            return rr;
+            return region;
         }
 
 
@@ -246,19 +246,19 @@ namespace USRegions
 
         public List<IUSRegion> GetRegions(DataTable tbl, int FileID)
         {
-            US_REGIONSDataTable fd = tbl as US_REGIONSDataTable;
+            US_REGIONSDataTable tblRegions = tbl as US_REGIONSDataTable;
             List<IUSRegion> li = new List<IUSRegion>();
-            US_REGIONSRow[] rows = fd.Select("FileID=" + FileID.ToString()) as US_REGIONSRow[];
+            US_REGIONSRow[] rows = tblRegions.Select("FileID=" + FileID.ToString()) as US_REGIONSRow[];
             if (rows == null)
                 return li;
             if (rows.Length == 0)
                 return li;
-            IUSRegion rr = null;
+            IUSRegion region = null;
             foreach (US_REGIONSRow reg in rows)
             {
-                rr = USRegionFactory.CreateUSRegion(reg);
-                if (rr != null)
-                    li.Add(rr);
+                region = USRegionFactory.CreateUSRegion(reg);
+                if (region != null)
+                    li.Add(region);
             }
             return li;
         }
