@@ -54,8 +54,7 @@ namespace RemoveInterop {
         }
 
         private static void GrantAccess(string Folder) {
-            bool exists = System.IO.Directory.Exists(Folder);
-            if (exists) {
+            if (System.IO.Directory.Exists(Folder)) {
                 DirectoryInfo dInfo = new DirectoryInfo(Folder.Trim());
                 DirectorySecurity dSecurity = dInfo.GetAccessControl();
                 dSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null),
