@@ -62,10 +62,10 @@ namespace DrawingToolsLibrary
 
         #region constructors
 
-        public AngleMeasurement(System.Drawing.Point MousePosition, AngleTool pLineTool, MeasurementCommonInfo MCI,ToolCurrentData pCurrentData):base(MCI,pCurrentData)
+        public AngleMeasurement(System.Drawing.Point MousePosition, AngleTool pAngleTool, MeasurementCommonInfo MCI,ToolCurrentData pCurrentData):base(MCI,pCurrentData)
         {
             this._DrawingClicksAmount = 3;
-            _mesTool = pLineTool;
+            _mesTool = pAngleTool;
 
             #region setting members
 
@@ -75,7 +75,7 @@ namespace DrawingToolsLibrary
             _peakPoint = new MeasurementPoint(MousePosition, this.MCI.iImageManipulator);
             _Points.Add(_peakPoint);
 
-            _firstLine = this.MCI.GraphicHandler.CreateLine(MousePosition, MousePosition, _shapes, new ShapeInfo("First line",pLineTool,System.Drawing.Color.Yellow), System.Drawing.Color.YellowGreen, true, StaticRepository.LineWidth);
+            _firstLine = this.MCI.GraphicHandler.CreateLine(MousePosition, MousePosition, _shapes, new ShapeInfo("First line",pAngleTool,System.Drawing.Color.Yellow), System.Drawing.Color.YellowGreen, true, StaticRepository.LineWidth);
             _crossStart = this.MCI.GraphicHandler.CreateCross(MousePosition,  _shapes, new ShapeInfo("Start",_mesTool,System.Drawing.Color.Orange), System.Drawing.Color.YellowGreen);
 
             _ValueText = this.MCI.GraphicHandler.CreateLabel(System.Drawing.Color.Cyan, _shapes);
@@ -85,8 +85,8 @@ namespace DrawingToolsLibrary
             this.InteractiveCalculation = true;
         }
 
-        public AngleMeasurement(Measurement mes, AngleTool pLineTool, MeasurementCommonInfo MCI, double Zoom, ToolCurrentData pCurrentData) :
-            base(MCI, mes,pLineTool, Zoom,pCurrentData)
+        public AngleMeasurement(Measurement mes, AngleTool pAngleTool, MeasurementCommonInfo MCI, double Zoom, ToolCurrentData pCurrentData) :
+            base(MCI, mes,pAngleTool, Zoom,pCurrentData)
         {
             _DrawingClicksAmount = 3;
 
