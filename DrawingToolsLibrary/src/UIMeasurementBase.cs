@@ -1009,7 +1009,7 @@ namespace DrawingToolsLibrary
             if (IsDrawing)
                 InterruptDrawing();
 
-            float factor = (float)((float)MCI.iImageManipulator.LastScaledWidth / (float)_CurrentWidth);
+            float factor = (float)MCI.iImageManipulator.LastScaledWidth / (float)_CurrentWidth;
 
             if (_CurrentWidth != MCI.iImageManipulator.LastScaledWidth ||
                 _CurrentStartPoint.X != MCI.iImageManipulator.StartPoint.X ||
