@@ -150,10 +150,8 @@ namespace DrawingToolsLibrary
         public override void UpdateShapes(System.Drawing.Point oldMousePosition, System.Drawing.Point newMousePosition)
         {
             System.Drawing.PointF shifts = this.CalculateShifts(oldMousePosition, newMousePosition);
-            double realShiftX = shifts.X;
-            double realShiftY = shifts.Y;
 
-            _crossPoint.UpdatePoints(realShiftX, realShiftY);
+            _crossPoint.UpdatePoints(shifts.X, shifts.Y);
             _cross.UpdatePosition(_crossPoint.RealPoint);
             _catchingCross.UpdatePosition(_crossPoint.RealPoint);            
             _ValueText.UpdatePosition(new System.Drawing.Point(_crossPoint.RealPoint.X+2, _crossPoint.RealPoint.Y-15));

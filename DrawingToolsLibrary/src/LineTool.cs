@@ -25,8 +25,7 @@ namespace DrawingToolsLibrary
 
             System.Drawing.PointF xyShifts = buildingMeasurement.CalculateShifts(_mousePosition, newMousePosition);
 
-            double XShift = xyShifts.X; double YShift = xyShifts.Y;
-            buildingMeasurement.EndPoint.UpdatePoints(XShift, YShift);
+            buildingMeasurement.EndPoint.UpdatePoints(xyShifts.X, xyShifts.Y);
 
             buildingMeasurement.UpdateLines(false);
 

@@ -270,8 +270,7 @@ namespace DrawingToolsLibrary
                 }
                 else
                 {
-                    DICOMViewerDAL.Measurement resncMes = _HandlingTool.MouseUp(mousePosition);
-                    if (resncMes != null)
+                    if (_HandlingTool.MouseUp(mousePosition) != null)
                     {
                         RefreshStatus = true;
                     }

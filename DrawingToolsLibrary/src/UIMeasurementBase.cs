@@ -805,8 +805,7 @@ namespace DrawingToolsLibrary
                     _DrawingClicksCounter = 0;
                     _IsFirstClick = true;
                     OnDrawingStart(MousePosition);
-                    UIMeasurementBase m = _Measurements[_Measurements.Count - 1] as UIMeasurementBase;
-                    mes = m.GetMeasurement();
+                    mes = _Measurements[_Measurements.Count - 1].GetMeasurement();
                     mes.tempID = ++StaticRepository.NewMeasurementId;
                 }
             }
