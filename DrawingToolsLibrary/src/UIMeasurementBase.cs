@@ -805,8 +805,7 @@ namespace DrawingToolsLibrary
                     _DrawingClicksCounter = 0;
                     _IsFirstClick = true;
                     OnDrawingStart(MousePosition);
-                    UIMeasurementBase m = _Measurements[_Measurements.Count - 1] as UIMeasurementBase;
-                    mes = m.GetMeasurement();
+                    mes = _Measurements[_Measurements.Count - 1].GetMeasurement();
                     mes.tempID = ++StaticRepository.NewMeasurementId;
                 }
             }
@@ -1009,7 +1008,7 @@ namespace DrawingToolsLibrary
             if (IsDrawing)
                 InterruptDrawing();
 
-            float factor = (float)((float)MCI.iImageManipulator.LastScaledWidth / (float)_CurrentWidth);
+            float factor = (float)MCI.iImageManipulator.LastScaledWidth / (float)_CurrentWidth;
 
             if (_CurrentWidth != MCI.iImageManipulator.LastScaledWidth ||
                 _CurrentStartPoint.X != MCI.iImageManipulator.StartPoint.X ||
