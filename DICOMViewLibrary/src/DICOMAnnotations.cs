@@ -60,19 +60,19 @@ namespace DICOMViewLibrary
             }
             try
             {
-                bool unicode = DCXFunctions.GetElementValueAsString(obj, 0x00080005, false).Contains("ISO_IR 192");
+                bool unicode = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("ISO_IR 192");
 
                 _Texts[AnnotationPosition.LeftUp] = NotEmpty(
-                    DCXFunctions.GetElementValueAsString(obj, 0x00100010, unicode).Replace('^', ' ').Trim(),
-                    DCXFunctions.GetElementValueAsString(obj, 0x00100020, unicode),
-                    (FormatDate(DCXFunctions.GetElementValueAsString(obj, 0x00100030, unicode)) + " " + DCXFunctions.GetElementValueAsString(obj, 0x00100040, unicode)).Trim());
+                    DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientName, unicode).Replace('^', ' ').Trim(),
+                    DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientID, unicode),
+                    (FormatDate(DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientBirthDate, unicode)) + " " + DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.PatientSex, unicode)).Trim());
 
-                string seriesNumber = DCXFunctions.GetElementValueAsString(obj, 0x00200011, unicode);
+                string seriesNumber = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SeriesNumber, unicode);
                 _Texts[AnnotationPosition.RightUp] = NotEmpty(
-                    DCXFunctions.GetElementValueAsString(obj, 0x00080080, unicode),
-                    DCXFunctions.GetElementValueAsString(obj, 0x00081030, unicode),
-                    (FormatDate(DCXFunctions.GetElementValueAsString(obj, 0x00080020, unicode)) + " " + FormatTime(DCXFunctions.GetElementValueAsString(obj, 0x00080030, unicode))).Trim(),
-                    ((seriesNumber == "" ? "" : "Se: " + seriesNumber + " ") + DCXFunctions.GetElementValueAsString(obj, 0x0008103E, unicode)).Trim());
+                    DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.InstitutionName, unicode),
+                    DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyDescription, unicode),
+                    (FormatDate(DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyDate, unicode)) + " " + FormatTime(DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.StudyTime, unicode))).Trim(),
+                    ((seriesNumber == "" ? "" : "Se: " + seriesNumber + " ") + DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SeriesDescription, unicode)).Trim());
             }
             finally
             {

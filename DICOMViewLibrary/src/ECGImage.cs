@@ -129,14 +129,14 @@ namespace DICOMViewLibrary
             {
                 obj.openFile(imgPath);
                 WaveformGroup rhythm = null, median = null;
-                DCXOBJIterator groups = Sequence(obj, 0x54000100);
+                DCXOBJIterator groups = Sequence(obj, (int)DICOM_TAGS_ENUM.WaveformSequence);
                 while (groups != null && !groups.AtEnd())
                 {
                     DCXOBJ item = groups.Get();
                     WaveformGroup group = ReadGroup(item);
                     if (group != null)
                     {
-                        if (Text(item, 0x003A0004) == "DERIVED")
+                        if (Text(item, (int)DICOM_TAGS_ENUM.WaveformOriginality) == "DERIVED")
                         {
                             if (median == null) median = group;
                         }
@@ -332,12 +332,12 @@ namespace DICOMViewLibrary
         private static WaveformGroup ReadGroup(DCXOBJ item)
         {
             WaveformGroup group = new WaveformGroup();
-            int channels = (int)Number(item, 0x003A0005, 0);
-            group.Samples = (int)Number(item, 0x003A0010, 0);
-            group.SamplingFrequency = Number(item, 0x003A001A, 0);
-            int bits = (int)Number(item, 0x54001004, 16);
-            string interpretation = Text(item, 0x54001006);
-            DCXELM data = item.GetElement(0x54001010);
+            int channels = (int)Number(item, (int)DICOM_TAGS_ENUM.NumberOfWaveformChannels, 0);
+            group.Samples = (int)Number(item, (int)DICOM_TAGS_ENUM.NumberOfWaveformSamples, 0);
+            group.SamplingFrequency = Number(item, (int)DICOM_TAGS_ENUM.SamplingFrequency, 0);
+            int bits = (int)Number(item, (int)DICOM_TAGS_ENUM.WaveformBitsAllocated, 16);
+            string interpretation = Text(item, (int)DICOM_TAGS_ENUM.WaveformSampleInterpretation);
+            DCXELM data = item.GetElement((int)DICOM_TAGS_ENUM.WaveformData);
             if (channels <= 0 || group.Samples <= 0 || group.SamplingFrequency <= 0 || data == null)
             {
                 return null;
@@ -354,22 +354,22 @@ namespace DICOMViewLibrary
             int bytes = bits == 8 ? 1 : 2;
             group.Samples = Math.Min(group.Samples, raw.Length / (bytes * channels));
 
-            DCXOBJIterator definitions = Sequence(item, 0x003A0200);
+            DCXOBJIterator definitions = Sequence(item, (int)DICOM_TAGS_ENUM.ChannelDefinitionSequence);
             for (int c = 0; c < channels; c++)
             {
                 DCXOBJ def = definitions != null && !definitions.AtEnd() ? definitions.Get() : null;
-                string label = Text(def, 0x003A0203);
+                string label = Text(def, (int)DICOM_TAGS_ENUM.ChannelLabel);
                 if (label == "")
                 {
-                    label = Text(FirstItem(def, 0x003A0208), 0x00080104);
+                    label = Text(FirstItem(def, (int)DICOM_TAGS_ENUM.ChannelSourceSequence), (int)DICOM_TAGS_ENUM.CodeMeaning);
                 }
                 group.Labels.Add(ShortLabel(label == "" ? (c + 1).ToString() : label));
 
-                double sensitivity = def == null ? 1 : Number(def, 0x003A0210, 1);
-                string units = Text(FirstItem(def, 0x003A0211), 0x00080100);
+                double sensitivity = def == null ? 1 : Number(def, (int)DICOM_TAGS_ENUM.ChannelSensitivity, 1);
+                string units = Text(FirstItem(def, (int)DICOM_TAGS_ENUM.ChannelSensitivityUnitsSequence), (int)DICOM_TAGS_ENUM.CodeValue);
                 double toMilliVolt = units == "uV" ? 0.001 : units == "V" ? 1000 : units == "mV" ? 1 : 0.001;
-                double factor = sensitivity * (def == null ? 1 : Number(def, 0x003A0212, 1)) * toMilliVolt;
-                double baseline = def == null ? 0 : Number(def, 0x003A0213, 0);
+                double factor = sensitivity * (def == null ? 1 : Number(def, (int)DICOM_TAGS_ENUM.ChannelSensitivityCorrectionFactor, 1)) * toMilliVolt;
+                double baseline = def == null ? 0 : Number(def, (int)DICOM_TAGS_ENUM.ChannelBaseline, 0);
 
                 double[] values = new double[group.Samples];
                 for (int s = 0; s < group.Samples; s++)
@@ -406,20 +406,20 @@ namespace DICOMViewLibrary
             data.Add("Sampling: " + _Rhythm.SamplingFrequency.ToString("0.#") + " Hz");
             data.Add("Duration: " + _Rhythm.Duration.ToString("0.0#") + " s");
 
-            DCXOBJIterator annotations = Sequence(obj, 0x0040B020);
+            DCXOBJIterator annotations = Sequence(obj, (int)DICOM_TAGS_ENUM.WaveformAnnotationSequence);
             while (annotations != null && !annotations.AtEnd())
             {
                 DCXOBJ item = annotations.Get();
-                string text = Text(item, 0x00700006);
+                string text = Text(item, (int)DICOM_TAGS_ENUM.UnformattedTextValue);
                 if (text != "")
                 {
                     diagnostics.Add(text);
                 }
-                else if (Text(item, 0x0040A30A) != "" && item.GetElement(0x0040A0B0) == null)
+                else if (Text(item, (int)DICOM_TAGS_ENUM.NumericValue) != "" && item.GetElement((int)DICOM_TAGS_ENUM.ReferencedWaveformChannels) == null)
                 {
-                    string name = Text(FirstItem(item, 0x0040A043), 0x00080104);
-                    string units = Text(FirstItem(item, 0x004008EA), 0x00080100);
-                    data.Add(name + ": " + Text(item, 0x0040A30A) + (units == "" ? "" : " " + units));
+                    string name = Text(FirstItem(item, (int)DICOM_TAGS_ENUM.ConceptNameCodeSequence), (int)DICOM_TAGS_ENUM.CodeMeaning);
+                    string units = Text(FirstItem(item, (int)DICOM_TAGS_ENUM.MeasurementUnitsCodeSequence), (int)DICOM_TAGS_ENUM.CodeValue);
+                    data.Add(name + ": " + Text(item, (int)DICOM_TAGS_ENUM.NumericValue) + (units == "" ? "" : " " + units));
                 }
                 annotations.Next();
             }

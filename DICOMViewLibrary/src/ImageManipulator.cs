@@ -1155,7 +1155,7 @@ namespace DICOMViewLibrary
                 {
                     try
                     {
-                        DCXELM elm = dicomObject.getElementByTag(2097207);
+                        DCXELM elm = dicomObject.getElementByTag((int)DICOM_TAGS_ENUM.ImageOrientationPatient);
                         if (elm != null && elm.Value != null) _imgs[_curFileIdx].ParseImageOrientation(elm.Value.ToString());
                     }
                     catch (System.Runtime.InteropServices.COMException)
