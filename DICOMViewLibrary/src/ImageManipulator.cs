@@ -1687,10 +1687,10 @@ namespace DICOMViewLibrary
                                     if (_imgs == null || curFileIdx < _imgs.Count && (FrameNo < _imgs[curFileIdx].NumberOfFrames || _imgs[curFileIdx].NumberOfFrames == 0))
                                     {
                                         //Get the bitmap for the specified image this file
-                                        Bitmap _f = GetFrameBitmapByIndex(curFileIdx, FrameNo);
+                                        Bitmap frame = GetFrameBitmapByIndex(curFileIdx, FrameNo);
 
                                         Bitmap BiggerBitmap;
-                                        if (_f == null)
+                                        if (frame == null)
                                         {
                                             if (_imgs != null && _imgs.Count > 0 && _imgs[0].IsPDF)
                                                 BiggerBitmap = ImgResources.PDFLarge;
@@ -1700,16 +1700,16 @@ namespace DICOMViewLibrary
                                         }
                                         else
                                         {
-                                            BiggerBitmap = new Bitmap(_f.Width, _f.Height, imagePixelFormat);
+                                            BiggerBitmap = new Bitmap(frame.Width, frame.Height, imagePixelFormat);
                                             using (Graphics graphBuilder = Graphics.FromImage(BiggerBitmap))
                                             {
                                                 graphBuilder.DrawImage(
-                                                    _f,
-                                                    new Rectangle(0, 0, _f.Width, _f.Height),
-                                                    new Rectangle(0, 0, _f.Width, _f.Height),
+                                                    frame,
+                                                    new Rectangle(0, 0, frame.Width, frame.Height),
+                                                    new Rectangle(0, 0, frame.Width, frame.Height),
                                                     GraphicsUnit.Pixel);
                                             }
-                                            if (curFileIdx != _curFileIdx) _f.Dispose();
+                                            if (curFileIdx != _curFileIdx) frame.Dispose();
 
                                             //we also need to perfirm 90/180/270 Rotations and Flips after scaling or before both will be right.
                                             using (Bitmap drawn = BiggerBitmap) BiggerBitmap = (Bitmap)drawn.Clone(); //libgdiplus cannot rotate a bitmap that has been drawn on
