@@ -14,11 +14,11 @@ namespace DICOMViewControlLibrary
     /// </summary>
     public static class EmbeddedExtractor
     {
-        private const int EncapsulatedDocumentTag = 0x00420011;
-        private const int MIMETypeTag = 0x00420012;
-        private const int EncapsulatedDocumentLengthTag = 0x00420015;
-        private const int ContentSequenceTag = 0x0040A730;
-        private const int ConceptNameCodeSequenceTag = 0x0040A043;
+        private const int EncapsulatedDocumentTag = (int)DICOM_TAGS_ENUM.EncapsulatedDocument;
+        private const int MIMETypeTag = (int)DICOM_TAGS_ENUM.MIMETypeOfEncapsulatedDocument;
+        private const int EncapsulatedDocumentLengthTag = (int)DICOM_TAGS_ENUM.EncapsulatedDocumentLength;
+        private const int ContentSequenceTag = (int)DICOM_TAGS_ENUM.ContentSequence;
+        private const int ConceptNameCodeSequenceTag = (int)DICOM_TAGS_ENUM.ConceptNameCodeSequence;
 
         /// <summary>
         /// The file extension of the encapsulated document, taken from its MIME type (".pdf", ".xml", ".stl"...);
@@ -70,21 +70,21 @@ namespace DICOMViewControlLibrary
         public static bool IsSRReport(DCXOBJ obj, out string Html)
         {
             Html = "";
-            if (!GetString(obj, 0x00080016).StartsWith("1.2.840.10008.5.1.4.1.1.88."))
+            if (!GetString(obj, (int)DICOM_TAGS_ENUM.SOPClassUID).StartsWith("1.2.840.10008.5.1.4.1.1.88."))
                 return false;
 
             string title = GetCodeMeaning(obj, ConceptNameCodeSequenceTag);
             StringBuilder sb = new StringBuilder();
             sb.Append("<html><head><meta charset=\"utf-8\"><title>").Append(Encode(title)).Append("</title></head><body style=\"font-family:Verdana,sans-serif\">");
             sb.Append("<h1>").Append(Encode(title)).Append("</h1><table>");
-            AppendRow(sb, "Patient", GetString(obj, 0x00100010).Replace('^', ' ').Trim());
-            AppendRow(sb, "Patient ID", GetString(obj, 0x00100020));
-            AppendRow(sb, "Birth date", GetString(obj, 0x00100030));
-            AppendRow(sb, "Sex", GetString(obj, 0x00100040));
-            AppendRow(sb, "Study date", GetString(obj, 0x00080020));
-            AppendRow(sb, "Accession number", GetString(obj, 0x00080050));
-            AppendRow(sb, "Completion", GetString(obj, 0x0040A491));
-            AppendRow(sb, "Verification", GetString(obj, 0x0040A493));
+            AppendRow(sb, "Patient", GetString(obj, (int)DICOM_TAGS_ENUM.PatientName).Replace('^', ' ').Trim());
+            AppendRow(sb, "Patient ID", GetString(obj, (int)DICOM_TAGS_ENUM.PatientID));
+            AppendRow(sb, "Birth date", GetString(obj, (int)DICOM_TAGS_ENUM.PatientBirthDate));
+            AppendRow(sb, "Sex", GetString(obj, (int)DICOM_TAGS_ENUM.PatientSex));
+            AppendRow(sb, "Study date", GetString(obj, (int)DICOM_TAGS_ENUM.StudyDate));
+            AppendRow(sb, "Accession number", GetString(obj, (int)DICOM_TAGS_ENUM.AccessionNumber));
+            AppendRow(sb, "Completion", GetString(obj, (int)DICOM_TAGS_ENUM.CompletionFlag));
+            AppendRow(sb, "Verification", GetString(obj, (int)DICOM_TAGS_ENUM.VerificationFlag));
             sb.Append("</table>");
             AppendContent(obj, sb, 2);
             sb.Append("</body></html>");
@@ -102,7 +102,7 @@ namespace DICOMViewControlLibrary
             {
                 DCXOBJ item = it.Get();
                 string name = GetCodeMeaning(item, ConceptNameCodeSequenceTag);
-                string type = GetString(item, 0x0040A040);
+                string type = GetString(item, (int)DICOM_TAGS_ENUM.ValueType);
                 if (type == "CONTAINER")
                 {
                     int h = Math.Min(level, 6);
@@ -130,30 +130,30 @@ namespace DICOMViewControlLibrary
             switch (type)
             {
                 case "TEXT":
-                    return GetString(item, 0x0040A160);
+                    return GetString(item, (int)DICOM_TAGS_ENUM.TextValue);
                 case "CODE":
-                    return GetCodeMeaning(item, 0x0040A168);
+                    return GetCodeMeaning(item, (int)DICOM_TAGS_ENUM.ConceptCodeSequence);
                 case "NUM":
-                    DCXOBJ measured = GetFirstItem(item, 0x0040A300);
+                    DCXOBJ measured = GetFirstItem(item, (int)DICOM_TAGS_ENUM.MeasuredValueSequence);
                     if (measured == null)
                         return "";
-                    DCXOBJ units = GetFirstItem(measured, 0x004008EA);
-                    return (GetString(measured, 0x0040A30A) + " " + (units != null ? GetString(units, 0x00080100) : "")).Trim();
+                    DCXOBJ units = GetFirstItem(measured, (int)DICOM_TAGS_ENUM.MeasurementUnitsCodeSequence);
+                    return (GetString(measured, (int)DICOM_TAGS_ENUM.NumericValue) + " " + (units != null ? GetString(units, (int)DICOM_TAGS_ENUM.CodeValue) : "")).Trim();
                 case "DATE":
-                    return GetString(item, 0x0040A121);
+                    return GetString(item, (int)DICOM_TAGS_ENUM.Date);
                 case "TIME":
-                    return GetString(item, 0x0040A122);
+                    return GetString(item, (int)DICOM_TAGS_ENUM.Time);
                 case "DATETIME":
-                    return GetString(item, 0x0040A120);
+                    return GetString(item, (int)DICOM_TAGS_ENUM.DateTime);
                 case "PNAME":
-                    return GetString(item, 0x0040A123).Replace('^', ' ').Trim();
+                    return GetString(item, (int)DICOM_TAGS_ENUM.PersonName).Replace('^', ' ').Trim();
                 case "UIDREF":
-                    return GetString(item, 0x0040A124);
+                    return GetString(item, (int)DICOM_TAGS_ENUM.UID);
                 case "IMAGE":
                 case "COMPOSITE":
                 case "WAVEFORM":
-                    DCXOBJ reference = GetFirstItem(item, 0x00081199);
-                    return reference != null ? GetString(reference, 0x00081155) : "";
+                    DCXOBJ reference = GetFirstItem(item, (int)DICOM_TAGS_ENUM.ReferencedSOPSequence);
+                    return reference != null ? GetString(reference, (int)DICOM_TAGS_ENUM.ReferencedSOPInstanceUID) : "";
                 default:
                     return "";
             }
@@ -169,7 +169,7 @@ namespace DICOMViewControlLibrary
         private static string GetCodeMeaning(DCXOBJ obj, int SequenceTag)
         {
             DCXOBJ code = GetFirstItem(obj, SequenceTag);
-            return code != null ? GetString(code, 0x00080104) : "";
+            return code != null ? GetString(code, (int)DICOM_TAGS_ENUM.CodeMeaning) : "";
         }
 
         private static string GetString(DCXOBJ obj, int Tag)

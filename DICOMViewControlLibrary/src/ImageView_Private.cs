@@ -175,7 +175,7 @@ namespace DICOMViewControlLibrary
                             mf.ShowDialog();
                             return null;
                         }
-                        myDICOMObject.getElementByTag(0x00080016);
+                        myDICOMObject.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                     }
                 }
             }
@@ -226,7 +226,7 @@ namespace DICOMViewControlLibrary
                         string ext = ".mpg";
                         if (dicomObject.FileMetaInfoExists)
                         {
-                            DCXELM elm = dicomObject.FileMetaInfo.getElementByTag(0x00020010);
+                            DCXELM elm = dicomObject.FileMetaInfo.getElementByTag((int)DICOM_TAGS_ENUM.TransferSyntaxUID);
                             if (elm != null && elm.Value != null)
                             {
                                 string TransferSyntax = elm.Value.ToString();
