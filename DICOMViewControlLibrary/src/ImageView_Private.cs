@@ -16,18 +16,18 @@ namespace DICOMViewControlLibrary
     {
         private void LoadCurrentImageFile(bool SetWindow, bool FromFrameScrolling, DICOMPresentationModule dpm, UpdateImageByConfig _UpdateImageByConfig)
         {
-            bool ReadOnly = false;
+            bool IsEditedFile = false;
             foreach (DICOMViewerDAL.ChangedDICOMImage cdi in _CurrentStudy.EditedFiles)
             {
                 if (cdi.NewPath == ImageManipulator.CurrentImagePath)
                 {
-                    ReadOnly = true;
+                    IsEditedFile = true;
                     break;
                 }
             }
-            dicomTagsList.ReadOnly = !ReadOnly;
+            dicomTagsList.ReadOnly = !IsEditedFile;
             btnSaveTags.Visible = dicomTagsList.ReadOnly && !ImageManipulator.IsGSPSSelected() ;
-            dicomTagsList.ContextMenuStrip = (ReadOnly) ? null : mnuTags;
+            dicomTagsList.ContextMenuStrip = (IsEditedFile) ? null : mnuTags;
             dicomTagsList.DICOMObjectEditResize();
             _TagsLoaded = false;
             pnlHTMLReport.Visible = false;
