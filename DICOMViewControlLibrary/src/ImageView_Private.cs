@@ -251,7 +251,7 @@ namespace DICOMViewControlLibrary
                             fixed (byte* p = pixelData)
                             {
                                 UIntPtr ptr = new UIntPtr(p);
-                                dicomObject.GetEncapsulatedFrameData(0, (ulong)ptr, (int)length);
+                                dicomObject.GetEncapsulatedFrameData(0, (ulong)ptr, length);
                             }
                             FileStream w = new FileStream(tmpVideoFile, FileMode.Create, FileAccess.Write);
                             w.Write(pixelData, 0, length);

@@ -588,7 +588,7 @@ namespace DICOMViewControlLibrary
                 stNode = tvPatients.Nodes[i];
                 if (stNode.Nodes.Count == 0)
                 {
-                    (tvPatients.Nodes[i] as TreeNode).Remove();
+                    tvPatients.Nodes[i].Remove();
                     return;
                 }
             }
