@@ -150,13 +150,11 @@ namespace DICOMViewControlLibrary
 
             // Builds three lines joined by CRLF. For example, 3 files opened from a folder end
             // with "3 files, opened <short date>, from <path>".
-            string Description =
+            return
                     "Patient Name - " + _PatientName +  "   Patient Id - " + _PatientId +
                     "\r\nPatient Sex - " + _PatientSex + "   Patient Birthdate - " + _PatientDOB + 
                     "   Accession Number - " + _AccessionNumber + "   Study date - " + _StudyDate+
                     "\r\n"+FilesCounter.ToString()+" files" + openedDate + openedFrom;
-
-            return Description;
         }
 
     }

@@ -199,9 +199,7 @@ namespace DICOMViewControlLibrary
             _ToolsHandler.StopTool();
             _ToolsHandler.SetFileInfo();
 
-            List<AnalysisFunction> ltl = _ToolsHandler.GetAvailableFunctions();
-
-            foreach (var af in ltl)
+            foreach (var af in _ToolsHandler.GetAvailableFunctions())
             {
                 if (af.Measurement_Tool.ID == MeasurementTools.DistanceMeasurement)
                 {

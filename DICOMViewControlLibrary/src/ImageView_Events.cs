@@ -196,8 +196,7 @@ namespace DICOMViewControlLibrary
                     }
                 }
                 before = ImageManipulator.TotalFramesIndex;
-                bool rv = ImageManipulator.NextFrame(pbDICOMImage.Width, pbDICOMImage.Height, false, ref img);
-                if (!rv) ImageManipulator.SetCurrentImage();
+                if (!ImageManipulator.NextFrame(pbDICOMImage.Width, pbDICOMImage.Height, false, ref img)) ImageManipulator.SetCurrentImage();
             }
         }
 

@@ -506,7 +506,7 @@ namespace DICOMViewControlLibrary
                 {
                     if (_ToolsHandler.ToolStarted)
                     {
-                        Measurement measurement = _ToolsHandler.MouseDown(e.Button == MouseButtons.Right, new Point(e.X, e.Y));
+                        _ToolsHandler.MouseDown(e.Button == MouseButtons.Right, new Point(e.X, e.Y));
                     }
 
                 }

@@ -818,7 +818,6 @@ namespace DICOMViewControlLibrary
         private void copySequenceToolStripMenuItem_Click(object sender, EventArgs e)
         {
         
-            TreeNodeCollection cur = tvMain.Nodes;
             TreeNode slctNode = tvMain.SelectedNode;
             if (slctNode != null)
             {
