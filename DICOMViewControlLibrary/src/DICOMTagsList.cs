@@ -179,8 +179,8 @@ namespace DICOMViewControlLibrary
         {
             if (dgvTagList.Columns["Value"] == null)
             {
-                MessageForm MF1 = new MessageForm("DICOM object was not loaded yet!", MessageType.Error, MessageButtons.OK);
-                MF1.ShowDialog();
+                MessageForm MF = new MessageForm("DICOM object was not loaded yet!", MessageType.Error, MessageButtons.OK);
+                MF.ShowDialog();
                 return false;
             }
 

@@ -199,9 +199,9 @@ namespace DICOMViewControlLibrary
             if (StudiesToDisplay.Count > 0)
             {
                 //If there are some measurements, create a form so that the user can select which ones need to be saved to a file
-                StudiesSaveForm OnPropertiesForm = new StudiesSaveForm(StudiesToDisplay, _UseLocalArchive, _Servers, _DefaultServerIndex, _LocalAE, _TimeOut, dImportFileHandler, fromStudy != null, _LocalArhiveFolder, _DicomSecurity, _UseUnicode);
-                OnPropertiesForm.ShowDialog();
-                return OnPropertiesForm.SavedGSPSPath; //Easierway to check if the result is true or false...
+                StudiesSaveForm saveForm = new StudiesSaveForm(StudiesToDisplay, _UseLocalArchive, _Servers, _DefaultServerIndex, _LocalAE, _TimeOut, dImportFileHandler, fromStudy != null, _LocalArhiveFolder, _DicomSecurity, _UseUnicode);
+                saveForm.ShowDialog();
+                return saveForm.SavedGSPSPath; //Easierway to check if the result is true or false...
             }
             else
                 return "None";
@@ -229,8 +229,8 @@ namespace DICOMViewControlLibrary
                             StudiesToDisplay.Add(st);
 
                             //If there are some measurements, create a form so that the user can select which ones need to be saved to a file
-                            StudiesSaveForm OnPropertiesForm = new StudiesSaveForm(StudiesToDisplay, _UseLocalArchive, _Servers, _DefaultServerIndex, _LocalAE, _TimeOut, dImportFileHandler, false, _LocalArhiveFolder, _DicomSecurity, _UseUnicode);
-                            OnPropertiesForm.ShowDialog();
+                            StudiesSaveForm saveForm = new StudiesSaveForm(StudiesToDisplay, _UseLocalArchive, _Servers, _DefaultServerIndex, _LocalAE, _TimeOut, dImportFileHandler, false, _LocalArhiveFolder, _DicomSecurity, _UseUnicode);
+                            saveForm.ShowDialog();
                         }
 
                         //Disable the current studies measurements
@@ -266,17 +266,17 @@ namespace DICOMViewControlLibrary
                 {
                     if (s.SourceFolder.Contains(_LocalArhiveFolder))
                     {
-                        string test = s.SourceFolder.Replace(_LocalArhiveFolder, "");
-                        int indx = test.IndexOf("\\");
+                        string relativePath = s.SourceFolder.Replace(_LocalArhiveFolder, "");
+                        int indx = relativePath.IndexOf("\\");
                         if (indx == 0)
                         {
-                            test = test.Substring(1);
-                            indx = test.IndexOf("\\");
+                            relativePath = relativePath.Substring(1);
+                            indx = relativePath.IndexOf("\\");
                             if (indx == 0)
-                                test = test.Substring(1);
+                                relativePath = relativePath.Substring(1);
                         }
                         //The study is situated inside the local archive folder
-                        s.IsLocalArchivePath = !test.Contains("\\");
+                        s.IsLocalArchivePath = !relativePath.Contains("\\");
                     }
                 }
 
@@ -441,11 +441,11 @@ namespace DICOMViewControlLibrary
             //Pretent that something from the viewer was selected            
             if (dDisplayStudySeries != null)
             {
-                DICOMViewerDAL.Study st1 = info.AdditionalInfo as DICOMViewerDAL.Study;
-                dDisplayStudySeries(st1, _PathToLogs, true);
-                _CurrStudy = st1.StudyInstanceUID;
-                _CurrPatient = st1.PatientInfo.PatientName + (st1.PatientInfo.PatientID != "" ? " | ID: " + st1.PatientInfo.PatientID : "");
-                _CurrPatientID = st1.PatientInfo.PatientID;
+                DICOMViewerDAL.Study study = info.AdditionalInfo as DICOMViewerDAL.Study;
+                dDisplayStudySeries(study, _PathToLogs, true);
+                _CurrStudy = study.StudyInstanceUID;
+                _CurrPatient = study.PatientInfo.PatientName + (study.PatientInfo.PatientID != "" ? " | ID: " + study.PatientInfo.PatientID : "");
+                _CurrPatientID = study.PatientInfo.PatientID;
             }
         }
 

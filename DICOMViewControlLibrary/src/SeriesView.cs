@@ -182,9 +182,9 @@ namespace DICOMViewControlLibrary
 
         protected override bool CheckFirstLoaded()
         {
-            bool bNewPICS = _FirstSeriesLoaded;
+            bool wasLoaded = _FirstSeriesLoaded;
             _FirstSeriesLoaded = true;
-            return bNewPICS;
+            return wasLoaded;
         }
 
         protected override void SetFirstLoaded(bool WasLoaded)

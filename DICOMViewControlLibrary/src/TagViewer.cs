@@ -225,10 +225,10 @@ namespace DICOMViewControlLibrary
         {
             try
             {
-                int itemp = (int)Enum.Parse(typeof(minoVel.DICOM_TAGS_ENUM), txtSearch.Text.Replace(" ", ""));
-                if (itemp > 0)
+                int tagValue = (int)Enum.Parse(typeof(minoVel.DICOM_TAGS_ENUM), txtSearch.Text.Replace(" ", ""));
+                if (tagValue > 0)
                 {
-                    hexTB.TagValue = itemp;
+                    hexTB.TagValue = tagValue;
                     btnAdd.Enabled = true;
                     btnAdd.ImageIndex = 0;
                     btnAdd.Focus();
@@ -283,9 +283,9 @@ namespace DICOMViewControlLibrary
                 {
                     if (DICOMStructure.GetAttributeText(trgItem, "IsSequenceItem") == "false")
                     {
-                        MessageForm mes2 = new MessageForm("Do you want to insert tag into ALL sequence items?", MessageType.Warning, MessageButtons.YesNo, "");
-                        mes2.ShowDialog();
-                        if (mes2.SelectedMessageAction == MessageAction.Yes)
+                        MessageForm msg = new MessageForm("Do you want to insert tag into ALL sequence items?", MessageType.Warning, MessageButtons.YesNo, "");
+                        msg.ShowDialog();
+                        if (msg.SelectedMessageAction == MessageAction.Yes)
                         {
                             AddTagsForAllItems();
                         }

@@ -278,15 +278,15 @@ namespace DICOMViewControlLibrary
       {
         if(_currentList==null) _currentList = new List<IThumbnail>();
 
-        List<DICOMViewerDAL.IThumbnail> cc = parObject.GetChildren();
-        if (cc.Count != _currentList.Count)
+        List<DICOMViewerDAL.IThumbnail> children = parObject.GetChildren();
+        if (children.Count != _currentList.Count)
         {
           DICOMViewerDAL.IThumbnail obj;
-          for (int i = cc.Count - 1; i >= 0; i--)
+          for (int i = children.Count - 1; i >= 0; i--)
           {
-             obj = cc[i];
+             obj = children[i];
             bool child_is_in_list = false;
-            bool child_is_first = (i == cc.Count - 1);
+            bool child_is_first = (i == children.Count - 1);
             for (int j = _currentList.Count - 1; j >= 0; j--)
             {
               if (obj.EqualTo(_currentList[j]))
