@@ -171,9 +171,9 @@ namespace DICOMViewControlLibrary
         /// <summary>
         /// Called to go to particular file/frame.
         /// </summary>
-        /// <param name="FirstSop">Sop Instance UID of the file to show.</param>
-        /// <param name="FirstFrame">Frame number in the file.</param>
-        public void GoToFile(string FirstSop, int FirstFrame)
+        /// <param name="SopInstanceUID">Sop Instance UID of the file to show.</param>
+        /// <param name="FrameNo">Frame number in the file.</param>
+        public void GoToFile(string SopInstanceUID, int FrameNo)
         {
             // The search starts at the first frame of the first file, as the one asked for may lie before the one shown.
             Bitmap img = (Bitmap)this.pbDICOMImage.Image;
@@ -183,15 +183,15 @@ namespace DICOMViewControlLibrary
             if (!ImageManipulator.SetCurrentImage()) return;
             for (int before = ImageManipulator.TotalFramesIndex - 1; before != ImageManipulator.TotalFramesIndex; )
             {
-                if (ImageManipulator.ImageInfo.SOPInstanceUID == FirstSop)
+                if (ImageManipulator.ImageInfo.SOPInstanceUID == SopInstanceUID)
                 {
-                    if (ImageManipulator.CurrentFrameIndex == FirstFrame)
+                    if (ImageManipulator.CurrentFrameIndex == FrameNo)
                     {
                         // Loading the file shows its first frame; the frame asked for is shown then.
                         ImageManipulator.GoToStart();
                         LoadCurrentImageFile(!ImageManipulator.LUTSelected, false, null, null);
                         _ToolsHandler.SetFileInfo();
-                        GoToFrame(FirstFrame);
+                        GoToFrame(FrameNo);
                         return;
                     }
                 }
