@@ -255,7 +255,6 @@ namespace DICOMViewControlLibrary
             _CurrPatient = "";
             _CurrPatientID = "";
 
-            int order = 1;
             Study s = null;
             for (int i = 0; i < stToOpen.Count; i++)
             {
@@ -348,8 +347,6 @@ namespace DICOMViewControlLibrary
                         patNode.Nodes.Add(stNode);
                     });
                 }
-
-                order++;
             }
 
         }
