@@ -16,18 +16,18 @@ namespace DICOMViewControlLibrary
     {
         private void LoadCurrentImageFile(bool SetWindow, bool FromFrameScrolling, DICOMPresentationModule dpm, UpdateImageByConfig _UpdateImageByConfig)
         {
-            bool ReadOnly = false;
+            bool IsEditedFile = false;
             foreach (DICOMViewerDAL.ChangedDICOMImage cdi in _CurrentStudy.EditedFiles)
             {
                 if (cdi.NewPath == ImageManipulator.CurrentImagePath)
                 {
-                    ReadOnly = true;
+                    IsEditedFile = true;
                     break;
                 }
             }
-            dicomTagsList.ReadOnly = !ReadOnly;
+            dicomTagsList.ReadOnly = !IsEditedFile;
             btnSaveTags.Visible = dicomTagsList.ReadOnly && !ImageManipulator.IsGSPSSelected() ;
-            dicomTagsList.ContextMenuStrip = (ReadOnly) ? null : mnuTags;
+            dicomTagsList.ContextMenuStrip = (IsEditedFile) ? null : mnuTags;
             dicomTagsList.DICOMObjectEditResize();
             _TagsLoaded = false;
             pnlHTMLReport.Visible = false;
@@ -175,7 +175,7 @@ namespace DICOMViewControlLibrary
                             mf.ShowDialog();
                             return null;
                         }
-                        myDICOMObject.getElementByTag(0x00080016);
+                        myDICOMObject.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                     }
                 }
             }
@@ -226,7 +226,7 @@ namespace DICOMViewControlLibrary
                         string ext = ".mpg";
                         if (dicomObject.FileMetaInfoExists)
                         {
-                            DCXELM elm = dicomObject.FileMetaInfo.getElementByTag(0x00020010);
+                            DCXELM elm = dicomObject.FileMetaInfo.getElementByTag((int)DICOM_TAGS_ENUM.TransferSyntaxUID);
                             if (elm != null && elm.Value != null)
                             {
                                 string TransferSyntax = elm.Value.ToString();
@@ -251,7 +251,7 @@ namespace DICOMViewControlLibrary
                             fixed (byte* p = pixelData)
                             {
                                 UIntPtr ptr = new UIntPtr(p);
-                                dicomObject.GetEncapsulatedFrameData(0, (ulong)ptr, (int)length);
+                                dicomObject.GetEncapsulatedFrameData(0, (ulong)ptr, length);
                             }
                             FileStream w = new FileStream(tmpVideoFile, FileMode.Create, FileAccess.Write);
                             w.Write(pixelData, 0, length);
@@ -506,7 +506,7 @@ namespace DICOMViewControlLibrary
                 {
                     if (_ToolsHandler.ToolStarted)
                     {
-                        Measurement measurement = _ToolsHandler.MouseDown(e.Button == MouseButtons.Right, new Point(e.X, e.Y));
+                        _ToolsHandler.MouseDown(e.Button == MouseButtons.Right, new Point(e.X, e.Y));
                     }
 
                 }
