@@ -31,11 +31,11 @@ namespace DICOMViewControlLibrary
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TagViewer));
             this.tvMain = new System.Windows.Forms.TreeView();
-            this.pnlGender = new System.Windows.Forms.Panel();
+            this.pnlAddTag = new System.Windows.Forms.Panel();
             this.panel1 = new System.Windows.Forms.Panel();
             this.txtSearch = new System.Windows.Forms.TextBox();
             this.lblTagName = new System.Windows.Forms.Label();
-            this.lblGender = new System.Windows.Forms.Label();
+            this.lblAddTag = new System.Windows.Forms.Label();
             this.hexTB = new DICOMViewControlLibrary.HexTextBox();
             this.btnAdd = new System.Windows.Forms.Button();
             this.imgs = new System.Windows.Forms.ImageList(this.components);
@@ -47,7 +47,7 @@ namespace DICOMViewControlLibrary
             this.deleteSequenceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.cmTag = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
-            this.pnlGender.SuspendLayout();
+            this.pnlAddTag.SuspendLayout();
             this.cmSequences.SuspendLayout();
             this.cmTag.SuspendLayout();
             this.SuspendLayout();
@@ -74,22 +74,22 @@ namespace DICOMViewControlLibrary
             this.tvMain.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tvMain_KeyDown);
             this.tvMain.MouseDown += new System.Windows.Forms.MouseEventHandler(this.tvMain_MouseDown);
             // 
-            // pnlGender
+            // pnlAddTag
             // 
-            this.pnlGender.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(13)))), ((int)(((byte)(59)))), ((int)(((byte)(95)))));
-            this.pnlGender.Controls.Add(this.panel1);
-            this.pnlGender.Controls.Add(this.txtSearch);
-            this.pnlGender.Controls.Add(this.lblTagName);
-            this.pnlGender.Controls.Add(this.lblGender);
-            this.pnlGender.Controls.Add(this.hexTB);
-            this.pnlGender.Controls.Add(this.btnAdd);
-            this.pnlGender.Controls.Add(this.lblTagEnum);
-            this.pnlGender.Dock = System.Windows.Forms.DockStyle.Top;
-            this.pnlGender.Location = new System.Drawing.Point(0, 5);
-            this.pnlGender.Name = "pnlGender";
-            this.pnlGender.Size = new System.Drawing.Size(841, 36);
-            this.pnlGender.TabIndex = 2;
-            this.pnlGender.Click += new System.EventHandler(this.pnlGender_Click);
+            this.pnlAddTag.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(13)))), ((int)(((byte)(59)))), ((int)(((byte)(95)))));
+            this.pnlAddTag.Controls.Add(this.panel1);
+            this.pnlAddTag.Controls.Add(this.txtSearch);
+            this.pnlAddTag.Controls.Add(this.lblTagName);
+            this.pnlAddTag.Controls.Add(this.lblAddTag);
+            this.pnlAddTag.Controls.Add(this.hexTB);
+            this.pnlAddTag.Controls.Add(this.btnAdd);
+            this.pnlAddTag.Controls.Add(this.lblTagEnum);
+            this.pnlAddTag.Dock = System.Windows.Forms.DockStyle.Top;
+            this.pnlAddTag.Location = new System.Drawing.Point(0, 5);
+            this.pnlAddTag.Name = "pnlAddTag";
+            this.pnlAddTag.Size = new System.Drawing.Size(841, 36);
+            this.pnlAddTag.TabIndex = 2;
+            this.pnlAddTag.Click += new System.EventHandler(this.pnlAddTag_Click);
             // 
             // panel1
             // 
@@ -113,7 +113,7 @@ namespace DICOMViewControlLibrary
             this.txtSearch.TabIndex = 3;
             this.tt.SetToolTip(this.txtSearch, "When you type valid tag name, its numerical representation will be shown on the " +
                     "right");
-            this.txtSearch.Click += new System.EventHandler(this.pnlGender_Click);
+            this.txtSearch.Click += new System.EventHandler(this.pnlAddTag_Click);
             this.txtSearch.TextChanged += new System.EventHandler(this.txtSearch_TextChanged);
             // 
             // lblTagName
@@ -127,20 +127,20 @@ namespace DICOMViewControlLibrary
             this.lblTagName.TabIndex = 2;
             this.lblTagName.Text = "Name:";
             this.lblTagName.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.lblTagName.Click += new System.EventHandler(this.pnlGender_Click);
+            this.lblTagName.Click += new System.EventHandler(this.pnlAddTag_Click);
             // 
-            // lblGender
+            // lblAddTag
             // 
-            this.lblGender.BackColor = System.Drawing.Color.Transparent;
-            this.lblGender.Font = new System.Drawing.Font("Verdana", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
-            this.lblGender.ForeColor = System.Drawing.Color.White;
-            this.lblGender.Location = new System.Drawing.Point(0, 8);
-            this.lblGender.Name = "lblGender";
-            this.lblGender.Size = new System.Drawing.Size(141, 16);
-            this.lblGender.TabIndex = 1;
-            this.lblGender.Text = "Search and add tag";
-            this.lblGender.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.lblGender.Click += new System.EventHandler(this.pnlGender_Click);
+            this.lblAddTag.BackColor = System.Drawing.Color.Transparent;
+            this.lblAddTag.Font = new System.Drawing.Font("Verdana", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(204)));
+            this.lblAddTag.ForeColor = System.Drawing.Color.White;
+            this.lblAddTag.Location = new System.Drawing.Point(0, 8);
+            this.lblAddTag.Name = "lblAddTag";
+            this.lblAddTag.Size = new System.Drawing.Size(141, 16);
+            this.lblAddTag.TabIndex = 1;
+            this.lblAddTag.Text = "Search and add tag";
+            this.lblAddTag.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblAddTag.Click += new System.EventHandler(this.pnlAddTag_Click);
             // 
             // hexTB
             // 
@@ -157,7 +157,7 @@ namespace DICOMViewControlLibrary
             this.hexTB.TagValue = -1;
             this.hexTB.TextAlignment = System.Windows.Forms.HorizontalAlignment.Left;
             this.tt.SetToolTip(this.hexTB, "When you type valid tag numerical values, its name will be shown on the left");
-            this.hexTB.Click += new System.EventHandler(this.pnlGender_Click);
+            this.hexTB.Click += new System.EventHandler(this.pnlAddTag_Click);
             // 
             // btnAdd
             // 
@@ -201,7 +201,7 @@ namespace DICOMViewControlLibrary
             this.lblTagEnum.TabIndex = 4;
             this.lblTagEnum.Text = "N#:";
             this.lblTagEnum.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.lblTagEnum.Click += new System.EventHandler(this.pnlGender_Click);
+            this.lblTagEnum.Click += new System.EventHandler(this.pnlAddTag_Click);
             // 
             // cmSequences
             // 
@@ -252,14 +252,14 @@ namespace DICOMViewControlLibrary
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.tvMain);
-            this.Controls.Add(this.pnlGender);
+            this.Controls.Add(this.pnlAddTag);
             this.Name = "TagViewer";
             this.Padding = new System.Windows.Forms.Padding(0, 5, 5, 10);
             this.Size = new System.Drawing.Size(846, 455);
             this.Load += new System.EventHandler(this.TagViewer_Load);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.tvMain_KeyDown);
-            this.pnlGender.ResumeLayout(false);
-            this.pnlGender.PerformLayout();
+            this.pnlAddTag.ResumeLayout(false);
+            this.pnlAddTag.PerformLayout();
             this.cmSequences.ResumeLayout(false);
             this.cmTag.ResumeLayout(false);
             this.ResumeLayout(false);
@@ -269,10 +269,10 @@ namespace DICOMViewControlLibrary
         #endregion
 
         private System.Windows.Forms.TreeView tvMain;
-        private System.Windows.Forms.Panel pnlGender;
+        private System.Windows.Forms.Panel pnlAddTag;
         private System.Windows.Forms.TextBox txtSearch;
         private System.Windows.Forms.Label lblTagName;
-        private System.Windows.Forms.Label lblGender;
+        private System.Windows.Forms.Label lblAddTag;
         private HexTextBox hexTB;
         private System.Windows.Forms.Button btnAdd;
         private System.Windows.Forms.Label lblTagEnum;

@@ -40,7 +40,7 @@ namespace DICOMViewControlLibrary
             set 
             {
                 _ReadOnly = value;
-                pnlGender.Visible = !value;
+                pnlAddTag.Visible = !value;
             }
 
         }
@@ -459,8 +459,8 @@ namespace DICOMViewControlLibrary
         {
             try
             {
-                pnlGender.Width = this.Width;
-                lblGender.Left = 0;
+                pnlAddTag.Width = this.Width;
+                lblAddTag.Left = 0;
                 lblTagName.Left = 220;
                 lblTagName.Width = 52;
                 txtSearch.Left = 270;
@@ -852,7 +852,7 @@ namespace DICOMViewControlLibrary
 
         #endregion Public methods
 
-        private void pnlGender_Click(object sender, EventArgs e)
+        private void pnlAddTag_Click(object sender, EventArgs e)
         {
             this.SelectMe();
         }
