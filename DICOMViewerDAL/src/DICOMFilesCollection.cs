@@ -493,20 +493,20 @@ namespace DICOMViewerDAL
                 PatientElem = Iter.Get();
                 // The same "192" test as in AddFile decides how the patient ID is read here. That
                 // ID then keys the study iterator.
-                bool _isPatientIDEncripted = DCXFunctions.GetElementValueAsString(PatientElem, 0x80005, false).Contains("192");
-                patientID = DCXFunctions.GetElementValueAsString(PatientElem, 0x100020, _isPatientIDEncripted);
+                bool _isPatientIDEncripted = DCXFunctions.GetElementValueAsString(PatientElem, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
+                patientID = DCXFunctions.GetElementValueAsString(PatientElem, (int)DICOM_TAGS_ENUM.PatientID, _isPatientIDEncripted);
 
                 StudyIter = DicomDir.getStudyIterator(patientID);
                 for (; !(StudyIter.AtEnd()); StudyIter.Next())
                 {
                     StudyElem = StudyIter.Get();
-                    studyInstanceUID = DCXFunctions.GetElementValueAsString(StudyElem, 0x20000D, false);
+                    studyInstanceUID = DCXFunctions.GetElementValueAsString(StudyElem, (int)DICOM_TAGS_ENUM.StudyInstanceUID, false);
 
                     SeriesIter = DicomDir.getSeriesIterator(patientID, studyInstanceUID);
                     for (; !(SeriesIter.AtEnd()); SeriesIter.Next())
                     {
                         SeriesElem = SeriesIter.Get();
-                        seriesInstanceUID = DCXFunctions.GetElementValueAsString(SeriesElem, 0x20000E, false);
+                        seriesInstanceUID = DCXFunctions.GetElementValueAsString(SeriesElem, (int)DICOM_TAGS_ENUM.SeriesInstanceUID, false);
 
                         SeriesLeafIter = DicomDir.getSeriesLeafIterator(patientID, studyInstanceUID, seriesInstanceUID);
                         for (; !(SeriesLeafIter.AtEnd()); SeriesLeafIter.Next())
@@ -514,7 +514,7 @@ namespace DICOMViewerDAL
                             SeriesLeafElem = SeriesLeafIter.Get();
                             // Leaf records with an empty or whitespace-only file reference are
                             // skipped.
-                            string dicomFile = DCXFunctions.GetElementValueAsString(SeriesLeafElem, 0x41500, false);
+                            string dicomFile = DCXFunctions.GetElementValueAsString(SeriesLeafElem, (int)DICOM_TAGS_ENUM.ReferencedFileID, false);
                             if (dicomFile.Trim() != "")
                             {
                                 // The referenced path is joined to the folder with the platform
@@ -1079,19 +1079,19 @@ namespace DICOMViewerDAL
                     }
                     catch (System.Runtime.InteropServices.COMException)
                     {
-                        dicomObject.getElementByTag(0x80016);
+                        dicomObject.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                     }
                 }
 
                 // The flag is true when that element's text contains "192". It is then passed to
                 // the reads of patient ID, name, study description, institution and image
                 // comments.
-                bool _isPatientIDEncripted = DCXFunctions.GetElementValueAsString(dicomObject, 0x80005, false).Contains("192");
+                bool _isPatientIDEncripted = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
 
                 bool isGSPS = false;
                 // A "PR" file is parsed into a presentation module and kept in the shared list. It
                 // still gets its own row, marked IsGSPS.
-                if (DCXFunctions.GetElementValueAsString(dicomObject, 0x80060, false) == "PR")
+                if (DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.Modality, false) == "PR")
                 {
                     DICOMPresentationModule dpm = new DICOMPresentationModule(_isPatientIDEncripted);
                     dpm.FromDICOM(dicomObject);
@@ -1104,16 +1104,16 @@ namespace DICOMViewerDAL
                 newRow.FilePath = FilePath;
                 newRow.IsError = false;
 
-                newRow.PatientID = DCXFunctions.GetElementValueAsString(dicomObject, 0x100020, _isPatientIDEncripted);
+                newRow.PatientID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientID, _isPatientIDEncripted);
                 // Apostrophes become backticks so the name can sit inside the single-quoted filter
                 // strings without escaping.
-                newRow.PatientName = DCXFunctions.GetElementValueAsString(dicomObject, 0x100010, _isPatientIDEncripted).Replace("'", "`");
-                newRow.PatientBirthDate = DCXFunctions.GetElementValueAsString(dicomObject, 0x100030, false);
-                newRow.PatientSex = DCXFunctions.GetElementValueAsString(dicomObject, 0x100040, false);
+                newRow.PatientName = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientName, _isPatientIDEncripted).Replace("'", "`");
+                newRow.PatientBirthDate = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientBirthDate, false);
+                newRow.PatientSex = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientSex, false);
 
                 //STUDY
-                newRow.StudyID = DCXFunctions.GetElementValueAsString(dicomObject, 0x200010, false);
-                newRow.StudyInstanceUID = DCXFunctions.GetElementValueAsString(dicomObject, 0x20000D, false);
+                newRow.StudyID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyID, false);
+                newRow.StudyInstanceUID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyInstanceUID, false);
                 // A file without a study UID gets a fresh GUID and is flagged as an error. Two
                 // such files therefore always end up in separate studies.
                 if (newRow.StudyInstanceUID == string.Empty)
@@ -1129,29 +1129,29 @@ namespace DICOMViewerDAL
 
                 ExtractIdentificationsFromMainLevel(dicomObject, newRow);
 
-                newRow.StudyDateTime = DCXFunctions.GetElementValueAsString(dicomObject, 0x80020, false);
-                newRow.AccessionNumber = DCXFunctions.GetElementValueAsString(dicomObject, 0x80050, false);
-                newRow.Modality = DCXFunctions.GetElementValueAsString(dicomObject, 0x80060, false);
-                newRow.StudyTime = DCXFunctions.GetElementValueAsString(dicomObject, 0x80030, false);
+                newRow.StudyDateTime = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyDate, false);
+                newRow.AccessionNumber = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.AccessionNumber, false);
+                newRow.Modality = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.Modality, false);
+                newRow.StudyTime = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyTime, false);
 
-                newRow.StudyDescription = DCXFunctions.GetElementValueAsString(dicomObject, 0x81030, _isPatientIDEncripted);
-                newRow.InstitutionName = DCXFunctions.GetElementValueAsString(dicomObject, 0x80080, _isPatientIDEncripted);
-                newRow.AcquisitionDate = DCXFunctions.GetElementValueAsString(dicomObject, 0x80022, false);
-                newRow.AcquisitionTime = DCXFunctions.GetElementValueAsString(dicomObject, 0x80032, false);
-                newRow.SliceLocation = DCXFunctions.GetElementValueAsString(dicomObject, 0x201041, false);
+                newRow.StudyDescription = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyDescription, _isPatientIDEncripted);
+                newRow.InstitutionName = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.InstitutionName, _isPatientIDEncripted);
+                newRow.AcquisitionDate = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.AcquisitionDate, false);
+                newRow.AcquisitionTime = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.AcquisitionTime, false);
+                newRow.SliceLocation = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.SliceLocation, false);
 
-                newRow.ImageOrientationPatient = DCXFunctions.GetElementValueAsString(dicomObject, 0x200037, false);
+                newRow.ImageOrientationPatient = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.ImageOrientationPatient, false);
                 // Shortens the trailing zeros of components that are 0 or 1 so the same orientation
                 // written two ways groups as one. For example, "1.0\0.0\0.0\0.0\1.0\0.0" becomes
                 // "1\0\0\0\1\0", and "0.05" stays.
                 newRow.ImageOrientationPatient = System.Text.RegularExpressions.Regex.Replace(newRow.ImageOrientationPatient, @"(?<=^|\\)(-?[01])\.0+(?=\\|$)", "$1");
 
-                newRow.BlackAndWhite = IsImageBlackAndWhite(DCXFunctions.GetElementValueAsString(dicomObject, 0x280004, false));
+                newRow.BlackAndWhite = IsImageBlackAndWhite(DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PhotometricInterpretation, false));
 
-                newRow.ImageType = DCXFunctions.GetElementValueAsString(dicomObject, 0x80008, false);
-                newRow.ImageComments = DCXFunctions.GetElementValueAsString(dicomObject, 0x204000, _isPatientIDEncripted);
+                newRow.ImageType = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.ImageType, false);
+                newRow.ImageComments = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.ImageComments, _isPatientIDEncripted);
 
-                newRow.FrameOfReferenceUID = DCXFunctions.GetElementValueAsString(dicomObject, 0x200052, false);
+                newRow.FrameOfReferenceUID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.FrameOfReferenceUID, false);
 
                 newRow.IsECG = IsImageECG(dicomObject);
                 newRow.IsGSPS = isGSPS;
@@ -1159,7 +1159,7 @@ namespace DICOMViewerDAL
                 newRow.IsVideo = IsImageVideo(dicomObject);
                 newRow.IsSR = IsImageSR(dicomObject);
                 newRow.IsJPEG = IsImageJPEG(dicomObject);
-                newRow.PixelSpacing = DCXFunctions.GetElementValueAsString(dicomObject, 0x280030, false);
+                newRow.PixelSpacing = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PixelSpacing, false);
                 // For JPEG files, the chosen encapsulated frame is copied out and decoded as a
                 // bitmap to check that it is valid. Only the raw bytes are kept in FrameImage. If
                 // any step throws, IsJPEG is cleared and FrameImage is left unset.
@@ -1226,7 +1226,7 @@ namespace DICOMViewerDAL
 
         /// <summary>
         /// Scans only the dataset's top-level elements for the series and instance identifiers,
-        /// matching tags given in decimal. The SeriesInstanceUID, SopInstanceUID and SopClassUID
+        /// matching them by tag. The SeriesInstanceUID, SopInstanceUID and SopClassUID
         /// fields start empty. When an element is present, its value replaces the starting value.
         /// </summary>
         private void ExtractIdentificationsFromMainLevel(DCXOBJ dicomObject, DICOMViewerDS.DICOM_FILESRow newRow)
@@ -1246,7 +1246,7 @@ namespace DICOMViewerDAL
                 {
                     switch (Elem.Tag)
                     {
-                        case 2097166: //Series Instance UID
+                        case (int)DICOM_TAGS_ENUM.SeriesInstanceUID:
                             if (Elem.Value != null)
                                 newRow.SeriesInstanceUID = Elem.Value.ToString();
                             // A series or instance UID that is present but empty is replaced with
@@ -1257,15 +1257,15 @@ namespace DICOMViewerDAL
                                 newRow.IsError = true;
                             }
                             break;
-                        case 2097169: //Series Number
+                        case (int)DICOM_TAGS_ENUM.SeriesNumber:
                             if (Elem.Value != null)
                                 newRow.SeriesNumber = Elem.Value.ToString();
                             break;
-                        case 528446: //Series Description
+                        case (int)DICOM_TAGS_ENUM.SeriesDescription:
                             if (Elem.Value != null)
                                 newRow.SeriesDescription = Elem.Value.ToString();
                             break;
-                        case 524312: //SOP Instance UID
+                        case (int)DICOM_TAGS_ENUM.SOPInstanceUID:
                             if (Elem.Value != null)
                                 newRow.SopInstanceUID = Elem.Value.ToString();
                             if (newRow.SopInstanceUID == string.Empty)
@@ -1274,11 +1274,11 @@ namespace DICOMViewerDAL
                                 newRow.IsError = true;
                             }
                             break;
-                        case 2097171: //Instance Number
+                        case (int)DICOM_TAGS_ENUM.InstanceNumber:
                             if (Elem.Value != null)
                                 newRow.InstanceNumber = Elem.Value.ToString();
                             break;
-                        case 524310: //SOP Class UID
+                        case (int)DICOM_TAGS_ENUM.SOPClassUID:
                             if (Elem.Value != null)
                                 newRow.SopClassUID = Elem.Value.ToString();
                             break;
@@ -1302,7 +1302,7 @@ namespace DICOMViewerDAL
             bool res = false;
             if (ObjImg.FileMetaInfoExists)
             {
-                string StrTransferSyntaxUID = DCXFunctions.GetElementValueAsString(ObjImg.FileMetaInfo, 0x20010, false);
+                string StrTransferSyntaxUID = DCXFunctions.GetElementValueAsString(ObjImg.FileMetaInfo, (int)DICOM_TAGS_ENUM.TransferSyntaxUID, false);
                 res = StrTransferSyntaxUID == "1.2.840.10008.1.2.4.50" || StrTransferSyntaxUID == "1.2.840.10008.1.2.4.51";
             }
             return res;
@@ -1324,10 +1324,10 @@ namespace DICOMViewerDAL
         {
             try
             {
-                DCXELM SopClassUIDElem = ObjImg.getElementByTag(0x80016);
+                DCXELM SopClassUIDElem = ObjImg.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                  if ((SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.104.1") //Encapsulated PDF Storage
                 {
-                    DCXELM MimeTypeOfEncPDF = ObjImg.getElementByTag(0x420012);
+                    DCXELM MimeTypeOfEncPDF = ObjImg.getElementByTag((int)DICOM_TAGS_ENUM.MIMETypeOfEncapsulatedDocument);
                     string parm = (MimeTypeOfEncPDF.Value).ToString(); //MIME
                     // For a MIME value of "application/pdf", the key is MIME\Database\Content
                     // Type\application/pdf under HKEY_CLASSES_ROOT. If its Extension value is
@@ -1370,7 +1370,7 @@ namespace DICOMViewerDAL
             bool res = false;
             if (ObjImg.FileMetaInfoExists)
             {
-                string StrTransferSyntaxUID = DCXFunctions.GetElementValueAsString(ObjImg.FileMetaInfo, 0x20010, false);
+                string StrTransferSyntaxUID = DCXFunctions.GetElementValueAsString(ObjImg.FileMetaInfo, (int)DICOM_TAGS_ENUM.TransferSyntaxUID, false);
                 res = StrTransferSyntaxUID == "1.2.840.10008.1.2.4.100" || StrTransferSyntaxUID == "1.2.840.10008.1.2.4.101" || StrTransferSyntaxUID == "1.2.840.10008.1.2.4.102" || StrTransferSyntaxUID == "1.2.840.10008.1.2.4.103";
             }
             return res;
@@ -1384,7 +1384,7 @@ namespace DICOMViewerDAL
         {
             try
             {
-                DCXELM SopClassUIDElem = ObjImg.getElementByTag(0x80016);
+                DCXELM SopClassUIDElem = ObjImg.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                 if ((SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.9.1.1" || //12-lead ECG
                      (SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.9.1.2" || //General ECG
                      (SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.9.1.3")  //Ambulatory ECG
@@ -1406,7 +1406,7 @@ namespace DICOMViewerDAL
         {
             try
             {
-                DCXELM SopClassUIDElem = ObjImg.getElementByTag(0x80016);
+                DCXELM SopClassUIDElem = ObjImg.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                 if ((SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.88.11" || //Basic Text SR
                      (SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.88.22" || //Enhanced SR
                      (SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.88.33")  //Comprehensive SR
@@ -1438,9 +1438,9 @@ namespace DICOMViewerDAL
         private void ExtractOpticalDensityInfo(DCXOBJ ObjImg, DICOMViewerDS.DICOM_FILESRow newRow)
         {
             newRow.IsCT = false;
-            string _RescaleIntercept = DCXFunctions.GetElementValueAsString(ObjImg, 0x281052, false);
-            string _RescaleSlope = DCXFunctions.GetElementValueAsString(ObjImg, 0x281053, false);
-            string _RescaleType = DCXFunctions.GetElementValueAsString(ObjImg, 0x281054, false).ToUpper().Trim();
+            string _RescaleIntercept = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.RescaleIntercept, false);
+            string _RescaleSlope = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.RescaleSlope, false);
+            string _RescaleType = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.RescaleType, false).ToUpper().Trim();
             if (newRow.SopClassUID == CTSOPClass)
             {
                 newRow.IsCT = true;
@@ -1471,11 +1471,11 @@ namespace DICOMViewerDAL
         private void ExtractNumberOfFrames(DCXOBJ ObjImg, DICOMViewerDS.DICOM_FILESRow newRow)
         {
             int NumberOfFrames = 1;
-            int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, 0x280008, false), out NumberOfFrames);
+            int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.NumberOfFrames, false), out NumberOfFrames);
             newRow.NumberOfFrames = (NumberOfFrames > 0) ? NumberOfFrames : 1;
 
             int _FrameRate = 1;
-            if (int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, 0x82144, false), out _FrameRate))
+            if (int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.RecommendedDisplayFrameRate, false), out _FrameRate))
             {
                 newRow.FrameRate = _FrameRate;
             }
@@ -1485,7 +1485,7 @@ namespace DICOMViewerDAL
             }
 
             int Columns = 1024;
-            if (int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, 0x280011, false), out Columns))
+            if (int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.Columns, false), out Columns))
             {
                 newRow.Columns = Columns;
             }
@@ -1495,7 +1495,7 @@ namespace DICOMViewerDAL
             }
 
             int Rows = 768;
-            if (int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, 0x280010, false), out Rows))
+            if (int.TryParse(DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.Rows, false), out Rows))
             {
                 newRow.Rows = Rows;
             }
@@ -1514,7 +1514,7 @@ namespace DICOMViewerDAL
         /// </summary>
         private void ParseSortingFields(DCXOBJ ObjImg, DICOMViewerDS.DICOM_FILESRow newRow)
         {
-            newRow.SliceLocation = DCXFunctions.GetElementValueAsString(ObjImg, 0x201041, false);
+            newRow.SliceLocation = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.SliceLocation, false);
             if (newRow.SliceLocation != string.Empty)
             {
                 double SliceLocationDbl = 0;
@@ -1522,7 +1522,7 @@ namespace DICOMViewerDAL
                 newRow.SliceLocationDbl = SliceLocationDbl;
             }
 
-            newRow.InstanceNumber = DCXFunctions.GetElementValueAsString(ObjImg, 0x200013, false);
+            newRow.InstanceNumber = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.InstanceNumber, false);
             if (newRow.InstanceNumber != string.Empty)
             {
                 int InstanceNumberInt = 0;
@@ -1531,7 +1531,7 @@ namespace DICOMViewerDAL
             }
 
             newRow.RepresentativeFrameNumber = 0;
-            string RepresentativeFrameNumberInFile = DCXFunctions.GetElementValueAsString(ObjImg, 0x286010, false);
+            string RepresentativeFrameNumberInFile = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.RepresentativeFrameNumber, false);
             if (RepresentativeFrameNumberInFile != string.Empty)
             {
                 int FrameNumber = 0;
@@ -1540,7 +1540,7 @@ namespace DICOMViewerDAL
                 newRow.RepresentativeFrameNumber = Math.Max(0, FrameNumber - 1);
             }
 
-            newRow.ImagePositionPatient = DCXFunctions.GetElementValueAsString(ObjImg, 0x200032, false);
+            newRow.ImagePositionPatient = DCXFunctions.GetElementValueAsString(ObjImg, (int)DICOM_TAGS_ENUM.ImagePositionPatient, false);
             // Image position is split on backslashes. Fewer than three parts stores 0,0,0. For
             // example, "-120.5\-98.2\45.0" gives X -120.5, Y -98.2 and Z 45.0, and SortImages
             // orders by Z alone.

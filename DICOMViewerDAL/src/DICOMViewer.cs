@@ -272,13 +272,13 @@ namespace DICOMViewerDAL
             //handle sub folders
             if (CreateSeriesSubFolder)
             {
-                SubFolder = Path.Combine(pathToSave, objModified.Object.getElementByTag(0x20000E).Value.ToString());
+                SubFolder = Path.Combine(pathToSave, objModified.Object.getElementByTag((int)DICOM_TAGS_ENUM.SeriesInstanceUID).Value.ToString());
                 if (!Directory.Exists(SubFolder))
                     Directory.CreateDirectory(SubFolder);
             }
             else
                 SubFolder = pathToSave;
-            SubFolder = Path.Combine(SubFolder, objModified.Object.getElementByTag(0x80018).Value.ToString() + ".dcm");
+            SubFolder = Path.Combine(SubFolder, objModified.Object.getElementByTag((int)DICOM_TAGS_ENUM.SOPInstanceUID).Value.ToString() + ".dcm");
             objModified.Object.saveFile(SubFolder);
             return (ModifiedFiles);
 

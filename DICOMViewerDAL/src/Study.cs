@@ -114,12 +114,12 @@ namespace DICOMViewerDAL
                                 continue;
                             }
 
-                            if (element.Tag == 0x0020000E)
+                            if (element.Tag == (int)DICOM_TAGS_ENUM.SeriesInstanceUID)
                             {
                                 retVal = element.Value.ToString();
                                 foundReference = true;
                             }
-                            if (element.Tag == 0x00200011)
+                            if (element.Tag == (int)DICOM_TAGS_ENUM.SeriesNumber)
                             {
                                 SeriesNum = element.Value.ToString();
                                 foundSNum = true;
@@ -188,7 +188,7 @@ namespace DICOMViewerDAL
                 }
             }
             if (NeedToBuildFileName)
-                writeToFileName = Path.Combine(writeToFileName, "GSPS_" + DICOMCommon.DCXFunctions.GetElementValueAsString(toSave, 0x00080018, false) + ".dcm");
+                writeToFileName = Path.Combine(writeToFileName, "GSPS_" + DICOMCommon.DCXFunctions.GetElementValueAsString(toSave, (int)DICOM_TAGS_ENUM.SOPInstanceUID, false) + ".dcm");
             toSave.saveFile(writeToFileName);
             if (Marshal.IsComObject(toSave)) Marshal.ReleaseComObject(toSave);
             return writeToFileName;
