@@ -493,8 +493,8 @@ namespace DICOMViewerDAL
                 PatientElem = Iter.Get();
                 // The same "192" test as in AddFile decides how the patient ID is read here. That
                 // ID then keys the study iterator.
-                bool _isPatientIDEncripted = DCXFunctions.GetElementValueAsString(PatientElem, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
-                patientID = DCXFunctions.GetElementValueAsString(PatientElem, (int)DICOM_TAGS_ENUM.PatientID, _isPatientIDEncripted);
+                bool useUnicode = DCXFunctions.GetElementValueAsString(PatientElem, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
+                patientID = DCXFunctions.GetElementValueAsString(PatientElem, (int)DICOM_TAGS_ENUM.PatientID, useUnicode);
 
                 StudyIter = DicomDir.getStudyIterator(patientID);
                 for (; !(StudyIter.AtEnd()); StudyIter.Next())
@@ -1086,14 +1086,14 @@ namespace DICOMViewerDAL
                 // The flag is true when that element's text contains "192". It is then passed to
                 // the reads of patient ID, name, study description, institution and image
                 // comments.
-                bool _isPatientIDEncripted = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
+                bool useUnicode = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
 
                 bool isGSPS = false;
                 // A "PR" file is parsed into a presentation module and kept in the shared list. It
                 // still gets its own row, marked IsGSPS.
                 if (DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.Modality, false) == "PR")
                 {
-                    DICOMPresentationModule dpm = new DICOMPresentationModule(_isPatientIDEncripted);
+                    DICOMPresentationModule dpm = new DICOMPresentationModule(useUnicode);
                     dpm.FromDICOM(dicomObject);
                     dpm.FilePath = FilePath;
                     _DICOMPresentationModules.Add(dpm);
@@ -1104,10 +1104,10 @@ namespace DICOMViewerDAL
                 newRow.FilePath = FilePath;
                 newRow.IsError = false;
 
-                newRow.PatientID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientID, _isPatientIDEncripted);
+                newRow.PatientID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientID, useUnicode);
                 // Apostrophes become backticks so the name can sit inside the single-quoted filter
                 // strings without escaping.
-                newRow.PatientName = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientName, _isPatientIDEncripted).Replace("'", "`");
+                newRow.PatientName = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientName, useUnicode).Replace("'", "`");
                 newRow.PatientBirthDate = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientBirthDate, false);
                 newRow.PatientSex = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PatientSex, false);
 
@@ -1134,8 +1134,8 @@ namespace DICOMViewerDAL
                 newRow.Modality = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.Modality, false);
                 newRow.StudyTime = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyTime, false);
 
-                newRow.StudyDescription = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyDescription, _isPatientIDEncripted);
-                newRow.InstitutionName = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.InstitutionName, _isPatientIDEncripted);
+                newRow.StudyDescription = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.StudyDescription, useUnicode);
+                newRow.InstitutionName = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.InstitutionName, useUnicode);
                 newRow.AcquisitionDate = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.AcquisitionDate, false);
                 newRow.AcquisitionTime = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.AcquisitionTime, false);
                 newRow.SliceLocation = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.SliceLocation, false);
@@ -1149,7 +1149,7 @@ namespace DICOMViewerDAL
                 newRow.BlackAndWhite = IsImageBlackAndWhite(DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.PhotometricInterpretation, false));
 
                 newRow.ImageType = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.ImageType, false);
-                newRow.ImageComments = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.ImageComments, _isPatientIDEncripted);
+                newRow.ImageComments = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.ImageComments, useUnicode);
 
                 newRow.FrameOfReferenceUID = DCXFunctions.GetElementValueAsString(dicomObject, (int)DICOM_TAGS_ENUM.FrameOfReferenceUID, false);
 
