@@ -155,18 +155,18 @@ namespace DICOMViewerDAL
             // Files must hold at least one path, because the folder is always taken from Files[0].
             // That folder also becomes OpenedFolder.
             string Folder = new System.IO.FileInfo(Files[0]).DirectoryName;
-            string zDDIR = Path.Combine(Folder, "DICOMDIR");
+            string DICOMDIRPath = Path.Combine(Folder, "DICOMDIR");
 
             _OpenedFolder = Folder;
 
             // The DICOMDIR branch is taken only when there is exactly one path and it equals
             // Path.Combine(Folder, "DICOMDIR") as an exact string.
-            if (Files.Length == 1 && Files[0] == zDDIR)
+            if (Files.Length == 1 && Files[0] == DICOMDIRPath)
             {
                 // If the index lists files, they are read with Start false, keeping `res`. If it
                 // lists none, the folder is scanned with CheckDICOMDIR false, so the same empty
                 // index cannot send control back here.
-                List<string> DicomFiles = LoadDICOMDIR(zDDIR, Folder);
+                List<string> DicomFiles = LoadDICOMDIR(DICOMDIRPath, Folder);
                 if (DicomFiles.Count > 0)
                     return LoadFiles(false, DicomFiles.ToArray(), ref loadedItems);
                 else
@@ -387,12 +387,12 @@ namespace DICOMViewerDAL
 
             _OpenedFolder = Folder;
 
-            string zDDIR = Path.Combine(Folder, "DICOMDIR");
+            string DICOMDIRPath = Path.Combine(Folder, "DICOMDIR");
             // Callers pass CheckDICOMDIR false on the fallback path, so an index that lists no
             // files leads to a plain scan and not to another index read.
-            if (CheckDICOMDIR && File.Exists(zDDIR))
+            if (CheckDICOMDIR && File.Exists(DICOMDIRPath))
             {
-                List<string> DicomFiles = LoadDICOMDIR(zDDIR, Folder);
+                List<string> DicomFiles = LoadDICOMDIR(DICOMDIRPath, Folder);
                 if (DicomFiles.Count > 0)
                 {
                     return LoadFiles(false, DicomFiles.ToArray(), ref loadedItems);
