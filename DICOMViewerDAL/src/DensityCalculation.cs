@@ -77,7 +77,7 @@ namespace DICOMViewerDAL
 
             try
             {
-                UInt32 ref1 = (UInt32)(obj.GetPixelDataRef());
+                UInt32 ref1 = obj.GetPixelDataRef();
                 // The product is taken as long so large sizes don't overflow int; for example, 512
                 // rows by 512 columns gives 262,144 pixels.
                 long pixelCount = (long)Source.Rows * Source.Columns;

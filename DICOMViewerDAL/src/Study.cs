@@ -107,7 +107,7 @@ namespace DICOMViewerDAL
                         bool foundSNum = false;
                         while (!m_Iter.AtEnd())
                         {
-                            element = (DCXELM)m_Iter.Get();
+                            element = m_Iter.Get();
                             if (element.ValueRepresentation == VR_CODE.VR_CODE_SQ)
                             {
                                 m_Iter.Next();
@@ -149,9 +149,9 @@ namespace DICOMViewerDAL
             foreach (ImageFile item in this.GetImages())
             {
                 if (item.Columns > maxX)
-                    maxX = (float)item.Columns;
+                    maxX = item.Columns;
                 if (item.Rows > maxY)
-                    maxY = (float)item.Rows;
+                    maxY = item.Rows;
             }
             newPresentation.AddDisplaydArea(new PointF(0, 0), new PointF(maxX, maxY));
 

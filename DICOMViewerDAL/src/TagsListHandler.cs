@@ -675,7 +675,7 @@ namespace DICOMViewerDAL
                         if (ValueObj is DCXOBJIterator)
                         {
                             var objIter = ValueObj as DCXOBJIterator;
-                            NumOfItems = (long)LoadFromDCXIterator(objIter, " " + LevelTag, MetaInfo, ParentName + TagName, UseUnicode);
+                            NumOfItems = LoadFromDCXIterator(objIter, " " + LevelTag, MetaInfo, ParentName + TagName, UseUnicode);
                         }
 
                         row["Tag name"] = TagName + " (" + NumOfItems.ToString() + " items)";
