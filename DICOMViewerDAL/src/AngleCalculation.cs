@@ -27,23 +27,23 @@ namespace DICOMViewerDAL
         }
         public double Calculate(PointF pnt1, PointF pnt2, PointF pnt3)
         {
-            double Dx21 = pnt2.X;
-            double Dy21 = pnt2.Y;
+            double x2 = pnt2.X;
+            double y2 = pnt2.Y;
 
             double x1 = pnt1.X;
             double y1 = pnt1.Y;
 
-            double Dx31 = pnt3.X;
-            double Dy31 = pnt3.Y;
+            double x3 = pnt3.X;
+            double y3 = pnt3.Y;
 
-            double Img_vx = x1 - Dx21;
-            double Img_vy = y1 - Dy21;
-            double Verr_x = Dx31 - Dx21;
-            double Verr_y = Dy31 - Dy21;
+            double v1x = x1 - x2;
+            double v1y = y1 - y2;
+            double v3x = x3 - x2;
+            double v3y = y3 - y2;
 
-            double dAngle1 = Math.Abs(Math.Round((Math.Atan2(Img_vx, Img_vy) - Math.Atan2(Verr_x, Verr_y)) * 57.29577951308232, 0));
+            double angle = Math.Abs(Math.Round((Math.Atan2(v1x, v1y) - Math.Atan2(v3x, v3y)) * 57.29577951308232, 0));
 
-            return dAngle1 > 180 ? 360 - dAngle1 : dAngle1;
+            return angle > 180 ? 360 - angle : angle;
         }
 
     public bool LoadCurrentDICOMObject()
