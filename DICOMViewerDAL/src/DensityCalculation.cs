@@ -77,7 +77,7 @@ namespace DICOMViewerDAL
 
             try
             {
-                UInt32 ref1 = obj.GetPixelDataRef();
+                UInt32 pixelDataRef = obj.GetPixelDataRef();
                 // The product is taken as long so large sizes don't overflow int; for example, 512
                 // rows by 512 columns gives 262,144 pixels.
                 long pixelCount = (long)Source.Rows * Source.Columns;
@@ -99,7 +99,7 @@ namespace DICOMViewerDAL
                     else
                     {
                         pixelsOW = new Int16[pixelCount];
-                        System.Runtime.InteropServices.Marshal.Copy(new IntPtr(ref1), pixelsOW, 0, pixelsOW.Length);
+                        System.Runtime.InteropServices.Marshal.Copy(new IntPtr(pixelDataRef), pixelsOW, 0, pixelsOW.Length);
                     }
                 }
                 else if (PixelDataType == "OB")
@@ -113,7 +113,7 @@ namespace DICOMViewerDAL
                     else
                     {
                         pixelsOB = new byte[pixelCount];
-                        System.Runtime.InteropServices.Marshal.Copy(new IntPtr(ref1), pixelsOB, 0, pixelsOB.Length);
+                        System.Runtime.InteropServices.Marshal.Copy(new IntPtr(pixelDataRef), pixelsOB, 0, pixelsOB.Length);
                     }
                 }
             }
