@@ -139,10 +139,10 @@ namespace DICOMViewerDAL
             return retVal;
         }
 
-        public string SaveMeasurementsAsPresentationModule(string savePath, bool NeedToBuildFileName, bool UseInicode)
+        public string SaveMeasurementsAsPresentationModule(string savePath, bool NeedToBuildFileName, bool UseUnicode)
         {
             string origFullFileName = _DAL.OpenedFolder;
-            DICOMPresentationModule newPresentation = new DICOMPresentationModule(UseInicode);
+            DICOMPresentationModule newPresentation = new DICOMPresentationModule(UseUnicode);
 
             float maxX = 0;
             float maxY = 0;
