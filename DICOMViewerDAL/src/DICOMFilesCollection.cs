@@ -430,7 +430,7 @@ namespace DICOMViewerDAL
                     lst.Sort();
                 // Passing Folder makes it every new study's SourceFolder and stops
                 // ReadFilesToDataSet from treating entries as directories.
-                ReadFilesToDataSet(Folder, lst.ToArray(), ref res, ref loadedItems, ref count, ref FilesCounter);
+                ReadFilesToDataSet(Folder, lst.ToArray(), ref res, ref loadedItems, ref FilesCounter, ref count);
 
                 // res.Count counts every study gathered in the load chain, including ones added
                 // before this call when Start was false.
