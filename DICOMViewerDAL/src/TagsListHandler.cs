@@ -18,7 +18,7 @@ namespace DICOMViewerDAL
         {
             get
             {
-                return t;
+                return _TagsTable;
             }
         }
 
@@ -98,7 +98,7 @@ namespace DICOMViewerDAL
         #region Private Properties
 
         private bool _ForViewer;
-        private DataTable t;
+        private DataTable _TagsTable;
         private int _RowIndex;
         private DCXOBJ origObj = null;
         private bool _TagDeleted = false;
@@ -110,15 +110,15 @@ namespace DICOMViewerDAL
         #region Constructors
         public TagsListHandler()
         {
-            t = new DataTable("TEMPLATE");
-            t.Columns.Add(new DataColumn("Tag enum", typeof(string)));
-            t.Columns.Add(new DataColumn("Tag name", typeof(string)));
-            t.Columns.Add(new DataColumn("Value", typeof(string)));
-            t.Columns.Add(new DataColumn("Length", typeof(string)));
-            t.Columns.Add(new DataColumn("VR", typeof(string)));
-            t.Columns.Add(new DataColumn("RowIndex", typeof(int)));
-            t.Columns.Add(new DataColumn("MetaInfo", typeof(bool)));
-            t.Columns.Add(new DataColumn("ParentName", typeof(string)));
+            _TagsTable = new DataTable("TEMPLATE");
+            _TagsTable.Columns.Add(new DataColumn("Tag enum", typeof(string)));
+            _TagsTable.Columns.Add(new DataColumn("Tag name", typeof(string)));
+            _TagsTable.Columns.Add(new DataColumn("Value", typeof(string)));
+            _TagsTable.Columns.Add(new DataColumn("Length", typeof(string)));
+            _TagsTable.Columns.Add(new DataColumn("VR", typeof(string)));
+            _TagsTable.Columns.Add(new DataColumn("RowIndex", typeof(int)));
+            _TagsTable.Columns.Add(new DataColumn("MetaInfo", typeof(bool)));
+            _TagsTable.Columns.Add(new DataColumn("ParentName", typeof(string)));
             
             SetOneColumnReadOnlyState("Tag enum", true);
             SetOneColumnReadOnlyState("Tag name", true);
@@ -133,7 +133,7 @@ namespace DICOMViewerDAL
 
         public void SetOneColumnReadOnlyState(string ClmName, bool ReadOnlyState)
         {
-            t.Columns[ClmName].ReadOnly = ReadOnlyState;
+            _TagsTable.Columns[ClmName].ReadOnly = ReadOnlyState;
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace DICOMViewerDAL
         {
             for (int i = MyIndex - 1; i >= 0; i--)
             {
-                if (t.Rows[i]["VR"].ToString() == "SQ")
+                if (_TagsTable.Rows[i]["VR"].ToString() == "SQ")
                 {
                     return i;
                 }
@@ -163,7 +163,7 @@ namespace DICOMViewerDAL
         {
             DCXELM BlankTag = new DCXELM();
             BlankTag.Init(TagEnum);
-            DataRow newRow = t.NewRow();
+            DataRow newRow = _TagsTable.NewRow();
 
             string GetHex = BlankTag.Tag.ToString("X8");
             newRow["Tag enum"] = "(" + GetHex.Substring(0, 4) + "," + GetHex.Substring(4, 4) + ")";
@@ -176,33 +176,33 @@ namespace DICOMViewerDAL
             if (ParentRowIdx == -1)
             {
                 newRow["RowIndex"] = _RowIndex;
-                t.Rows.Add(newRow);
+                _TagsTable.Rows.Add(newRow);
             }
             else
             {
                 int PrntRwIdx = FindRowInFullTable(ParentRowIdx);
 
-                int NumSpaceInPrntEnum = t.Rows[PrntRwIdx]["Tag enum"].ToString().Count(c => c == '>');
+                int NumSpaceInPrntEnum = _TagsTable.Rows[PrntRwIdx]["Tag enum"].ToString().Count(c => c == '>');
                 string Prefix = "";
                 if (NumSpaceInPrntEnum > 0)
                 {
-                    Prefix = GetPrefix(t.Rows[PrntRwIdx]["Tag name"].ToString());
+                    Prefix = GetPrefix(_TagsTable.Rows[PrntRwIdx]["Tag name"].ToString());
                 }
 
                 int ParentEndRowIdx = -1;
                 string fromRow = "";
                 string PreviousPrefix = "";
                 bool GetFirstPrefix = false;
-                for (int r = PrntRwIdx + 1; r < t.Rows.Count; r++)
+                for (int r = PrntRwIdx + 1; r < _TagsTable.Rows.Count; r++)
                 {
-                    int NumPrntSpaces = t.Rows[r]["Tag enum"].ToString().Count(c => c == '>');
+                    int NumPrntSpaces = _TagsTable.Rows[r]["Tag enum"].ToString().Count(c => c == '>');
                     if (NumPrntSpaces <= NumSpaceInPrntEnum)
                     {
                         ParentEndRowIdx = r;
                         break;
                     }
-                    fromRow = t.Rows[r]["Tag enum"].ToString();
-                    var rPrefix = GetPrefix(t.Rows[r]["Tag name"].ToString());
+                    fromRow = _TagsTable.Rows[r]["Tag enum"].ToString();
+                    var rPrefix = GetPrefix(_TagsTable.Rows[r]["Tag name"].ToString());
                     if (PreviousPrefix != rPrefix)
                     {
                         GetFirstPrefix = false;
@@ -234,24 +234,24 @@ namespace DICOMViewerDAL
 
                 newRow["Tag enum"] = (prefixFinal.TrimStart() + newRow["Tag enum"]);
                 newRow["Tag name"] = (prefixFinal + newRow["Tag name"]);
-                newRow["ParentName"] = t.Rows[PrntRwIdx]["Tag name"].ToString();
+                newRow["ParentName"] = _TagsTable.Rows[PrntRwIdx]["Tag name"].ToString();
 
                 if (ParentEndRowIdx > 0)
                 {
                     newRow["RowIndex"] = ParentEndRowIdx;
-                    t.Rows.InsertAt(newRow, ParentEndRowIdx);
+                    _TagsTable.Rows.InsertAt(newRow, ParentEndRowIdx);
 
                     SetOneColumnReadOnlyState("RowIndex", false);
-                    for (int i = ParentEndRowIdx + 1; i < t.Rows.Count; i++)
+                    for (int i = ParentEndRowIdx + 1; i < _TagsTable.Rows.Count; i++)
                     {
-                        t.Rows[i]["RowIndex"] = Convert.ToInt32(t.Rows[i]["RowIndex"]) + 1;
+                        _TagsTable.Rows[i]["RowIndex"] = Convert.ToInt32(_TagsTable.Rows[i]["RowIndex"]) + 1;
                     }
                     SetOneColumnReadOnlyState("RowIndex", true);
                 }
                 else
                 {
                     newRow["RowIndex"] = _RowIndex;
-                    t.Rows.Add(newRow);
+                    _TagsTable.Rows.Add(newRow);
                 }
             }
 
@@ -283,9 +283,9 @@ namespace DICOMViewerDAL
         private int FindRowInFullTable(int OrigRowIndex)
         {
             int PrntRwIdx = OrigRowIndex;
-            for (int h = 0; h < t.Rows.Count; h++)
+            for (int h = 0; h < _TagsTable.Rows.Count; h++)
             {
-                if (Convert.ToInt32(t.Rows[h]["RowIndex"]) == OrigRowIndex)
+                if (Convert.ToInt32(_TagsTable.Rows[h]["RowIndex"]) == OrigRowIndex)
                 {
                     PrntRwIdx = h;
                     break;
@@ -302,45 +302,45 @@ namespace DICOMViewerDAL
         {
             List<DataRow> foundRows = new List<DataRow>();
             int PrntRwIdx = FindRowInFullTable(OrigRowIndex);
-            foundRows.Add(t.Rows[PrntRwIdx]);
+            foundRows.Add(_TagsTable.Rows[PrntRwIdx]);
 
-            int NumPrntSpaces = t.Rows[PrntRwIdx]["Tag enum"].ToString().Count(c => c == '>');
+            int NumPrntSpaces = _TagsTable.Rows[PrntRwIdx]["Tag enum"].ToString().Count(c => c == '>');
             int ParentEndRowIdx = -1;
-            for (int r = PrntRwIdx + 1; r < t.Rows.Count; r++)
+            for (int r = PrntRwIdx + 1; r < _TagsTable.Rows.Count; r++)
             {
-                int NumChildSpaces = t.Rows[r]["Tag enum"].ToString().Count(c => c == '>');
+                int NumChildSpaces = _TagsTable.Rows[r]["Tag enum"].ToString().Count(c => c == '>');
                 if (NumChildSpaces <= NumPrntSpaces)
                 {
                     ParentEndRowIdx = r;
                     break;
                 }
-                foundRows.Add(t.Rows[r]);
+                foundRows.Add(_TagsTable.Rows[r]);
             }
 
             DataRow newRow;
-            int FirstCopyIdx = ParentEndRowIdx > 0 ? ParentEndRowIdx : t.Rows.Count;
-            int FirstCopyRowIndex = ParentEndRowIdx > 0 ? Convert.ToInt32(t.Rows[ParentEndRowIdx]["RowIndex"]) : _RowIndex;
+            int FirstCopyIdx = ParentEndRowIdx > 0 ? ParentEndRowIdx : _TagsTable.Rows.Count;
+            int FirstCopyRowIndex = ParentEndRowIdx > 0 ? Convert.ToInt32(_TagsTable.Rows[ParentEndRowIdx]["RowIndex"]) : _RowIndex;
             for (int i = 0; i < foundRows.Count; i++)
             {
-                newRow = t.NewRow();
+                newRow = _TagsTable.NewRow();
                 newRow.ItemArray = foundRows[i].ItemArray.Clone() as object[];
                 if (ParentEndRowIdx > 0)
-                    t.Rows.InsertAt(newRow, ParentEndRowIdx + i);
-                else t.Rows.Add(newRow);
+                    _TagsTable.Rows.InsertAt(newRow, ParentEndRowIdx + i);
+                else _TagsTable.Rows.Add(newRow);
             }
 
             // The copies take the row indexes from the place they are put in; the rows after them move on.
             SetOneColumnReadOnlyState("RowIndex", false);
-            for (int i = FirstCopyIdx; i < t.Rows.Count; i++)
+            for (int i = FirstCopyIdx; i < _TagsTable.Rows.Count; i++)
             {
                 if (i < FirstCopyIdx + foundRows.Count)
-                    t.Rows[i]["RowIndex"] = FirstCopyRowIndex + i - FirstCopyIdx;
+                    _TagsTable.Rows[i]["RowIndex"] = FirstCopyRowIndex + i - FirstCopyIdx;
                 else
-                    t.Rows[i]["RowIndex"] = Convert.ToInt32(t.Rows[i]["RowIndex"]) + foundRows.Count;
+                    _TagsTable.Rows[i]["RowIndex"] = Convert.ToInt32(_TagsTable.Rows[i]["RowIndex"]) + foundRows.Count;
             }
             SetOneColumnReadOnlyState("RowIndex", true);
             _RowIndex += foundRows.Count;
-            t.AcceptChanges();
+            _TagsTable.AcceptChanges();
         }
 
         /// <summary>
@@ -352,14 +352,14 @@ namespace DICOMViewerDAL
         {
             int PrntRwIdx = FindRowInFullTable(OrigRowIndex);
 
-            int NumPrntSpaces = t.Rows[PrntRwIdx]["Tag enum"].ToString().Count(c => c == '>');
-            if (t.Rows[PrntRwIdx]["VR"].ToString() == "SQ")
+            int NumPrntSpaces = _TagsTable.Rows[PrntRwIdx]["Tag enum"].ToString().Count(c => c == '>');
+            if (_TagsTable.Rows[PrntRwIdx]["VR"].ToString() == "SQ")
             {
-                for (int r = PrntRwIdx + 1; r < t.Rows.Count; r++)
+                for (int r = PrntRwIdx + 1; r < _TagsTable.Rows.Count; r++)
                 {
-                    if (t.Rows[r].RowState != DataRowState.Deleted)
+                    if (_TagsTable.Rows[r].RowState != DataRowState.Deleted)
                     {
-                        int NumChildSpaces = t.Rows[r]["Tag enum"].ToString().Count(c => c == '>');
+                        int NumChildSpaces = _TagsTable.Rows[r]["Tag enum"].ToString().Count(c => c == '>');
                         if (NumChildSpaces <= NumPrntSpaces)
                         {
                             break;
@@ -367,8 +367,8 @@ namespace DICOMViewerDAL
                         // A nested sequence's own rows are deeper as well, so this loop deletes
                         // them too. A row added since the last AcceptChanges leaves the table when
                         // deleted, so the next row moves up to position r and is visited next.
-                        bool RowAdded = t.Rows[r].RowState == DataRowState.Added;
-                        t.Rows[r].Delete();
+                        bool RowAdded = _TagsTable.Rows[r].RowState == DataRowState.Added;
+                        _TagsTable.Rows[r].Delete();
                         if (RowAdded)
                             r--;
                     }
@@ -377,12 +377,12 @@ namespace DICOMViewerDAL
 
             _TagDeleted = true;
 
-            DeleteFromDICOM(t.Rows[PrntRwIdx]);
-            t.Rows[PrntRwIdx].Delete();
+            DeleteFromDICOM(_TagsTable.Rows[PrntRwIdx]);
+            _TagsTable.Rows[PrntRwIdx].Delete();
 
             if (Accept)
-                t.AcceptChanges();
-            _RowIndex = t.Rows.Count;
+                _TagsTable.AcceptChanges();
+            _RowIndex = _TagsTable.Rows.Count;
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace DICOMViewerDAL
                 int ParentRow = FindParentSequence(Convert.ToInt32(rowToDelete["RowIndex"]));
                 if (ParentRow != -1)
                 {
-                    DeleteFromDICOM(t.Rows[ParentRow]);
+                    DeleteFromDICOM(_TagsTable.Rows[ParentRow]);
                 }
             }
             else
@@ -415,11 +415,11 @@ namespace DICOMViewerDAL
         {
             for (int i = fromRowIndex - 1; i >= 0; i--)
             {
-                if (t.Rows[i]["VR"].ToString() == "SQ")
+                if (_TagsTable.Rows[i]["VR"].ToString() == "SQ")
                 {
-                    if (t.Rows[i]["Tag enum"].ToString().Contains(">"))
+                    if (_TagsTable.Rows[i]["Tag enum"].ToString().Contains(">"))
                     {
-                        return FindParentSequence(Convert.ToInt32(t.Rows[i]["RowIndex"]));
+                        return FindParentSequence(Convert.ToInt32(_TagsTable.Rows[i]["RowIndex"]));
                     }
                     return i;
                 }
@@ -470,7 +470,7 @@ namespace DICOMViewerDAL
             
             _TagDeleted = false;
             _RowIndex = 0;
-            t.Rows.Clear();
+            _TagsTable.Rows.Clear();
             
             SetOneColumnReadOnlyState("Tag name", false); // To write new
 
@@ -487,7 +487,7 @@ namespace DICOMViewerDAL
             if (_EmptyFile)
                 origObj = new DCXOBJClass();
 
-            t.AcceptChanges();
+            _TagsTable.AcceptChanges();
             SetOneColumnReadOnlyState("Tag name", true);
         }
 
@@ -504,7 +504,7 @@ namespace DICOMViewerDAL
 
             try
             {
-                foreach (DataRow r in t.Rows)
+                foreach (DataRow r in _TagsTable.Rows)
                 {
                     rIndx++;
                     if (r.RowState == DataRowState.Deleted)
@@ -552,15 +552,15 @@ namespace DICOMViewerDAL
         private void InsertSequenceToDICOM(DCXOBJ obj, int rowIndx, int Level, bool UseUnicode)
         {
             DCXOBJIterator objIt = new DCXOBJIteratorClass();
-            var origTag = GetTagFromRow(t.Rows[rowIndx]);
+            var origTag = GetTagFromRow(_TagsTable.Rows[rowIndx]);
             DCXOBJ newObj = new DCXOBJClass();
             int LastCmp = 1;
-            for (int i = rowIndx + 1; i < t.Rows.Count; i++)
+            for (int i = rowIndx + 1; i < _TagsTable.Rows.Count; i++)
             {
-                if (t.Rows[i].RowState == DataRowState.Deleted)
+                if (_TagsTable.Rows[i].RowState == DataRowState.Deleted)
                     continue;
 
-                int NumPrntSpaces = t.Rows[i]["Tag enum"].ToString().Count(c => c == '>');
+                int NumPrntSpaces = _TagsTable.Rows[i]["Tag enum"].ToString().Count(c => c == '>');
                 if (NumPrntSpaces <= Level)
                 {
                     break;
@@ -571,8 +571,8 @@ namespace DICOMViewerDAL
                     continue;
                 }
 
-                var idx = t.Rows[i]["Tag enum"].ToString().LastIndexOf(">");
-                var fromA = t.Rows[i]["Tag enum"].ToString().Substring(0, idx);
+                var idx = _TagsTable.Rows[i]["Tag enum"].ToString().LastIndexOf(">");
+                var fromA = _TagsTable.Rows[i]["Tag enum"].ToString().Substring(0, idx);
                 idx = fromA.LastIndexOf(">");
                 if (idx >= 0)
                     fromA = fromA.Substring(idx + 1).Trim();
@@ -587,12 +587,12 @@ namespace DICOMViewerDAL
 
                 // A nested sequence goes into the item it belongs to, found just above; its own
                 // rows are deeper and skipped here.
-                if (t.Rows[i]["VR"].ToString() == "SQ")
+                if (_TagsTable.Rows[i]["VR"].ToString() == "SQ")
                 {
                     InsertSequenceToDICOM(newObj, i, Level + 1, UseUnicode);
                     continue;
                 }
-                DICOMCommon.DCXFunctions.InsertElement(newObj, (DICOM_TAGS_ENUM)GetTagFromRow(t.Rows[i]), UseUnicode, t.Rows[i]["Value"].ToString());
+                DICOMCommon.DCXFunctions.InsertElement(newObj, (DICOM_TAGS_ENUM)GetTagFromRow(_TagsTable.Rows[i]), UseUnicode, _TagsTable.Rows[i]["Value"].ToString());
             }
 
             objIt.Insert(newObj);
@@ -639,7 +639,7 @@ namespace DICOMViewerDAL
                 try
                 {
                     tmpElt = eltIt.Get();
-                    DataRow row = t.NewRow();
+                    DataRow row = _TagsTable.NewRow();
 
                     row["MetaInfo"] = MetaInfo;
                     _EmptyFile = MetaInfo;
@@ -668,7 +668,7 @@ namespace DICOMViewerDAL
                     // Sequence
                     if (tmpElt.ValueRepresentation == VR_CODE.VR_CODE_SQ)
                     {
-                        t.Rows.Add(row);
+                        _TagsTable.Rows.Add(row);
                         long NumOfItems = 0;
                         object ValueObj = tmpElt.Value;
                         // Get its iterator
@@ -688,7 +688,7 @@ namespace DICOMViewerDAL
                         row["Value"] = DICOMCommon.DCXFunctions.GetValueWithEncodingIfNeed(tmpElt, UseUnicode);
                         
                         // Insert it in the table
-                        t.Rows.Add(row);
+                        _TagsTable.Rows.Add(row);
                     }
                 }
                 catch (Exception ex)
