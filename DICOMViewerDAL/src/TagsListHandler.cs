@@ -165,8 +165,8 @@ namespace DICOMViewerDAL
             BlankTag.Init(TagEnum);
             DataRow newRow = _TagsTable.NewRow();
 
-            string GetHex = BlankTag.Tag.ToString("X8");
-            newRow["Tag enum"] = "(" + GetHex.Substring(0, 4) + "," + GetHex.Substring(4, 4) + ")";
+            string HexTag = BlankTag.Tag.ToString("X8");
+            newRow["Tag enum"] = "(" + HexTag.Substring(0, 4) + "," + HexTag.Substring(4, 4) + ")";
             newRow["Tag name"] = ((DICOM_TAGS_ENUM)BlankTag.Tag).ToString();
             newRow["Value"] = "";
             newRow["Length"] = BlankTag.Length.ToString();
@@ -554,7 +554,7 @@ namespace DICOMViewerDAL
             DCXOBJIterator objIt = new DCXOBJIteratorClass();
             var origTag = GetTagFromRow(_TagsTable.Rows[rowIndx]);
             DCXOBJ newObj = new DCXOBJClass();
-            int LastCmp = 1;
+            int currentItemNumber = 1;
             for (int i = rowIndx + 1; i < _TagsTable.Rows.Count; i++)
             {
                 if (_TagsTable.Rows[i].RowState == DataRowState.Deleted)
@@ -572,17 +572,17 @@ namespace DICOMViewerDAL
                 }
 
                 var idx = _TagsTable.Rows[i]["Tag enum"].ToString().LastIndexOf(">");
-                var fromA = _TagsTable.Rows[i]["Tag enum"].ToString().Substring(0, idx);
-                idx = fromA.LastIndexOf(">");
+                var itemNumberText = _TagsTable.Rows[i]["Tag enum"].ToString().Substring(0, idx);
+                idx = itemNumberText.LastIndexOf(">");
                 if (idx >= 0)
-                    fromA = fromA.Substring(idx + 1).Trim();
+                    itemNumberText = itemNumberText.Substring(idx + 1).Trim();
 
-                var ival = Convert.ToInt32(fromA);
-                if (ival != LastCmp)
+                var itemNumber = Convert.ToInt32(itemNumberText);
+                if (itemNumber != currentItemNumber)
                 {
                     objIt.Insert(newObj);
                     newObj = new DCXOBJClass();
-                    LastCmp = ival;
+                    currentItemNumber = itemNumber;
                 }
 
                 // A nested sequence goes into the item it belongs to, found just above; its own
