@@ -1328,28 +1328,28 @@ namespace DICOMViewerDAL
                  if ((SopClassUIDElem.Value).ToString() == "1.2.840.10008.5.1.4.1.1.104.1") //Encapsulated PDF Storage
                 {
                     DCXELM MimeTypeOfEncPDF = ObjImg.getElementByTag((int)DICOM_TAGS_ENUM.MIMETypeOfEncapsulatedDocument);
-                    string parm = (MimeTypeOfEncPDF.Value).ToString(); //MIME
+                    string mimeType = (MimeTypeOfEncPDF.Value).ToString(); //MIME
                     // For a MIME value of "application/pdf", the key is MIME\Database\Content
                     // Type\application/pdf under HKEY_CLASSES_ROOT. If its Extension value is
                     // ".pdf", the check below matches.
-                    string MIME_DB_Step1 = String.Format(@"MIME\Database\Content Type\{0}", parm); //access the registry with special "paths"
+                    string MIME_DB_KeyPath = String.Format(@"MIME\Database\Content Type\{0}", mimeType); //access the registry with special "paths"
 
 
-                    string s;
-                    if (!MimeTypeToExtension.TryGetValue(MIME_DB_Step1, out s))
+                    string extension;
+                    if (!MimeTypeToExtension.TryGetValue(MIME_DB_KeyPath, out extension))
                     {
-                        var MIME_DB = Registry.ClassesRoot.OpenSubKey(MIME_DB_Step1, false); // get a special "registry key"
+                        var MIME_DB = Registry.ClassesRoot.OpenSubKey(MIME_DB_KeyPath, false); // get a special "registry key"
 
                         // GetValue method is extended with "Extension" token value
                         object ext = MIME_DB != null ? MIME_DB.GetValue("Extension", null) : null;
                         // Without a MIME database in the registry (Linux), the PDF type is known by name.
-                        s = ext != null ? ext.ToString() : (parm == "application/pdf" ? ".pdf" : string.Empty);
+                        extension = ext != null ? ext.ToString() : (mimeType == "application/pdf" ? ".pdf" : string.Empty);
 
-                        MimeTypeToExtension[MIME_DB_Step1] = s;
+                        MimeTypeToExtension[MIME_DB_KeyPath] = extension;
                     }
 
 
-                    if (s.ToUpper().Contains("PDF")) //extension from .GetValue method
+                    if (extension.ToUpper().Contains("PDF")) //extension from .GetValue method
                     {
                         return true;
                     }
