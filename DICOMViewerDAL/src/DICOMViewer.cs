@@ -17,11 +17,11 @@ namespace DICOMViewerDAL
         public string SOPInstanceUID;
         public string FrameNumber;
 
-        public GSPSInfo(string filePath, string seriesUID, string sOPInstanceUID, string frameNumber)
+        public GSPSInfo(string filePath, string seriesUID, string sopInstanceUID, string frameNumber)
         {
             this.FilePath = filePath;
             this.SeriesUID = seriesUID;
-            this.SOPInstanceUID = sOPInstanceUID;
+            this.SOPInstanceUID = sopInstanceUID;
             this.FrameNumber = frameNumber;
         }
     };
