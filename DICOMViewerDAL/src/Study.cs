@@ -107,19 +107,19 @@ namespace DICOMViewerDAL
                         bool foundSNum = false;
                         while (!m_Iter.AtEnd())
                         {
-                            element = (DCXELM)m_Iter.Get();
+                            element = m_Iter.Get();
                             if (element.ValueRepresentation == VR_CODE.VR_CODE_SQ)
                             {
                                 m_Iter.Next();
                                 continue;
                             }
 
-                            if (element.Tag == 0x0020000E)
+                            if (element.Tag == (int)DICOM_TAGS_ENUM.SeriesInstanceUID)
                             {
                                 retVal = element.Value.ToString();
                                 foundReference = true;
                             }
-                            if (element.Tag == 0x00200011)
+                            if (element.Tag == (int)DICOM_TAGS_ENUM.SeriesNumber)
                             {
                                 SeriesNum = element.Value.ToString();
                                 foundSNum = true;
@@ -139,19 +139,19 @@ namespace DICOMViewerDAL
             return retVal;
         }
 
-        public string SaveMeasurementsAsPresentationModule(string savePath, bool NeedToBuildFileName, bool UseInicode)
+        public string SaveMeasurementsAsPresentationModule(string savePath, bool NeedToBuildFileName, bool UseUnicode)
         {
             string origFullFileName = _DAL.OpenedFolder;
-            DICOMPresentationModule newPresentation = new DICOMPresentationModule(UseInicode);
+            DICOMPresentationModule newPresentation = new DICOMPresentationModule(UseUnicode);
 
             float maxX = 0;
             float maxY = 0;
             foreach (ImageFile item in this.GetImages())
             {
                 if (item.Columns > maxX)
-                    maxX = (float)item.Columns;
+                    maxX = item.Columns;
                 if (item.Rows > maxY)
-                    maxY = (float)item.Rows;
+                    maxY = item.Rows;
             }
             newPresentation.AddDisplaydArea(new PointF(0, 0), new PointF(maxX, maxY));
 
@@ -188,7 +188,7 @@ namespace DICOMViewerDAL
                 }
             }
             if (NeedToBuildFileName)
-                writeToFileName = Path.Combine(writeToFileName, "GSPS_" + DICOMCommon.DCXFunctions.GetElementValueAsString(toSave, 0x00080018, false) + ".dcm");
+                writeToFileName = Path.Combine(writeToFileName, "GSPS_" + DICOMCommon.DCXFunctions.GetElementValueAsString(toSave, (int)DICOM_TAGS_ENUM.SOPInstanceUID, false) + ".dcm");
             toSave.saveFile(writeToFileName);
             if (Marshal.IsComObject(toSave)) Marshal.ReleaseComObject(toSave);
             return writeToFileName;
