@@ -6,11 +6,6 @@ namespace DICOMCommon
 {
     public class BaseMedia : IDicomizable
     {
-        internal const int SeriesInstanceUIDTag = 0x0020000E;
-        internal const int SOPInstanceUIDTag = 0x00080018;
-        internal const int SOPClassUIDTag = 0x00080016;
-        private const int ImageCommentsTag = 0x00204000;
-
         protected MediaTypes _Type;
         protected bool _Converted = false;
         protected string _Comment;
@@ -38,12 +33,12 @@ namespace DICOMCommon
 
         public virtual void ToDICOM(DCXOBJ output)
         {
-            this.SeriesInstanceUID  = DCXFunctions.GetElementValueAsString(output, SeriesInstanceUIDTag, false);
-            this.SOPInstanceUID = DCXFunctions.GetElementValueAsString(output, SOPInstanceUIDTag, false);
-            this.SOPClassUID = DCXFunctions.GetElementValueAsString(output, SOPClassUIDTag, false);
+            this.SeriesInstanceUID  = DCXFunctions.GetElementValueAsString(output, (int)DICOM_TAGS_ENUM.SeriesInstanceUID, false);
+            this.SOPInstanceUID = DCXFunctions.GetElementValueAsString(output, (int)DICOM_TAGS_ENUM.SOPInstanceUID, false);
+            this.SOPClassUID = DCXFunctions.GetElementValueAsString(output, (int)DICOM_TAGS_ENUM.SOPClassUID, false);
 
             if ((_Comment != null) && (_Comment.Trim() != this.DefaultComment))
-                DCXFunctions.InsertElement(output, (DICOM_TAGS_ENUM)ImageCommentsTag, this._UseUnicode, this._Comment);
+                DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.ImageComments, this._UseUnicode, this._Comment);
         }
 
         public virtual DCXOBJ CreateOutputDICOM()

@@ -92,7 +92,7 @@ namespace DICOMCommon
         {
 
             // Z-Location
-            DCXELM el = obj.GetElement(0x200032);
+            DCXELM el = obj.GetElement((int)DICOM_TAGS_ENUM.ImagePositionPatient);
             String[] vals = el.Value.ToString().Split('\\');
             double val = 0;
             double.TryParse(vals[vals.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out val);
@@ -184,7 +184,7 @@ namespace DICOMCommon
                     }
                     catch (Exception)
                     {
-                        dcmObj.getElementByTag(0x80016);
+                        dcmObj.getElementByTag((int)DICOM_TAGS_ENUM.SOPClassUID);
                     }
 
                     currBin = GetInfoFromDICOMObject(dcmObj);

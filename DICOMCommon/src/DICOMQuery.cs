@@ -127,51 +127,51 @@ namespace DICOMCommon
 
         public DicomQueryEntry(DCXOBJ study)
         {
-            bool use192 = (DCXFunctions.GetElementValueAsString(study, 0x00080005, false).Contains("192"));
+            bool use192 = (DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192"));
 
-            PatientID = DCXFunctions.GetElementValueAsString(study, 0x00100020, use192); // PatientID
+            PatientID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientID, use192);
             if (PatientID == "<null>")
                 PatientID = string.Empty;
-            PatientName = DCXFunctions.GetElementValueAsString(study, 0x00100010, use192); // PatientName
-            PatientBirthDate = DCXFunctions.GetElementValueAsString(study, 0x00100030, false); // PatientBirthDate
-            PatientSex = DCXFunctions.GetElementValueAsString(study, 0x00100040, false); // PatientSex
-            AccessionNumber = DCXFunctions.GetElementValueAsString(study, 0x00080050, false); // AccessionNumber
-            ModalitiesInStudy = DCXFunctions.GetElementValueAsString(study, 0x00080061, false); // ModalitiesInStudy
+            PatientName = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientName, use192);
+            PatientBirthDate = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientBirthDate, false);
+            PatientSex = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.PatientSex, false);
+            AccessionNumber = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.AccessionNumber, false);
+            ModalitiesInStudy = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.ModalitiesInStudy, false);
             ModalitiesInStudy = ModalitiesInStudy.Replace(" ", "");
             if (ModalitiesInStudy.Length > 0)
             {
                 if (ModalitiesInStudy.Substring(ModalitiesInStudy.Length - 1, 1) == "\\")
                     ModalitiesInStudy = ModalitiesInStudy.Substring(0, ModalitiesInStudy.Length - 1);
             }
-            StudyUID = DCXFunctions.GetElementValueAsString(study, 0x0020000D, false); // StudyInstanceUID
-            StudyDescription = DCXFunctions.GetElementValueAsString(study, 0x00081030, use192); // StudyDescription
-            ReferringPhysiciansName = DCXFunctions.GetElementValueAsString(study, 0x00080090, use192); // ReferringPhysicianName
-            NumberOfStudyRelatedSeries = DCXFunctions.GetElementValueAsString(study, 0x00201206, false); // NumberOfStudyRelatedSeries
+            StudyUID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.StudyInstanceUID, false);
+            StudyDescription = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.StudyDescription, use192);
+            ReferringPhysiciansName = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.ReferringPhysicianName, use192);
+            NumberOfStudyRelatedSeries = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.NumberOfStudyRelatedSeries, false);
             if (NumberOfStudyRelatedSeries == "")
                 NumberOfStudyRelatedSeries = "1";
-            NumberOfStudyRelatedInstances = DCXFunctions.GetElementValueAsString(study, 0x00201208, false); // NumberOfStudyRelatedInstances
-            StudyID = DCXFunctions.GetElementValueAsString(study, 0x00200010, false); // StudyID
-            StudyDate = DCXFunctions.GetElementValueAsString(study, 0x00080020, false); // StudyDate
-            StudyTime = DCXFunctions.GetElementValueAsString(study, 0x00080030, false); // StudyTime
+            NumberOfStudyRelatedInstances = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.NumberOfStudyRelatedInstances, false);
+            StudyID = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.StudyID, false);
+            StudyDate = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.StudyDate, false);
+            StudyTime = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.StudyTime, false);
         }
 
         public static DCXOBJ CreateQueryObject()
         {
             DCXOBJ retObject = new DCXOBJClass();
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00100020, false, ""); // PatientID
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00100010, false, ""); // PatientName
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00100030, false, ""); // PatientBirthDate
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00100040, false, ""); // PatientSex
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080050, false, ""); // AccessionNumber
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080061, false, ""); // ModalitiesInStudy
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x0020000D, false, ""); // StudyInstanceUID
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00081030, false, ""); // StudyDescription
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080090, false, ""); // ReferringPhysicianName
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00201206, false, ""); // NumberOfStudyRelatedSeries
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00201208, false, ""); // NumberOfStudyRelatedInstances
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00200010, false, ""); // StudyID
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080020, false, ""); // StudyDate
-            DCXFunctions.InsertElement(retObject, (DICOM_TAGS_ENUM)0x00080030, false, ""); // StudyTime
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.PatientID, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.PatientName, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.PatientBirthDate, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.PatientSex, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.AccessionNumber, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.ModalitiesInStudy, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.StudyInstanceUID, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.StudyDescription, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.ReferringPhysicianName, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.NumberOfStudyRelatedSeries, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.NumberOfStudyRelatedInstances, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.StudyID, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.StudyDate, false, "");
+            DCXFunctions.InsertElement(retObject, DICOM_TAGS_ENUM.StudyTime, false, "");
             return retObject;
         }
         #endregion
@@ -301,37 +301,37 @@ namespace DICOMCommon
         {
             DCXOBJ studyobj = DicomQueryEntry.CreateQueryObject();
             if (_UseUnicode)
-                DCXFunctions.InsertElement(studyobj, (DICOM_TAGS_ENUM)0x00080005, false, "ISO_IR 192");
+                DCXFunctions.InsertElement(studyobj, DICOM_TAGS_ENUM.SpecificCharacterSet, false, "ISO_IR 192");
             else
-                DCXFunctions.InsertElement(studyobj, (DICOM_TAGS_ENUM)0x00080005, false, "ISO_IR 100");
+                DCXFunctions.InsertElement(studyobj, DICOM_TAGS_ENUM.SpecificCharacterSet, false, "ISO_IR 100");
 
             DCXELM toInsert = new DCXELMClass();
 
-            toInsert.Init(0x00080052); // QueryRetrieveLevel
+            toInsert.Init((int)DICOM_TAGS_ENUM.QueryRetrieveLevel);
             toInsert.Value = "STUDY";
             studyobj.insertElement(toInsert);
 
-            toInsert.Init(0x00100010); // PatientName
+            toInsert.Init((int)DICOM_TAGS_ENUM.PatientName);
             DCXFunctions.SetElementStringValue(toInsert, _UseUnicode, PatientName);
             studyobj.insertElement(toInsert);
 
-            toInsert.Init(0x00100020); // PatientID
+            toInsert.Init((int)DICOM_TAGS_ENUM.PatientID);
             DCXFunctions.SetElementStringValue(toInsert, _UseUnicode, PatientID);
             studyobj.insertElement(toInsert);
 
-            toInsert.Init(0x00100040); // PatientSex
+            toInsert.Init((int)DICOM_TAGS_ENUM.PatientSex);
             toInsert.Value = PatientSex;
             studyobj.insertElement(toInsert);
 
-            toInsert.Init(0x00080050); // AccessionNumber
+            toInsert.Init((int)DICOM_TAGS_ENUM.AccessionNumber);
             toInsert.Value = AccessionNumber;
             studyobj.insertElement(toInsert);
 
-            toInsert.Init(0x00080020); // StudyDate
+            toInsert.Init((int)DICOM_TAGS_ENUM.StudyDate);
             toInsert.Value = StudyDate;
             studyobj.insertElement(toInsert);
 
-            toInsert.Init(0x00100030); // PatientBirthDate
+            toInsert.Init((int)DICOM_TAGS_ENUM.PatientBirthDate);
             toInsert.Value = BirthDate;
             studyobj.insertElement(toInsert);
 

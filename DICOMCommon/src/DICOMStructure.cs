@@ -105,7 +105,7 @@ namespace DICOMCommon
                 LoadFromIterator(it0, doc, elDoc, ForEdit, true, true);
             }
             DCXELMIterator it = obj.iterator();
-            bool UseUnicode  = DCXFunctions.GetElementValueAsString(obj, 524293, false).Contains("192");
+            bool UseUnicode  = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
             // The flag is stored on the root so that SaveStructure can read it back and encode
             // strings the same way.
             XmlAttribute attr = doc.CreateAttribute("UseUnicode");
@@ -301,7 +301,7 @@ namespace DICOMCommon
                         value = el.Value != null ? el.Value.ToString() : "";
                         // Meta elements and the two excluded tags never get side files, and
                         // SaveStructure leaves those two tags in place instead of rewriting them.
-                        if (!IsMeta && el.Tag != 0x7FE00010 && el.Tag != 0x00420011)
+                        if (!IsMeta && el.Tag != (int)DICOM_TAGS_ENUM.PixelData && el.Tag != (int)DICOM_TAGS_ENUM.EncapsulatedDocument)
                         {
                             if (el.ValueRepresentation == VR_CODE.VR_CODE_OW ||
                             el.ValueRepresentation == VR_CODE.VR_CODE_OB)
@@ -410,7 +410,7 @@ namespace DICOMCommon
             for (; !elIt.AtEnd(); elIt.Next())
             {
                 el = elIt.Get();
-                if (el.Tag != 0x7FE00010 && el.Tag != 0x00420011)
+                if (el.Tag != (int)DICOM_TAGS_ENUM.PixelData && el.Tag != (int)DICOM_TAGS_ENUM.EncapsulatedDocument)
                     obj.RemoveElement(el.Tag);
             }
 
@@ -424,7 +424,7 @@ namespace DICOMCommon
                     tag = Convert.ToInt32(GetAttributeText(nd, "Tag"));
                     // The two excluded tags kept their original values when the other elements
                     // were removed, so inserting them again is skipped.
-                    if (tag != 0x7FE00010 && tag != 0x00420011)
+                    if (tag != (int)DICOM_TAGS_ENUM.PixelData && tag != (int)DICOM_TAGS_ENUM.EncapsulatedDocument)
                     {
                         InsertElement(obj, nd, UseUnicode);
                     }

@@ -138,10 +138,10 @@ namespace DICOMCommon
 
                         if (dcxobj.FileMetaInfoExists)
                         {
-                            // The element is read by its numeric tag, and its text is upper-cased
+                            // The File-set ID is read and its text is upper-cased
                             // so the marker match ignores case. Any library error is swallowed and
                             // leaves ViewerOnly false.
-                            var element = dcxobj.GetElement(0x00041130);
+                            var element = dcxobj.GetElement((int)minoVel.DICOM_TAGS_ENUM.FileSetID);
                             if (element != null && element.Value != null)
                             {
                                 if (element.Value.ToString().ToUpper().Contains("MODALIZERPLUS"))

@@ -4,11 +4,8 @@ namespace DICOMCommon
 {
     public class MPPSRelationshipModule : RelationshipModule
     {
-        private const int PerformedSeriesSequenceTag = 0x00400340;
-        private const int PerformedProcedureStepStatusTag = 0x00400252;
-
         public MPPSRelationshipModule()
-            : base((DICOM_TAGS_ENUM)PerformedSeriesSequenceTag)
+            : base(DICOM_TAGS_ENUM.PerformedSeriesSequence)
         {
         }
 
@@ -24,7 +21,7 @@ namespace DICOMCommon
 
         protected override void InsertAdditionalModuleLevelTags(DCXOBJ output)
         {
-            DCXFunctions.InsertElement(output, (DICOM_TAGS_ENUM)PerformedProcedureStepStatusTag, false, "COMPLETED");
+            DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.PerformedProcedureStepStatus, false, "COMPLETED");
             MPPS.InsertCommonValuesForNSetPPS(output);
         }
     }

@@ -6,8 +6,6 @@ namespace DICOMCommon
 {
     public class MediaSeries : IDicomizable
     {
-        private const UID_TYPE SeriesInstanceUIDType = (UID_TYPE)2;
-
         private string _SeriesOutputPath;
         private string _SeriesInstanceUID;
         private string _SeriesNumber;
@@ -32,7 +30,7 @@ namespace DICOMCommon
         {
             IDCXUID uid = new DCXUIDClass();
 
-            _SeriesInstanceUID =  uid.CreateUID(SeriesInstanceUIDType);
+            _SeriesInstanceUID =  uid.CreateUID(UID_TYPE.UID_TYPE_SERIES);
             _SeriesNumber = pSeriesNumber.ToString();
             _MediaList = new List<BaseMedia>();
             _SeriesOutputPath = studyPath;

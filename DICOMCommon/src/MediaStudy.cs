@@ -8,8 +8,6 @@ namespace DICOMCommon
 {   
     public class MediaStudy
     {
-        private const int ModalityTag = 0x00080060;
-
         private ProcedureInfo _ProcedureInfo;
 
         private ConversionParameters _parameters;
@@ -155,7 +153,7 @@ namespace DICOMCommon
                     
                     if ((eachMedia is TextReportMedia) && (((eachMedia as TextReportMedia)).MyFormat == ReportFormat.SR))
                     {
-                        DCXFunctions.InsertElement(output, (DICOM_TAGS_ENUM)ModalityTag, false, "SR");
+                        DCXFunctions.InsertElement(output, DICOM_TAGS_ENUM.Modality, false, "SR");
                     }
 
                     if (eachSeries == this._ImagesSeries)
@@ -174,9 +172,9 @@ namespace DICOMCommon
 
                     if (isMultiframe)
                     {
-                        eachMedia.SeriesInstanceUID = DCXFunctions.GetElementValueAsString(output, BaseMedia.SeriesInstanceUIDTag, false);
-                        eachMedia.SOPInstanceUID = DCXFunctions.GetElementValueAsString(output, BaseMedia.SOPInstanceUIDTag, false);
-                        eachMedia.SOPClassUID = DCXFunctions.GetElementValueAsString(output, BaseMedia.SOPClassUIDTag, false);
+                        eachMedia.SeriesInstanceUID = DCXFunctions.GetElementValueAsString(output, (int)DICOM_TAGS_ENUM.SeriesInstanceUID, false);
+                        eachMedia.SOPInstanceUID = DCXFunctions.GetElementValueAsString(output, (int)DICOM_TAGS_ENUM.SOPInstanceUID, false);
+                        eachMedia.SOPClassUID = DCXFunctions.GetElementValueAsString(output, (int)DICOM_TAGS_ENUM.SOPClassUID, false);
                     }
                     else
                         eachMedia.ToDICOM(output);                    

@@ -4,9 +4,6 @@ namespace DICOMCommon
 {
     public class VideoMedia : FileMedia
     {
-        private const VIDEO_FORMAT Mpeg2EncapsulatedFormat = (VIDEO_FORMAT)1;
-        private const VIDEO_FORMAT Mpeg4EncapsulatedFormat = (VIDEO_FORMAT)3;
-
         private ENCAPSULATED_VIDEO_PROPS _VIDEO_PROPS;
 
         public ENCAPSULATED_VIDEO_PROPS VIDEO_PROPS { get { return _VIDEO_PROPS; } set { _VIDEO_PROPS = value; } }
@@ -32,7 +29,7 @@ namespace DICOMCommon
             _VIDEO_PROPS.NumberOfFrames = pNumberOfFrames;
             _VIDEO_PROPS.PixelAspectRatioX = pPixelAspectRatioX;
             _VIDEO_PROPS.PixelAspectRatioY = pPixelAspectRatioY;
-            _VIDEO_PROPS.VideoFormat = (pVideoFormat == VideoFormat.MPEG2 ? Mpeg2EncapsulatedFormat : Mpeg4EncapsulatedFormat);
+            _VIDEO_PROPS.VideoFormat = (pVideoFormat == VideoFormat.MPEG2 ? VIDEO_FORMAT.MPEG2_AT_MAIN_LEVEL : VIDEO_FORMAT.MPEG4);
             _VIDEO_PROPS.width = pWidth;
         }
     }
