@@ -115,10 +115,10 @@ namespace DICOMCommon
         /// <param name="obj"></param>
         private static void SetAllReferencedValues(minoVel.DCXOBJ obj)
         {
-            SetSingleReferencedUID(obj, (minoVel.DICOM_TAGS_ENUM)0x00200052);
-            SetSingleReferencedUID(obj, (minoVel.DICOM_TAGS_ENUM)0x30060024);
-            SetSingleReferencedUID(obj, (minoVel.DICOM_TAGS_ENUM)0x00200200);
-            SetSingleReferencedUID(obj, (minoVel.DICOM_TAGS_ENUM)0x300600C2);            
+            SetSingleReferencedUID(obj, minoVel.DICOM_TAGS_ENUM.FrameOfReferenceUID);
+            SetSingleReferencedUID(obj, minoVel.DICOM_TAGS_ENUM.ReferencedFrameOfReferenceUID);
+            SetSingleReferencedUID(obj, minoVel.DICOM_TAGS_ENUM.SynchronizationFrameOfReferenceUID);
+            SetSingleReferencedUID(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_RelatedFrameOfReferenceUID);            
         }
         /// <summary>
         /// Get the value of Tag after retrive main DICOM object
@@ -183,13 +183,13 @@ namespace DICOMCommon
                     else
                     {
                         //uid value
-                        if (tag == (minoVel.DICOM_TAGS_ENUM)0x0020000E)
+                        if (tag == minoVel.DICOM_TAGS_ENUM.SeriesInstanceUID)
                         {
                             el.Value = CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_SERIES, el.Value.ToString());
                         }
 
-                        if (tag == minoVel.DICOM_TAGS_ENUM.SOPInstanceUID || tag == (minoVel.DICOM_TAGS_ENUM)0x00081155
-                            || tag == (minoVel.DICOM_TAGS_ENUM)0x00041511)
+                        if (tag == minoVel.DICOM_TAGS_ENUM.SOPInstanceUID || tag == minoVel.DICOM_TAGS_ENUM.ReferencedSOPInstanceUID
+                            || tag == minoVel.DICOM_TAGS_ENUM.ReferencedSOPInstanceUIDInFile)
                         {
                             el.Value = CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, el.Value.ToString());
                         }
@@ -261,8 +261,8 @@ namespace DICOMCommon
         {            
             //keeping to adjust after anonymize
             string patientSex = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientSex);
-            string patientSize = GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101020);
-            string patientWeight = GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101030);
+            string patientSize = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientSize);
+            string patientWeight = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientWeight);
 
             //getting age
             string age = GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientAge);
@@ -303,8 +303,8 @@ namespace DICOMCommon
             SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientID, newPatId, false);
             
             //return to old value after anonymize
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101020, patientSize, false);
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00101030, patientWeight, false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientSize, patientSize, false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientWeight, patientWeight, false);
             SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PatientSex, patientSex, false);
             if (age != "NotValid")
             {
@@ -316,7 +316,7 @@ namespace DICOMCommon
             CreateDeIdentificationMethodCodeSequence(obj);
             
             //Study Instance UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0020000D, CreateOrFindUID((minoVel.UID_TYPE)1, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0020000D)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.StudyInstanceUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_STUDY, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.StudyInstanceUID)), false);
             
 
             //Series UID and SOP UID 
@@ -336,43 +336,43 @@ namespace DICOMCommon
         private static void SetAdditionalUIDsByStandard(minoVel.DCXOBJ obj)
         {
             // Set Value for CONCATENATION_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00209161, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00209161)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.ConcatenationUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.ConcatenationUID)), false);
             // Set Value for CONTEXT_GROUP_EXTENSION_CREATOR_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0008010D, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0008010D)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.ContextGroupExtensionCreatorUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.ContextGroupExtensionCreatorUID)), false);
             // Set Value for CREATOR_VERSION_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00089123, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00089123)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.CreatorVersionUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.CreatorVersionUID)), false);
             // Set Value for DEVICE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00181002, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00181002)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.DeviceUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.DeviceUID)), false);
             // Set Value for DIMENSION_ORGANIZATION_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00209164, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00209164)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.DimensionOrganizationUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.DimensionOrganizationUID)), false);
             // Set Value for DOSE_REFERENCE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x300A0013, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x300A0013)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.DoseReferenceUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.DoseReferenceUID)), false);
             // Set Value for FIDUCIAL_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0070031A, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0070031A)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.FiducialUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.FiducialUID)), false);
             // Set Value for INSTANCE_CREATOR_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00080014, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00080014)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.InstanceCreatorUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.InstanceCreatorUID)), false);
             // Set Value for IRRADIATION_EVENT_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00083010, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00083010)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.IrradiationEventUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.IrradiationEventUID)), false);
             // Set Value for LARGE_PALETTE_COLOR_LOOKUP_TABLE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00281214, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00281214)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_LargePaletteColorLookupTableUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_LargePaletteColorLookupTableUID)), false);
             // Set Value for PALETTE_COLOR_LOOKUP_TABLE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00281199, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00281199)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PaletteColorLookupTableUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.PaletteColorLookupTableUID)), false);
             // Set Value for REFERENCED_GENERAL_PURPOSE_SCHEDULED_PROCEDURE_STEP_TRANSACTION_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00404023, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00404023)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ReferencedGeneralPurposeScheduledProcedureStepTransactionUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ReferencedGeneralPurposeScheduledProcedureStepTransactionUID)), false);
             // Set Value for STORAGE_MEDIA_FILESET_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00880140, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00880140)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.StorageMediaFileSetUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.StorageMediaFileSetUID)), false);
             // Set Value for TEMPLATE_EXTENSION_CREATOR_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040DB0D, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040DB0D)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TemplateExtensionCreatorUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TemplateExtensionCreatorUID)), false);
             // Set Value for TEMPLATE_EXTENSION_ORGANIZATION_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040DB0C, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040DB0C)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TemplateExtensionOrganizationUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TemplateExtensionOrganizationUID)), false);
             // Set Value for TRANSACTION_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00081195, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00081195)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.TransactionUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.TransactionUID)), false);
             // Set Value for UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A124, CreateOrFindUID((minoVel.UID_TYPE)0, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A124)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.UID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_OTHER, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.UID)), false);
             // Set Value for REQUESTED_SOP_INSTANCE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00001001, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00001001)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RequestedSOPInstanceUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.RequestedSOPInstanceUID)), false);
             // Set Value for MEDIA_STORAGE_SOP_INSTANCE_UID
-            SetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00020003, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, GetTagValue(obj, (minoVel.DICOM_TAGS_ENUM)0x00020003)), false);
+            SetTagValue(obj, minoVel.DICOM_TAGS_ENUM.MediaStorageSOPInstanceUID, CreateOrFindUID(minoVel.UID_TYPE.UID_TYPE_INSTANCE, GetTagValue(obj, minoVel.DICOM_TAGS_ENUM.MediaStorageSOPInstanceUID)), false);
         }
 
         /// <summary>
@@ -382,7 +382,7 @@ namespace DICOMCommon
         private static void EmptyTagsByStandard(minoVel.DCXOBJ obj)
         {
             // 0008, 0080 - Institution Name
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080080);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.InstitutionName);
 
             // 0008, 0090 - Referring Physician Name
             SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianName);
@@ -394,10 +394,10 @@ namespace DICOMCommon
             SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianTelephoneNumbers);
 
             // 0008, 1010 - Station Name
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00081010);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StationName);
 
             // 0008, 1040 - Institutional Department Name
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00081040);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.InstitutionalDepartmentName);
 
             // 0008, 1048 - Physician(s) of Record
             SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.PhysiciansOfRecord);
@@ -412,42 +412,42 @@ namespace DICOMCommon
             SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.OperatorsName);
 
             // 0018, 1000 - Device Serial Number
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00181000);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.DeviceSerialNumber);
 
             // 0088, 0140 - Storage Media File-set UID
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00880140);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StorageMediaFileSetUID);
 
             // 0010, xxxx - all patient tags
             SetGroup0010TagsEmpty(obj);
 
             // 0008, 0014 - Instance Creator UID
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080014);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.InstanceCreatorUID);
             // 0008, 1030 - Study Description
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00081030);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StudyDescription);
             // 0008, 103E - Series Description
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x0008103E);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.SeriesDescription);
             // 0008, 2111 - Derivation Description
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00082111);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.DerivationDescription);
             // 0018, 1030 - Protocol Name
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00181030);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ProtocolName);
             // 0020, 0010 - Study ID
             SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StudyID);
             // 0070, 0084 - Content Creator's Name
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00700084);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ContentCreatorName);
             // 0008, 0023 - Content Date
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080023);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ContentDate);
             // 0008, 0033 - Content Time
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080033);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ContentTime);
             // 0018, 0010 - Contrast/Bolus Agent
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00180010);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.ContrastBolusAgent);
             // 0032, 1060 - Requested Procedure Description
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00321060);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.RequestedProcedureDescription);
             // 0018, 9516 - Start Acquisition DateTime
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00189516);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StartAcquisitionDateTime);
             // 0008, 0020 - Study Date
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080020);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StudyDate);
             // 0008, 0030 - Study Time
-            SetTagEmpty(obj, (minoVel.DICOM_TAGS_ENUM)0x00080030);
+            SetTagEmpty(obj, minoVel.DICOM_TAGS_ENUM.StudyTime);
         }
 
         /// <summary>
@@ -457,359 +457,359 @@ namespace DICOMCommon
         private static void RemoveTagsByStandard(minoVel.DCXOBJ obj)
         {
             // 0040, 0555 - Acquisition Context Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400555);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AcquisitionContextSequence);
             // 0008, 0022 - Acquisition Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080022);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AcquisitionDate);
             // 0008, 002A - Acquisition DateTime
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0008002A);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AcquisitionDateTime);
             // 0018, 9424 - Acquisition Protocol Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00189424);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AcquisitionProtocolDescription);
             // 0018, 1400 - Acquisition Device Processing Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00181400);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AcquisitionDeviceProcessingDescription);
             // 0040, 4035 - Actual Human Performers Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404035);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ActualHumanPerformersSequence);
             // 0010, 21B0 - Additional Patient History
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x001021B0);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdditionalPatientHistory);
             // 0038, 0010 - Admission ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380010);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdmissionID);
             // 0038, 0020 - Admitting Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380020);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdmittingDate);
             // 0008, 1084 - Admitting Diagnoses Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081084);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdmittingDiagnosesCodeSequence);
             // 0008, 1080 - Admitting Diagnoses Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081080);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdmittingDiagnosesDescription);
             // 0038, 0020 - Admitting Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380020);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdmittingDate);
             // 0038, 0021 - Admitting Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380021);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AdmittingTime);
             // 0000, 1000 - Affected SOP Instance UID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00001000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AffectedSOPInstanceUID);
             // 0010, 2110 - Allergies
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102110);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.Allergies);
             // 0040, A078 - Author Observer Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A078);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.AuthorObserverSequence);
             // 0010, 1081 - Branch of Service
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101081);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.BranchOfService);
             // 0018, 1007 - Cassette ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00181007);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.CassetteID);
             // 0040, 0280 - Comments on the Performed Procedure Step
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400280);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.CommentsOnThePerformedProcedureStep);
             // 0040, 3001 - Confidentiality Constraint on Patient Data Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00403001);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ConfidentialityConstraintOnPatientDataDescription);
             // 0070, 0086 - Content Creator's Identification Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00700086);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ContentCreatorIdentificationCodeSequence);
             // 0040, A730 - Content Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A730);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ContentSequence);
             // 0018, A003 - Contribution Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0018A003);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ContributionDescription);
             // 0010, 2150 - Country of Residence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102150);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.CountryOfResidence);
             // 0038, 0300 - Current Patient Location
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380300);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.CurrentPatientLocation);
             // 5000, 3000 - Curve Data
             RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x50003000);
             // 0008, 0025 - Curve Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080025);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_CurveDate);
             // 0008, 0035 - Curve Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080035);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_CurveTime);
             // 0040, A07C - Custodial Organization Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A07C);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.CustodialOrganizationSequence);
             // FFFC, FFFC - Data Set Trailing Padding
-            RemoveTags(obj, unchecked((minoVel.DICOM_TAGS_ENUM)0xFFFCFFFC));
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.DataSetTrailingPadding);
             // 0008, 2111 - Derivation Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00082111);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.DerivationDescription);
             // 0018, 700A - Detector ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0018700A);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.DetectorID);
             // 0400, 0100 - Digital Signature UID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x04000100);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.DigitalSignatureUID);
             // FFFA, FFFA - Digital Signatures Sequence
-            RemoveTags(obj, unchecked((minoVel.DICOM_TAGS_ENUM)0xFFFAFFFA));
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.DigitalSignaturesSequence);
             // 0038, 0040 - Discharge Diagnosis Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380040);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_DischargeDiagnosisDescription);
             // 4008, 011A - Distribution Address
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x4008011A);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_DistributionAddress);
             // 4008, 0119 - Distribution Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080119);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_DistributionName);
             // 0018, 9517 - End Acquisition DateTime
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00189517);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.EndAcquisitionDateTime);
             // 0010, 2160 - Ethnic Group
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102160);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.EthnicGroup);
             // 0040, 4011 - Expected Completion DateTime
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404011);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ExpectedCompletionDateTime);
             // 0040, 2017 - Filler Order Number/Imaging Service Request
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402017);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.FillerOrderNumberImagingServiceRequest);
             // 0020, 9158 - Frame Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00209158);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.FrameComments);
             // 0018, 1008 - Gantry ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00181008);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.GantryID);
             // 0018, 1005 - Generator ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00181005);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.GeneratorID);
             // 0040, 4037 - Human Performer's Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404037);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.HumanPerformerName);
             // 0040, 4036 - Human Performer's Organization
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404036);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.HumanPerformerOrganization);
             // 0088, 0200 - Icon Image Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00880200);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.IconImageSequence);
             // 0008, 4000 - Identifying Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00084000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_IdentifyingComments);
             // 0020, 4000 - Image Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00204000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ImageComments);
             // 0040, 2400 - Imaging Service Request Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402400);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ImagingServiceRequestComments);
             // 4008, 0300 - Impressions
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080300);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_Impressions);
             // 0008, 0081 - Institution Address
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080081);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.InstitutionAddress);
             // 0008, 0082 - Institution Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080082);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.InstitutionCodeSequence);
             // 0008, 1040 - Institutional Department Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081040);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.InstitutionalDepartmentName);
             // 0010, 1050 - Insurance Plan Identification
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101050);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InsurancePlanIdentification);
             // 0040, 1011 - Intended Recipients of Results Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401011);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.IntendedRecipientsOfResultsIdentificationSequence);
             // 4008, 0111 - Interpretation Approver Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080111);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationApproverSequence);
             // 4008, 010C - Interpretation Author
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x4008010C);
-            // 4008, 0102 - Interpretation Diagnosis Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080102);
-            // 4008, 0115 - Interpretation Diagnosis Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080115);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationAuthor);
+            // 4008, 0102 - Interpretation Recorder
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationRecorder);
+            // 4008, 0115 - Interpretation Diagnosis Description
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationDiagnosisDescription);
             // 4008, 0202 - Interpretation ID Issuer
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080202);
-            // 4008, 010B - Interpretation Recorder
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x4008010B);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationIDIssuer);
+            // 4008, 010B - Interpretation Text
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationText);
             // 4008, 010A - Interpretation Transcriber
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x4008010A);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_InterpretationTranscriber);
             // 0038, 0011 - Issuer of Admission ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380011);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_IssuerOfAdmissionID);
             // 0010, 21D0 - Last Menstrual Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x001021D0);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.LastMenstrualDate);
             // 0400, 0404 - MAC
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x04000404);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.MAC);
             // 0010, 2000 - Medical Alerts
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.MedicalAlerts);
             // 0010, 1090 - Medical Record Locator
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101090);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_MedicalRecordLocator);
             // 0010, 1080 - Military Rank
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101080);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.MilitaryRank);
             // 0400, 0550 - Modified Attributes Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x04000550);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ModifiedAttributesSequence);
             // 0020, 3406 - Modified Image Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00203406);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ModifiedImageDescription);
             // 0020, 3401 - Modifying Device ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00203401);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ModifyingDeviceID);
             // 0020, 3404 - Modifying Device Manufacturer
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00203404);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ModifyingDeviceManufacturer);
             // 0008, 1060 - Name of Physician(s) Reading Study
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081060);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.NameOfPhysiciansReadingStudy);
             // 0040, 1010 - Names of Intended Recipient of Results
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401010);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.NamesOfIntendedRecipientsOfResults);
             // 0010, 2180 - Occupation
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102180);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.Occupation);
             // 0008, 1072 - Operators' Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081072);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OperatorIdentificationSequence);
             // 0400, 0561 - Original Attributes Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x04000561);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OriginalAttributesSequence);
             // 0040, 2010 - Order Callback Phone Number
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402010);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OrderCallbackPhoneNumber);
             // 0040, 2008 - Order Entered By
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402008);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OrderEnteredBy);
             // 0040, 2009 - Order Enterer Location
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402009);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OrderEntererLocation);
             // 0010, 1000 - Other Patient IDs
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_OtherPatientIDs);
             // 0010, 1002 - Other Patient IDs Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101002);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OtherPatientIDsSequence);
             // 0010, 1001 - Other Patient Names
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00101001);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.OtherPatientNames);
             // 6000, 3000 - Overlay Data
             RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x60003000);
             // 0008, 0024 - Overlay Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080024);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_OverlayDate);
             // 0008, 0034 - Overlay Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080034);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_OverlayTime);
             // 6000, 4000 - Overlay Comments
             RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x60004000);
             // 0040, A07A - Participant Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A07A);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ParticipantSequence);
             // 0038, 0500 - Patient State
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380500);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PatientState);
             // 0038, 0400 - Patient's Institution Residence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380400);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PatientInstitutionResidence);
             // 0040, 1004 - Patient Transport Arrangements
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401004);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PatientTransportArrangements);
             // 0040, 0243 - Performed Location
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400243);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedLocation);
             // 0040, 0254 - Performed Procedure Step Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400254);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedProcedureStepDescription);
             // 0040, 0250 - Performed Procedure Step End Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400250);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedProcedureStepEndDate);
             // 0040, 0251 - Performed Procedure Step End Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400251);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedProcedureStepEndTime);
             // 0040, 0244 - Performed Procedure Step Start Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400244);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedProcedureStepStartDate);
             // 0040, 0245 - Performed Procedure Step Start Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400245);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedProcedureStepStartTime);
             // 0040, 0253 - Performed Procedure Step ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400253);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedProcedureStepID);
             // 0040, 0241 - Performed Station AE Title
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400241);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedStationAETitle);
             // 0040, 4030 - Performed Station Geographic Location Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404030);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedStationGeographicLocationCodeSequence);
             // 0040, 0242 - Performed Station Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400242);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedStationName);
             // 0040, 4028 - Performed Station Name Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404028);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformedStationNameCodeSequence);
             // 0008, 1052 - Performing Physician Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081052);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PerformingPhysicianIdentificationSequence);
             // 0040, 1102 - Person's Address
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401102);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PersonAddress);
             // 0040, A123 - Person Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A123);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PersonName);
             // 0040, 1103 - Person's Telephone Numbers
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401103);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PersonTelephoneNumbers);
             // 4008, 0114 - Physician Approving Interpretation
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080114);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_PhysicianApprovingInterpretation);
             // 0008, 1062 - Physician(s) Reading Study Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081062);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PhysiciansReadingStudyIdentificationSequence);
             // 0008, 1048 - Physician(s) of Record
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081048);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PhysiciansOfRecord);
             // 0008, 1049 - Physician(s) of Record Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081049);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PhysiciansOfRecordIdentificationSequence);
             // 0040, 2016 - Placer Order Number/Imaging Service Request
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402016);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PlacerOrderNumberImagingServiceRequest);
             // 0018, 1004 - Plate ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00181004);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PlateID);
             // 0040, 0012 - Pre-Medication
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400012);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PreMedication);
             // 0010, 21C0 - Pregnancy Status
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x001021C0);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.PregnancyStatus);
             // 0040, 2001 - Reason for the Imaging Service Request
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00402001);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ReasonForTheImagingServiceRequest);
             // 0032, 1030 - Reason for Study
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00321030);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ReasonForStudy);
             // 0400, 0402 - Referenced Digital Signature Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x04000402);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferencedDigitalSignatureSequence);
             // 0038, 0004 - Referenced Patient Alias Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380004);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferencedPatientAliasSequence);
             // 0008, 1120 - Referenced Patient Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081120);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferencedPatientSequence);
             // 0008, 1111 - Referenced Performed Procedure Step Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081111);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferencedPerformedProcedureStepSequence);
             // 0400, 0403 - Referenced SOP Instance MAC Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x04000403);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferencedSOPInstanceMACSequence);
             // 0008, 1110 - Referenced Study Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00081110);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferencedStudySequence);
             // 0008, 0092 - Referring Physician's Address
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080092);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianAddress);
             // 0008, 0096 - Referring Physician Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080096);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianIdentificationSequence);
             // 0008, 0094 - Referring Physician's Telephone Numbers
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080094);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReferringPhysicianTelephoneNumbers);
             // 0010, 2152 - Region of Residence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102152);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RegionOfResidence);
             // 0040, 0275 - Request Attributes Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400275);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestAttributesSequence);
             // 0032, 1070 - Requested Contrast Agent
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00321070);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestedContrastAgent);
             // 0040, 1400 - Requested Procedure Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401400);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestedProcedureComments);
             // 0040, 1001 - Requested Procedure ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401001);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestedProcedureID);
             // 0040, 1005 - Requested Procedure Location
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00401005);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestedProcedureLocation);
             // 0032, 1032 - Requesting Physician
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00321032);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestingPhysician);
             // 0032, 1033 - Requesting Service
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00321033);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RequestingService);
             // 0008, 0116 - Coding Scheme Responsible Organization
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080116);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.CodingSchemeResponsibleOrganization);
             // 0010, 2297 - Responsible Person
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00102297);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ResponsiblePerson);
             // 4008, 4000 - Results Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40084000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ResultsComments);
             // 4008, 0118 - Results Distribution List Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080118);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ResultsDistributionListSequence);
             // 4008, 0042 - Results ID Issuer
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40080042);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ResultsIDIssuer);
             // 300E, 0008 - Reviewer Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x300E0008);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ReviewerName);
             // 0040, 4034 - Scheduled Human Performers Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404034);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledHumanPerformersSequence);
             // 0038, 001E - Scheduled Patient Institution Residence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0038001E);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ScheduledPatientInstitutionResidence);
             // 0040, 0006 - Scheduled Performing Physician's Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400006);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledPerformingPhysicianName);
             // 0040, 000B - Scheduled Performing Physician Identification Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040000B);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledPerformingPhysicianIdentificationSequence);
             // 0040, 0007 - Scheduled Procedure Step Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400007);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepDescription);
             // 0040, 0004 - Scheduled Procedure Step End Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400004);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepEndDate);
             // 0040, 0005 - Scheduled Procedure Step End Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400005);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepEndTime);
             // 0040, 0011 - Scheduled Procedure Step Location
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400011);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepLocation);
             // 0040, 0002 - Scheduled Procedure Step Start Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400002);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepStartDate);
             // 0040, 0003 - Scheduled Procedure Step Start Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400003);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepStartTime);
             // 0040, 4005 - Scheduled Procedure Step Start DateTime
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404005);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepStartDateTime);
             // 0040, 4010 - Scheduled Procedure Step Modification DateTime
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404010);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledProcedureStepModificationDateTime);
             // 0040, 0001 - Scheduled Station AE Title
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400001);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledStationAETitle);
             // 0040, 4027 - Scheduled Station Geographic Location Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404027);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledStationGeographicLocationCodeSequence);
             // 0040, 0010 - Scheduled Station Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00400010);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledStationName);
             // 0040, 4025 - Scheduled Station Name Code Sequence
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00404025);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ScheduledStationNameCodeSequence);
             // 0032, 1020 - Scheduled Study Location
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00321020);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ScheduledStudyLocation);
             // 0032, 1021 - Scheduled Study Location AE Title
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00321021);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_ScheduledStudyLocationAETitle);
             // 0008, 0021 - Series Date
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080021);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.SeriesDate);
             // 0008, 0031 - Series Time
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080031);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.SeriesTime);
             // 0038, 0062 - Service Episode Description
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380062);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ServiceEpisodeDescription);
             // 0038, 0060 - Service Episode ID
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380060);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.ServiceEpisodeID);
             // 0010, 21A0 - Smoking Status
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x001021A0);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.SmokingStatus);
             // 3008, 0105 - Source Serial Number
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x30080105);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.SourceSerialNumber);
             // 0038, 0050 - Special Needs
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00380050);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.SpecialNeeds);
             // 0032, 4000 - Study Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00324000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_StudyComments);
             // 0032, 0012 - Study ID Issuer
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00320012);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_StudyIDIssuer);
             // 4000, 4000 - Text Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x40004000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TextComments);
             // 2030, 0020 - Text String
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x20300020);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.TextString);
             // 0008, 0201 - Timezone Offset From UTC
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00080201);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.TimezoneOffsetFromUTC);
             // 0088, 0910 - Topic Author
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00880910);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TopicAuthor);
             // 0088, 0912 - Topic Key Words
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00880912);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TopicKeywords);
             // 0088, 0906 - Topic Subject
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00880906);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TopicSubject);
             // 0088, 0904 - Topic Title
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00880904);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.RETIRED_TopicTitle);
             // 0040, A027 - Verifying Organization
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A027);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.VerifyingOrganization);
             // 0040, A075 - Verifying Observer Name
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x0040A075);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.VerifyingObserverName);
             // 0038, 4000 - Visit Comments
-            RemoveTags(obj, (minoVel.DICOM_TAGS_ENUM)0x00384000);
+            RemoveTags(obj, minoVel.DICOM_TAGS_ENUM.VisitComments);
         }
 
         /// <summary>
