@@ -179,7 +179,7 @@ namespace DICOMCommon
 
         public static void InsertVideo(DCXOBJ output, string FilePath, ENCAPSULATED_VIDEO_PROPS VIDEO_PROPS)
         {
-            ((minoVel.IDCXOBJ)output).SetVideoStream(FilePath, VIDEO_PROPS);
+            output.SetVideoStream(FilePath, VIDEO_PROPS);
         }
 
         public static void InsertMultiframeImage(DCXOBJ output, string[] bitmaps, List<string> comments, string DestinationPath)
@@ -198,9 +198,9 @@ namespace DICOMCommon
                 ClImage1++;
             }
             if (_ConversionFormat == ConversionFormat.JPEG)
-                ((minoVel.IDCXOBJ)output).SetJpegFrames(sb1.ToString());
+                output.SetJpegFrames(sb1.ToString());
             else
-                ((minoVel.IDCXOBJ)output).SetBMPFrames(sb1.ToString());
+                output.SetBMPFrames(sb1.ToString());
             ClImage1 = 0;
             foreach (string bmp in bitmaps)
             {
@@ -282,21 +282,21 @@ namespace DICOMCommon
                 case ConversionFormat.Automatic:
                     if (orig.RawFormat.Guid == ImageFormat.Jpeg.Guid)
                     {
-                        ((minoVel.IDCXOBJ)output).SetJpegFrames(fPath);
+                        output.SetJpegFrames(fPath);
                     }
                     else
                     {
                         needsDelete = CheckFormatToTempFile(orig, ImageFormat.Bmp, ref fPath);
-                        ((minoVel.IDCXOBJ)output).SetBMPFrames(fPath);
+                        output.SetBMPFrames(fPath);
                     }
                     break;
                 case ConversionFormat.JPEG:
                     needsDelete = CheckFormatToTempFile(orig, ImageFormat.Jpeg, ref fPath);
-                    ((minoVel.IDCXOBJ)output).SetJpegFrames(fPath);
+                    output.SetJpegFrames(fPath);
                     break;
                 case ConversionFormat.Uncompressed:
                     needsDelete = CheckFormatToTempFile(orig, ImageFormat.Bmp, ref fPath);
-                    ((minoVel.IDCXOBJ)output).SetBMPFrames(fPath);
+                    output.SetBMPFrames(fPath);
                     break;
             }
             orig.Dispose();

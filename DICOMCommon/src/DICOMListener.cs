@@ -185,7 +185,7 @@ namespace DICOMCommon
             try
             {
 
-                sSeriesInstanceUID = ((minoVel.IDCXELM)((minoVel.IDCXOBJ)obj).getElementByTag((int)DICOM_TAGS_ENUM.SeriesInstanceUID)).Value.ToString();
+                sSeriesInstanceUID = obj.getElementByTag((int)DICOM_TAGS_ENUM.SeriesInstanceUID).Value.ToString();
 
             }
             catch (Exception)

@@ -108,7 +108,7 @@ namespace DICOMCommon
 
         public void Create()
         {
-            DCXAPP logApp = new DCXAPP() as DCXAPP;
+            DCXAPP logApp = new DCXAPP();
             logApp.LogLevel = GlobalObjects.LogLevel;
             logApp.StartLogging(Path.Combine(GlobalObjects.PathToLogs, "LastMPPSCreate.log"));
             try
@@ -135,7 +135,7 @@ namespace DICOMCommon
 
         public void Set(PPSState ToSend)
         {
-            DCXAPP logApp = new DCXAPP() as DCXAPP;
+            DCXAPP logApp = new DCXAPP();
             logApp.LogLevel = GlobalObjects.LogLevel;
             logApp.StartLogging(Path.Combine(GlobalObjects.PathToLogs, "LastMPPSSet.log"));
             try
@@ -225,7 +225,7 @@ namespace DICOMCommon
             DCXOBJIterator iter = new DCXOBJIterator();
 
             DCXOBJ series = new DCXOBJ();
-            DCXFunctions.InsertElement(series, DICOM_TAGS_ENUM.SeriesInstanceUID, false, (new DCXUID() as DCXUID).CreateUID(UID_TYPE.UID_TYPE_SERIES));//series instance uid
+            DCXFunctions.InsertElement(series, DICOM_TAGS_ENUM.SeriesInstanceUID, false, new DCXUID().CreateUID(UID_TYPE.UID_TYPE_SERIES));//series instance uid
             InsertCommonValuesForNSetSeries(series);
 
             iter.Insert(series);

@@ -254,8 +254,8 @@ namespace DICOMCommon
 
         public static DCXOBJ CreateQueryObject(MWQuery qr)
         {
-            DCXELM elm = new DCXELM() as DCXELM;
-            DCXOBJ obj = new DCXOBJ() as DCXOBJ;
+            DCXELM elm = new DCXELM();
+            DCXOBJ obj = new DCXOBJ();
             if (qr.UseUnicode)
                 DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.SpecificCharacterSet,false,"ISO_IR 192");
             else
