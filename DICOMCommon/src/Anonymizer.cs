@@ -151,8 +151,7 @@ namespace DICOMCommon
         /// <param name="RemovePrivateTags">Flag indicating wether to Remove Private Tags or not</param>
         private static void AnonymizeAllSeriesUIDAndSOPInstanceUID(minoVel.DCXOBJ obj, bool RemovePrivateTags)
         {
-            minoVel.DCXELMIterator elIt = obj.iterator();
-            AnonymizeIterator(elIt, obj, RemovePrivateTags);
+            AnonymizeIterator(obj.iterator(), obj, RemovePrivateTags);
         }
 
         /// <summary>

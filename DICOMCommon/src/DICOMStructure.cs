@@ -101,8 +101,7 @@ namespace DICOMCommon
             // root's child order.
             if (obj.FileMetaInfoExists)                      
             {
-                DCXELMIterator it0 = obj.FileMetaInfo.iterator();
-                LoadFromIterator(it0, doc, elDoc, ForEdit, true, true);
+                LoadFromIterator(obj.FileMetaInfo.iterator(), doc, elDoc, ForEdit, true, true);
             }
             DCXELMIterator it = obj.iterator();
             bool UseUnicode  = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");

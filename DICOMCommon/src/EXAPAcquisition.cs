@@ -169,9 +169,7 @@ namespace DICOMCommon
             // PatientData.xml in the shared folder.
             outFile = "PatientData" + fileInfo.Extension;
 
-            string fileName = TemplateBuilder.ReplaceParametersAndSave(PathToTemplate, _procInfo, _sharedFolder, outFile, false);
-
-            return fileName;
+            return TemplateBuilder.ReplaceParametersAndSave(PathToTemplate, _procInfo, _sharedFolder, outFile, false);
         }
 
         private void StartExternalProcess(string pathToXML)
