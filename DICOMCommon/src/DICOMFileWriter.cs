@@ -18,7 +18,7 @@ namespace DICOMCommon
         private const string BASIC_TEXT_SR_SOP_CLASS_UID = "1.2.840.10008.5.1.4.1.1.88.11";
         #endregion
         #region Fields
-        static ImageCodecInfo jgpEncoder;
+        static ImageCodecInfo jpegEncoder;
         static System.Drawing.Imaging.Encoder myEncoder = System.Drawing.Imaging.Encoder.Quality;
         static EncoderParameters myEncoderParameters;
         static EncoderParameter myEncoderParameter;
@@ -37,7 +37,7 @@ namespace DICOMCommon
             #endregion
 
             #region Init JPEG encoder
-            jgpEncoder = GetEncoder(ImageFormat.Jpeg);
+            jpegEncoder = GetEncoder(ImageFormat.Jpeg);
             // Create an Encoder object for 'Quality' parameter.
             myEncoderParameters = new EncoderParameters(1);
             myEncoderParameter = new System.Drawing.Imaging.EncoderParameter(myEncoder, (long)parameters.compressionQuality);
@@ -156,17 +156,17 @@ namespace DICOMCommon
             long nLen = fi.Length;
             if ((nLen % 2) > 0)
             {
-                byte[] arr = new byte[nLen+1];
-                byte[] arr2=File.ReadAllBytes(PDFPath);
-                arr2.CopyTo(arr, 0);
-                arr[nLen] = 0;
+                byte[] paddedData = new byte[nLen+1];
+                byte[] fileData=File.ReadAllBytes(PDFPath);
+                fileData.CopyTo(paddedData, 0);
+                paddedData[nLen] = 0;
                 nLen++;
                 elm.Length = (uint)nLen;
                 unsafe
                 {
-                    fixed (byte* pArrStart = arr)
+                    fixed (byte* pArrStart = paddedData)
                     {
-                        elm.SetRawDataEx((long)pArrStart, arr.Length);
+                        elm.SetRawDataEx((long)pArrStart, paddedData.Length);
                     }
                 }
             }
@@ -184,29 +184,29 @@ namespace DICOMCommon
 
         public static void InsertMultiframeImage(DCXOBJ output, string[] bitmaps, List<string> comments, string DestinationPath)
         {
-            string[] destinationfiles1 = new string[bitmaps.Length];
-            int ClImage1 = 0;
-            StringBuilder sb1 = new StringBuilder();
+            string[] frameFiles = new string[bitmaps.Length];
+            int frameIndex = 0;
+            StringBuilder frameList = new StringBuilder();
             LastWidth = 0;
             LastHeight = 0;
 
             foreach (string bmp in bitmaps)
             {
-                destinationfiles1[ClImage1] = NormalizeFile(bmp, DestinationPath);
-                sb1.Append(destinationfiles1[ClImage1]);
-                sb1.Append(";");
-                ClImage1++;
+                frameFiles[frameIndex] = NormalizeFile(bmp, DestinationPath);
+                frameList.Append(frameFiles[frameIndex]);
+                frameList.Append(";");
+                frameIndex++;
             }
             if (_ConversionFormat == ConversionFormat.JPEG)
-                output.SetJpegFrames(sb1.ToString());
+                output.SetJpegFrames(frameList.ToString());
             else
-                output.SetBMPFrames(sb1.ToString());
-            ClImage1 = 0;
+                output.SetBMPFrames(frameList.ToString());
+            frameIndex = 0;
             foreach (string bmp in bitmaps)
             {
-                if (destinationfiles1[ClImage1] != bitmaps[ClImage1])
-                    File.Delete(destinationfiles1[ClImage1]);
-                ClImage1++;
+                if (frameFiles[frameIndex] != bitmaps[frameIndex])
+                    File.Delete(frameFiles[frameIndex]);
+                frameIndex++;
             }
 
             bool isAnyComment = false;
@@ -320,7 +320,7 @@ namespace DICOMCommon
 
                 if (imgFormat == System.Drawing.Imaging.ImageFormat.Jpeg)
                 {
-                    img.Save(fName, jgpEncoder, myEncoderParameters);
+                    img.Save(fName, jpegEncoder, myEncoderParameters);
                 }
                 else
                     img.Save(fName, imgFormat);
@@ -335,11 +335,11 @@ namespace DICOMCommon
             rep.ReportPath = "ConvertReport.rdlc";
             rep.EnableHyperlinks = true;
 
-            ReportParameter repParam1 = new ReportParameter("ReportTitle", ReportTitle);
-            rep.SetParameters(repParam1);
+            ReportParameter titleParameter = new ReportParameter("ReportTitle", ReportTitle);
+            rep.SetParameters(titleParameter);
 
-            ReportParameter repParam = new ReportParameter("ReportText", ReportText);
-            rep.SetParameters(repParam);
+            ReportParameter textParameter = new ReportParameter("ReportText", ReportText);
+            rep.SetParameters(textParameter);
 
             
             rep.Refresh();
@@ -352,12 +352,12 @@ namespace DICOMCommon
                 {
                     fi.Attributes = FileAttributes.Normal;
                 }
-                FileStream xPS = new FileStream(destFilename, FileMode.Create);
+                FileStream pdfStream = new FileStream(destFilename, FileMode.Create);
                 try
                 {
                     Byte[] mybytes = rep.Render("PDF");
-                    xPS.Write(mybytes, 0, mybytes.Length);
-                    xPS.Close();
+                    pdfStream.Write(mybytes, 0, mybytes.Length);
+                    pdfStream.Close();
                     InsertPDF(output, destFilename);
                 }
                 catch (Exception ex)
@@ -366,7 +366,7 @@ namespace DICOMCommon
                 }
                 finally
                 {
-                    xPS.Close();
+                    pdfStream.Close();
                 }
             }
             catch (Exception ex)
