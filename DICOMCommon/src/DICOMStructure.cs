@@ -83,9 +83,9 @@ namespace DICOMCommon
             if(!File.Exists(PathToDICOM))
                 throw new Exception("File '" + PathToDICOM + "' doesn't exist");
 
-            foreach( OneStructure a in Structures )
-                if (a.PathToFile == PathToDICOM)
-                    return a.LoadedStructure;
+            foreach( OneStructure structure in Structures )
+                if (structure.PathToFile == PathToDICOM)
+                    return structure.LoadedStructure;
 
             LoadDicomDic();
             // Node IDs restart at 1 only for a newly built document, so IDs are unique within one
@@ -241,32 +241,32 @@ namespace DICOMCommon
             {
                 if (el.ValueArray != null && IfValueIsNumeric(el.ValueRepresentation))
                 {
-                    float[] ar = el.ValueArray as float[];
-                    int[] ar2 = el.ValueArray as int[];
+                    float[] floatValues = el.ValueArray as float[];
+                    int[] intValues = el.ValueArray as int[];
                     // A single-value array is skipped here and handled by the plain-value path
                     // below.
-                    if ((ar != null && ar.Length > 1) || (ar2 != null && ar2.Length > 1))
+                    if ((floatValues != null && floatValues.Length > 1) || (intValues != null && intValues.Length > 1))
                     {
-                        if (ar != null)
+                        if (floatValues != null)
                         {
                             ValueIsArray = true;
-                            for (int i = 0; i < ar.Length; ++i)
+                            for (int i = 0; i < floatValues.Length; ++i)
                             {
                                 if (i > 0)
                                     value += "\\";
-                                value += ar[i];
+                                value += floatValues[i];
                             }
                         }
                         else
                         {
-                            if (ar2 != null)
+                            if (intValues != null)
                             {
                                 ValueIsArray = true;
-                                for (int i = 0; i < ar2.Length; ++i)
+                                for (int i = 0; i < intValues.Length; ++i)
                                 {
                                     if (i > 0)
                                         value += "\\";
-                                    value += ar2[i];
+                                    value += intValues[i];
                                 }
                             }
                         }
@@ -381,10 +381,10 @@ namespace DICOMCommon
                 Alias.AppendChild(node);
                 ItemNumber++;
                 obj = it.Get();
-                DCXELMIterator it2 = obj.iterator();
-                LoadFromIterator(it2, doc, node, ForEdit, UseUnicode, false);
-                if (it2 != null)
-                    if (System.Runtime.InteropServices.Marshal.IsComObject(it2)) System.Runtime.InteropServices.Marshal.ReleaseComObject(it2);
+                DCXELMIterator elIt = obj.iterator();
+                LoadFromIterator(elIt, doc, node, ForEdit, UseUnicode, false);
+                if (elIt != null)
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(elIt)) System.Runtime.InteropServices.Marshal.ReleaseComObject(elIt);
             }          
         }
         
@@ -449,11 +449,11 @@ namespace DICOMCommon
             if (el.ValueRepresentation == VR_CODE.VR_CODE_OW ||
                         el.ValueRepresentation == VR_CODE.VR_CODE_OB)
             {
-                string valueURl = GetAttributeText(node, "BinaryPath");
+                string binaryPath = GetAttributeText(node, "BinaryPath");
                 // A node without a BinaryPath attribute gives null here, which fails File.Exists,
                 // so the text branch is taken.
-                if (valueURl != "" && File.Exists(valueURl))
-                    el.SetValueFromFile(valueURl, 0, Convert.ToInt32(GetAttributeText(node, "Length")));
+                if (binaryPath != "" && File.Exists(binaryPath))
+                    el.SetValueFromFile(binaryPath, 0, Convert.ToInt32(GetAttributeText(node, "Length")));
                 else
                     el.Value = node.InnerText.Trim();
             }
@@ -483,11 +483,11 @@ namespace DICOMCommon
                     continue;
                 seqNodes.Add(node);
             }
-            SequenceCounter oone = new SequenceCounter();
-            oone.ID = parentID;
-            oone.Tag = tag;
-            oone.Counter = seqNodes.Count;
-            SeqCounters.Add(oone);
+            SequenceCounter counter = new SequenceCounter();
+            counter.ID = parentID;
+            counter.Tag = tag;
+            counter.Counter = seqNodes.Count;
+            SeqCounters.Add(counter);
             if (seqNodes.Count == 0)
                 return;
             // Each item node becomes one object in this iterator, which is then set as the value
