@@ -94,13 +94,13 @@ namespace DICOMCommon
         //Building the query identifier
         private DCXOBJ BuildQueryIdentifier()
         {
-            DCXOBJ retVal = null;
+            DCXOBJ spsItem = null;
             DCXELM elm = null;
             DCXOBJIterator iterWrapper = null;
 
             DCXOBJ basic_query = MWQueryEntry.CreateQueryObject(this);
             //Build the Scheduled Procedure Sequence
-            retVal = new DCXOBJ();
+            spsItem = new DCXOBJ();
             elm = new DCXELM();
 
             //Scheduled Station AE Title
@@ -113,7 +113,7 @@ namespace DICOMCommon
             {
                 elm.Value = ThisAE?ThisAETitle:"";
             }
-            retVal.insertElement(elm);
+            spsItem.insertElement(elm);
 
             //Modality
             elm.Init((int)DICOM_TAGS_ENUM.Modality);
@@ -121,7 +121,7 @@ namespace DICOMCommon
             {
                 elm.Value = Modality;
             }
-            retVal.insertElement(elm);
+            spsItem.insertElement(elm);
 
             //Date
             elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepStartDate);
@@ -136,7 +136,7 @@ namespace DICOMCommon
             {
                 elm.Value = DateRange;
             }
-            retVal.insertElement(elm);
+            spsItem.insertElement(elm);
 
             //Time
             elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepStartTime);
@@ -144,19 +144,19 @@ namespace DICOMCommon
             {
                 elm.Value = TimeRange;
             }
-            retVal.insertElement(elm); 
+            spsItem.insertElement(elm); 
             
             //SPS description 
             elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepDescription);
-            retVal.insertElement(elm);
+            spsItem.insertElement(elm);
 
             //SPS Id
             elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepID);
-            retVal.insertElement(elm);
+            spsItem.insertElement(elm);
             
             //SPSITEM, if more than one is provided, then change this part
             iterWrapper = new DCXOBJIterator();
-            iterWrapper.Insert(retVal);
+            iterWrapper.Insert(spsItem);
 
             //SPS
             elm.Init((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence);

@@ -191,10 +191,10 @@ namespace DICOMCommon
         private void ParseProcedureStep(DCXOBJ study)
         {
             bool UNICODE = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
-            DCXOBJIterator ifa = (study.getElementByTag((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence).Value) as DCXOBJIterator;
-            while (!ifa.AtEnd())
+            DCXOBJIterator stepItems = (study.getElementByTag((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence).Value) as DCXOBJIterator;
+            while (!stepItems.AtEnd())
             {
-                DCXOBJ obj = ifa.Get();
+                DCXOBJ obj = stepItems.Get();
                 ScheduledProcedureStepID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepID, false);
                 ScheduledProcedureStepDescription = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepDescription, UNICODE);
                 Modality = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.Modality, false);
