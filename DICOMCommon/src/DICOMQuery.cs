@@ -72,16 +72,16 @@ namespace DICOMCommon
         /// <returns></returns>
         public int Compare(DicomQueryEntry toCompare, string byField, string Order)
         {
-            string s = GetValueByFieldName(byField);
-            string b = toCompare.GetValueByFieldName(byField);
+            string myValue = GetValueByFieldName(byField);
+            string otherValue = toCompare.GetValueByFieldName(byField);
 
             if (Order == "ASC")
             {
-                return string.Compare(s, b);
+                return string.Compare(myValue, otherValue);
             }
             else
             {
-                return string.Compare(b, s);
+                return string.Compare(otherValue, myValue);
             }
         }
 
