@@ -447,7 +447,7 @@ namespace DICOMCommon
 
             DCXDICOMDIR dDir = new DCXDICOMDIRClass();
 
-            dDir.ScanAndCreate(SourceFolder, default(minoVel.APPLICATION_PROFILE), "RZ MODALIZERPLUS", false);
+            dDir.ScanAndCreate(SourceFolder, minoVel.APPLICATION_PROFILE.AP_DEFAULT, "RZ MODALIZERPLUS", false);
 
         }
 

@@ -366,7 +366,7 @@ namespace DICOMCommon
         private Certificator _Certificator;
 
         private string _ServerCertificateName = "";
-        private DCXSEC_VERIFICATION_METHOD _VerificationMethod = 0;
+        private DCXSEC_VERIFICATION_METHOD _VerificationMethod = DCXSEC_VERIFICATION_METHOD.DCXSEC_VERIFICATION_METHOD_NONE;
         private string _PathToClientCertificates = "";
         private bool _MutualAuthentication = false;
         private System.Security.Cryptography.X509Certificates.StoreLocation _StoreLocation = StoreLocation.LocalMachine;
@@ -409,7 +409,7 @@ namespace DICOMCommon
         private string _Host = "";
         private string _Port = "";
         private string _ClientCertificate = "";
-        private DCXSEC_VERIFICATION_METHOD _VerificationMethod = 0;
+        private DCXSEC_VERIFICATION_METHOD _VerificationMethod = DCXSEC_VERIFICATION_METHOD.DCXSEC_VERIFICATION_METHOD_NONE;
         private string _RemoteCertificate = "";
         private System.Security.Cryptography.X509Certificates.StoreLocation _StoreLocation = StoreLocation.LocalMachine;
         public ClientSecurity(Certificator pCertificator, SecurityType pClientType, string pAETitle, string pHost, string pPort, string pClientCertificate, DCXSEC_VERIFICATION_METHOD pVerificationMethod, string pRemoteCertificate, System.Security.Cryptography.X509Certificates.StoreLocation pStoreLocation)
