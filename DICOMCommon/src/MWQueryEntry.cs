@@ -191,10 +191,10 @@ namespace DICOMCommon
         private void ParseProcedureStep(DCXOBJ study)
         {
             bool UNICODE = DCXFunctions.GetElementValueAsString(study, (int)DICOM_TAGS_ENUM.SpecificCharacterSet, false).Contains("192");
-            DCXOBJIterator ifa = (study.getElementByTag((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence).Value) as DCXOBJIterator;
-            while (!ifa.AtEnd())
+            DCXOBJIterator stepItems = (study.getElementByTag((int)DICOM_TAGS_ENUM.ScheduledProcedureStepSequence).Value) as DCXOBJIterator;
+            while (!stepItems.AtEnd())
             {
-                DCXOBJ obj = ifa.Get();
+                DCXOBJ obj = stepItems.Get();
                 ScheduledProcedureStepID = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepID, false);
                 ScheduledProcedureStepDescription = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.ScheduledProcedureStepDescription, UNICODE);
                 Modality = DCXFunctions.GetElementValueAsString(obj, (int)DICOM_TAGS_ENUM.Modality, false);
@@ -254,8 +254,8 @@ namespace DICOMCommon
 
         public static DCXOBJ CreateQueryObject(MWQuery qr)
         {
-            DCXELM elm = new DCXELM() as DCXELM;
-            DCXOBJ obj = new DCXOBJ() as DCXOBJ;
+            DCXELM elm = new DCXELM();
+            DCXOBJ obj = new DCXOBJ();
             if (qr.UseUnicode)
                 DCXFunctions.InsertElement(obj,DICOM_TAGS_ENUM.SpecificCharacterSet,false,"ISO_IR 192");
             else
