@@ -9,11 +9,11 @@ namespace minoVel
         public _IDCXSECEvents_OnSecureConnectionEventHandler m_OnSecureConnectionDelegate;
         public int m_dwCookie;
         
-        public bool OnSecureConnection(string SrvInfo, string AltInfo)
+        public bool OnSecureConnection(string CallingAETitle, string Certificate)
         {
             if ((this.m_OnSecureConnectionDelegate != null))
             {
-                return this.m_OnSecureConnectionDelegate(SrvInfo, AltInfo);
+                return this.m_OnSecureConnectionDelegate(CallingAETitle, Certificate);
             }
             return default(bool);
         }
@@ -50,11 +50,11 @@ namespace minoVel
         public IDCXREQEvents_OnStoreDoneEventHandler m_OnStoreDoneDelegate;
         public int m_dwCookie;
         
-        public void OnFileSent(bool Complete, string Filename)
+        public void OnFileSent(bool Succeeded, string Filename)
         {
             if ((this.m_OnFileSentDelegate != null))
             {
-                this.m_OnFileSentDelegate(Complete, Filename);
+                this.m_OnFileSentDelegate(Succeeded, Filename);
                 return;
             }
         }
@@ -68,47 +68,47 @@ namespace minoVel
             }
         }
 
-        public void OnMoveResponseRecieved(bool Complete)
+        public void OnMoveResponseRecieved(bool Succeeded)
         {
             if ((this.m_OnMoveResponseRecievedDelegate != null))
             {
-                this.m_OnMoveResponseRecievedDelegate(Complete);
+                this.m_OnMoveResponseRecievedDelegate(Succeeded);
                 return;
             }
         }
 
-        public void OnMoveResponseRecievedEx(ushort Error, ushort SubError, ushort OpCode, ushort Slot, ushort Op)
+        public void OnMoveResponseRecievedEx(ushort Status, ushort Remaining, ushort Completed, ushort Failed, ushort Warning)
         {
             if ((this.m_OnMoveResponseRecievedExDelegate != null))
             {
-                this.m_OnMoveResponseRecievedExDelegate(Error, SubError, OpCode, Slot, Op);
+                this.m_OnMoveResponseRecievedExDelegate(Status, Remaining, Completed, Failed, Warning);
                 return;
             }
         }
 
-        public void OnGetResponseRecieved(ushort Error, ushort SubError, ushort OpCode, ushort Slot, ushort Op)
+        public void OnGetResponseRecieved(ushort Status, ushort Remaining, ushort Completed, ushort Failed, ushort Warning)
         {
             if ((this.m_OnGetResponseRecievedDelegate != null))
             {
-                this.m_OnGetResponseRecievedDelegate(Error, SubError, OpCode, Slot, Op);
+                this.m_OnGetResponseRecievedDelegate(Status, Remaining, Completed, Failed, Warning);
                 return;
             }
         }
 
-        public void OnStoreSetup(ref string Label)
+        public void OnStoreSetup(ref string Filename)
         {
             if ((this.m_OnStoreSetupDelegate != null))
             {
-                this.m_OnStoreSetupDelegate(ref Label);
+                this.m_OnStoreSetupDelegate(ref Filename);
                 return;
             }
         }
 
-        public void OnStoreDone(string Label, bool StoreError, ref bool NoMoreStores)
+        public void OnStoreDone(string Filename, bool StorageStatus, ref bool AcceptStorage)
         {
             if ((this.m_OnStoreDoneDelegate != null))
             {
-                this.m_OnStoreDoneDelegate(Label, StoreError, ref NoMoreStores);
+                this.m_OnStoreDoneDelegate(Filename, StorageStatus, ref AcceptStorage);
                 return;
             }
         }

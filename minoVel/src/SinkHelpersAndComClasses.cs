@@ -6,11 +6,11 @@ namespace minoVel
     {
         public minoVel._IDCXAPPEvents_OnMaxLogCountEventHandler m_OnMaxLogCountDelegate;
         public int m_dwCookie;
-        public void OnMaxLogCount(int a, string b, ref string c)
+        public void OnMaxLogCount(int Count, string ClosedFileName, ref string NewFileName)
         {
             if (m_OnMaxLogCountDelegate != null)
             {
-                m_OnMaxLogCountDelegate(a, b, ref c);
+                m_OnMaxLogCountDelegate(Count, ClosedFileName, ref NewFileName);
                 return;
             }
         }
@@ -34,35 +34,35 @@ namespace minoVel
         public minoVel.IDCXACCEvents_OnEchoEventHandler m_OnEchoDelegate;
         public minoVel.IDCXACCEvents_OnFindEventHandler m_OnFindDelegate;
         public int m_dwCookie;
-        public void OnCommitResult(bool a, string b, string c, string d)
+        public void OnCommitResult(bool Status, string TransactionUID, string SucceededInstances, string FailedInstances)
         {
             if (m_OnCommitResultDelegate != null)
             {
-                m_OnCommitResultDelegate(a, b, c, d);
+                m_OnCommitResultDelegate(Status, TransactionUID, SucceededInstances, FailedInstances);
                 return;
             }
         }
-        public void OnConnection(string a, string b, string c, ref bool d)
+        public void OnConnection(string CallingAETitle, string CalledAETitle, string CallingHost, ref bool AcceptConnection)
         {
             if (m_OnConnectionDelegate != null)
             {
-                m_OnConnectionDelegate(a, b, c, ref d);
+                m_OnConnectionDelegate(CallingAETitle, CalledAETitle, CallingHost, ref AcceptConnection);
                 return;
             }
         }
-        public void OnStoreSetup(ref string a)
+        public void OnStoreSetup(ref string Filename)
         {
             if (m_OnStoreSetupDelegate != null)
             {
-                m_OnStoreSetupDelegate(ref a);
+                m_OnStoreSetupDelegate(ref Filename);
                 return;
             }
         }
-        public void OnStoreDone(string a, bool b, ref bool c)
+        public void OnStoreDone(string Filename, bool StorageStatus, ref bool AcceptStorage)
         {
             if (m_OnStoreDoneDelegate != null)
             {
-                m_OnStoreDoneDelegate(a, b, ref c);
+                m_OnStoreDoneDelegate(Filename, StorageStatus, ref AcceptStorage);
                 return;
             }
         }
@@ -74,11 +74,11 @@ namespace minoVel
                 return;
             }
         }
-        public void OnStorageCommitRequest(string a, string b, ref bool c)
+        public void OnStorageCommitRequest(string TransactionUID, string Instances, ref bool AcceptStorageCommit)
         {
             if (m_OnStorageCommitRequestDelegate != null)
             {
-                m_OnStorageCommitRequestDelegate(a, b, ref c);
+                m_OnStorageCommitRequestDelegate(TransactionUID, Instances, ref AcceptStorageCommit);
                 return;
             }
         }
@@ -98,11 +98,11 @@ namespace minoVel
                 return;
             }
         }
-        public minoVel.DCXOBJIterator OnFind(minoVel.DCXOBJ a)
+        public minoVel.DCXOBJIterator OnFind(minoVel.DCXOBJ Identifier)
         {
             if (m_OnFindDelegate != null)
             {
-                minoVel.DCXOBJIterator ret = m_OnFindDelegate(a);
+                minoVel.DCXOBJIterator ret = m_OnFindDelegate(Identifier);
                 return ret;
             }
             return default(minoVel.DCXOBJIterator);
