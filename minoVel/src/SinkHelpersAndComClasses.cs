@@ -102,8 +102,7 @@ namespace minoVel
         {
             if (m_OnFindDelegate != null)
             {
-                minoVel.DCXOBJIterator ret = m_OnFindDelegate(Identifier);
-                return ret;
+                return m_OnFindDelegate(Identifier);
             }
             return default(minoVel.DCXOBJIterator);
         }
