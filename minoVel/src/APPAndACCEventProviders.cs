@@ -162,7 +162,7 @@ namespace minoVel
             // A failing HRESULT from the container surfaces as an exception, which leaves both
             // fields unchanged, so that add fails and a later add tries again.
             m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-            m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(connectionPoint));
+            m_ConnectionPoint = connectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
@@ -830,7 +830,7 @@ namespace minoVel
             // If the container does not expose this interface, an exception is thrown here and
             // both fields stay null.
             m_ConnectionPointContainer.FindConnectionPoint(ref eventsGuid, out connectionPoint);
-            m_ConnectionPoint = ((System.Runtime.InteropServices.ComTypes.IConnectionPoint)(connectionPoint));
+            m_ConnectionPoint = connectionPoint;
             m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
