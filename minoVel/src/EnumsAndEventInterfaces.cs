@@ -10,31 +10,31 @@ namespace minoVel {
     [InterfaceType(((System.Int16)(2)))]
     public interface IDCXREQEvents {
         
-        [DispId(((System.Int32)(1)))]
+        [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnFileSent(bool succeeded, [MarshalAs(UnmanagedType.BStr)] string filename);
         
-        [DispId(((System.Int32)(2)))]
+        [DispId(2)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnQueryResponseRecieved([MarshalAs(UnmanagedType.Interface)] DCXOBJ obj);
         
-        [DispId(((System.Int32)(3)))]
+        [DispId(3)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnMoveResponseRecieved(bool succeeded);
         
-        [DispId(((System.Int32)(4)))]
+        [DispId(4)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnMoveResponseRecievedEx(ushort status, ushort remaining, ushort completed, ushort failed, ushort warning);
         
-        [DispId(((System.Int32)(5)))]
+        [DispId(5)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnGetResponseRecieved(ushort status, ushort remaining, ushort completed, ushort failed, ushort warning);
         
-        [DispId(((System.Int32)(6)))]
+        [DispId(6)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnStoreSetup([MarshalAs(UnmanagedType.BStr)] ref string filename);
         
-        [DispId(((System.Int32)(7)))]
+        [DispId(7)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnStoreDone([MarshalAs(UnmanagedType.BStr)] string filename, bool storage_status, ref bool accept_storage);
     }
@@ -44,11 +44,11 @@ namespace minoVel {
     [TypeLibType(((System.Int16)(4288)))]
     public interface IDCXUID {
         
-        [DispId(((System.Int32)(1)))]
+        [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void SetRoot([In()] [MarshalAs(UnmanagedType.BStr)] string prefix);
         
-        [DispId(((System.Int32)(2)))]
+        [DispId(2)]
         [return: MarshalAs(UnmanagedType.BStr)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         string CreateUID([In()] UID_TYPE type);
@@ -389,7 +389,7 @@ namespace minoVel {
     [InterfaceType(((System.Int16)(2)))]
     public interface _IDCXAPPEvents {
         
-        [DispId(((System.Int32)(1)))]
+        [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnMaxLogCount(int count, [MarshalAs(UnmanagedType.BStr)] string closed_file_name, [MarshalAs(UnmanagedType.BStr)] ref string new_file_name);
     }
