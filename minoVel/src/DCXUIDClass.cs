@@ -4,7 +4,7 @@ namespace minoVel
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [TypeLibType((short) 2), ComImport, Guid("C8EFE542-0501-46FD-8098-2756F0258ED5"), ComSourceInterfaces("minoVel._IDCXUIDEvents\0\0"), ClassInterface((short) 0)]
+    [TypeLibType(TypeLibTypeFlags.FCanCreate), ComImport, Guid("C8EFE542-0501-46FD-8098-2756F0258ED5"), ComSourceInterfaces("minoVel._IDCXUIDEvents\0\0"), ClassInterface(ClassInterfaceType.None)]
     public class DCXUIDClass : IDCXUID, DCXUID, _IDCXUIDEvents_Event
     {
         [MethodImpl(MethodImplOptions.InternalCall), DispId(1)]

@@ -6,8 +6,8 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("E9DC98AE-D29D-4A48-B81F-042C8A884E13")]
-    [TypeLibType(((System.Int16)(4096)))]
-    [InterfaceType(((System.Int16)(2)))]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IDCXREQEvents {
         
         [DispId(1)]
@@ -41,7 +41,7 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("3918A38D-EB5A-4425-B903-BDB737639D78")]
-    [TypeLibType(((System.Int16)(4288)))]
+    [TypeLibType(TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXUID {
         
         [DispId(1)]
@@ -385,8 +385,8 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("3B73F109-11A0-4716-930C-8CACB90AAEE2")]
-    [TypeLibType(((System.Int16)(4096)))]
-    [InterfaceType(((System.Int16)(2)))]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IDCXAPPEvents {
         
         [DispId(1)]
@@ -396,7 +396,7 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("0C733A30-2A1C-11CE-ADE5-00AA0044773D")]
-    [InterfaceType(((System.Int16)(1)))]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ISequentialStream {
         
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -408,7 +408,7 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("0000000C-0000-0000-C000-000000000046")]
-    [InterfaceType(((System.Int16)(1)))]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IStream : ISequentialStream {
         
         [MethodImpl(MethodImplOptions.InternalCall)]

@@ -17,7 +17,7 @@ namespace minoVel
         public short NumberOfFrames;
     }
     #endregion
-    [ComImport, Guid("A528E577-4978-440C-BF83-C31B3D4F6F62"), TypeLibType(((short)4288))]
+    [ComImport, Guid("A528E577-4978-440C-BF83-C31B3D4F6F62"), TypeLibType(TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXACC
     {
         [DispId(0x00000001)]
@@ -32,7 +32,7 @@ namespace minoVel
     }
 
     // Declaration for interface IDCXELM
-    [ComImport, Guid("5A54CEA6-94AA-11D6-BDC8-00C04F03CA8B"), TypeLibType(((short)4160))]
+    [ComImport, Guid("5A54CEA6-94AA-11D6-BDC8-00C04F03CA8B"), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXELM
     {
         [DispId(0x00000001)]
@@ -62,7 +62,7 @@ namespace minoVel
     }
 
     // Declaration for interface IDCXELMIterator
-    [ComImport, TypeLibType(((short)4160)), Guid("50DDDE16-A9D6-11D6-BDCC-00C04F03CA8B")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual), Guid("50DDDE16-A9D6-11D6-BDCC-00C04F03CA8B")]
     public interface IDCXELMIterator
     {
         [DispId(0x00000001)]
@@ -96,7 +96,7 @@ namespace minoVel
     [return: MarshalAs(UnmanagedType.Interface)]
     public delegate DCXOBJIterator IDCXACCEvents_OnFindEventHandler([In, MarshalAs(UnmanagedType.Interface)] DCXOBJ identifier);
     #endregion
-    [ComImport, InterfaceType(((short)2)), Guid("5AFB516C-A337-4F4E-9445-D4B49AFFCFB3"), TypeLibType(((short)4096))]
+    [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIDispatch), Guid("5AFB516C-A337-4F4E-9445-D4B49AFFCFB3"), TypeLibType(TypeLibTypeFlags.FDispatchable)]
     public interface IDCXACCEvents
     {
         [DispId(0x00000001)]
@@ -121,7 +121,7 @@ namespace minoVel
     }
 
     // Declaration for interface IDCXAPP
-    [ComImport, Guid("4B845115-673C-408F-A3DC-80BDBBEFB732"), TypeLibType(((short)4288))]
+    [ComImport, Guid("4B845115-673C-408F-A3DC-80BDBBEFB732"), TypeLibType(TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXAPP
     {
         [DispId(0x00000001)]
@@ -148,7 +148,7 @@ namespace minoVel
     }
 
     // Declaration for interface IDCXDIC
-    [ComImport, Guid("8A152A06-E50D-4E41-AB6F-0FA659BABE0E"), TypeLibType(((short)4288))]
+    [ComImport, Guid("8A152A06-E50D-4E41-AB6F-0FA659BABE0E"), TypeLibType(TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXDIC
     {
         [DispId(0x00000001)]
@@ -158,7 +158,7 @@ namespace minoVel
     }
 
     // Declaration for interface IDCXIMG
-    [ComImport, Guid("C9107682-4459-49CE-99C0-2E756A73DB9F"), TypeLibType(((short)4288))]
+    [ComImport, Guid("C9107682-4459-49CE-99C0-2E756A73DB9F"), TypeLibType(TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXIMG
     {
         [DispId(0x00000001)]
@@ -179,7 +179,7 @@ namespace minoVel
     }
 
     // Declaration for interface IDCXKIN
-    [ComImport, Guid("73474043-025C-4471-9435-09BC798CB0EC"), TypeLibType(((short)4160))]
+    [ComImport, Guid("73474043-025C-4471-9435-09BC798CB0EC"), TypeLibType(TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXKIN
     {
         [DispId(0x00000001)]

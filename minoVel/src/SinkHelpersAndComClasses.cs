@@ -144,8 +144,8 @@ namespace minoVel
     }
 #if !OBRELIX_STANDIN
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
+    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel.IDCXACCEvents\0\0")]
     [System.Runtime.InteropServices.GuidAttribute("987999EE-E47B-4DDA-A3AD-4D8B6714ACD3")]
     public class DCXACCClass : minoVel.IDCXACC, minoVel.DCXACC, minoVel.IDCXACCEvents_Event
@@ -173,9 +173,9 @@ namespace minoVel
         public virtual extern minoVel.DCXSEC SecurityContext { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] set; }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
     [System.Runtime.InteropServices.GuidAttribute("71D29583-64D1-4147-8763-6AF0CEE462DF")]
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
+    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel._IDCXAPPEvents\0\0")]
     public class DCXAPPClass : minoVel.IDCXAPP, minoVel.DCXAPP, minoVel._IDCXAPPEvents_Event
     {
@@ -210,9 +210,9 @@ namespace minoVel
         public virtual extern minoVel.DCXOBJIterator CreateDCXOBJIterator();
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel._IDCXDICEvents\0\0")]
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
+    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.GuidAttribute("B4D58F21-19BB-4E9E-A6D7-BBA095AE0457")]
     public class DCXDICClass : minoVel.IDCXDIC, minoVel.DCXDIC, minoVel._IDCXDICEvents_Event
     {
