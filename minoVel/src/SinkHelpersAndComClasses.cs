@@ -6,11 +6,11 @@ namespace minoVel
     {
         public minoVel._IDCXAPPEvents_OnMaxLogCountEventHandler m_OnMaxLogCountDelegate;
         public int m_dwCookie;
-        public void OnMaxLogCount(int a, string b, ref string c)
+        public void OnMaxLogCount(int Count, string ClosedFileName, ref string NewFileName)
         {
             if (m_OnMaxLogCountDelegate != null)
             {
-                m_OnMaxLogCountDelegate(a, b, ref c);
+                m_OnMaxLogCountDelegate(Count, ClosedFileName, ref NewFileName);
                 return;
             }
         }
@@ -34,35 +34,35 @@ namespace minoVel
         public minoVel.IDCXACCEvents_OnEchoEventHandler m_OnEchoDelegate;
         public minoVel.IDCXACCEvents_OnFindEventHandler m_OnFindDelegate;
         public int m_dwCookie;
-        public void OnCommitResult(bool a, string b, string c, string d)
+        public void OnCommitResult(bool Status, string TransactionUID, string SucceededInstances, string FailedInstances)
         {
             if (m_OnCommitResultDelegate != null)
             {
-                m_OnCommitResultDelegate(a, b, c, d);
+                m_OnCommitResultDelegate(Status, TransactionUID, SucceededInstances, FailedInstances);
                 return;
             }
         }
-        public void OnConnection(string a, string b, string c, ref bool d)
+        public void OnConnection(string CallingAETitle, string CalledAETitle, string CallingHost, ref bool AcceptConnection)
         {
             if (m_OnConnectionDelegate != null)
             {
-                m_OnConnectionDelegate(a, b, c, ref d);
+                m_OnConnectionDelegate(CallingAETitle, CalledAETitle, CallingHost, ref AcceptConnection);
                 return;
             }
         }
-        public void OnStoreSetup(ref string a)
+        public void OnStoreSetup(ref string Filename)
         {
             if (m_OnStoreSetupDelegate != null)
             {
-                m_OnStoreSetupDelegate(ref a);
+                m_OnStoreSetupDelegate(ref Filename);
                 return;
             }
         }
-        public void OnStoreDone(string a, bool b, ref bool c)
+        public void OnStoreDone(string Filename, bool StorageStatus, ref bool AcceptStorage)
         {
             if (m_OnStoreDoneDelegate != null)
             {
-                m_OnStoreDoneDelegate(a, b, ref c);
+                m_OnStoreDoneDelegate(Filename, StorageStatus, ref AcceptStorage);
                 return;
             }
         }
@@ -74,11 +74,11 @@ namespace minoVel
                 return;
             }
         }
-        public void OnStorageCommitRequest(string a, string b, ref bool c)
+        public void OnStorageCommitRequest(string TransactionUID, string Instances, ref bool AcceptStorageCommit)
         {
             if (m_OnStorageCommitRequestDelegate != null)
             {
-                m_OnStorageCommitRequestDelegate(a, b, ref c);
+                m_OnStorageCommitRequestDelegate(TransactionUID, Instances, ref AcceptStorageCommit);
                 return;
             }
         }
@@ -98,12 +98,11 @@ namespace minoVel
                 return;
             }
         }
-        public minoVel.DCXOBJIterator OnFind(minoVel.DCXOBJ a)
+        public minoVel.DCXOBJIterator OnFind(minoVel.DCXOBJ Identifier)
         {
             if (m_OnFindDelegate != null)
             {
-                minoVel.DCXOBJIterator ret = m_OnFindDelegate(a);
-                return ret;
+                return m_OnFindDelegate(Identifier);
             }
             return default(minoVel.DCXOBJIterator);
         }
@@ -145,8 +144,8 @@ namespace minoVel
     }
 #if !OBRELIX_STANDIN
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
+    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel.IDCXACCEvents\0\0")]
     [System.Runtime.InteropServices.GuidAttribute("987999EE-E47B-4DDA-A3AD-4D8B6714ACD3")]
     public class DCXACCClass : minoVel.IDCXACC, minoVel.DCXACC, minoVel.IDCXACCEvents_Event
@@ -174,9 +173,9 @@ namespace minoVel
         public virtual extern minoVel.DCXSEC SecurityContext { [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] get; [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)] set; }
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
     [System.Runtime.InteropServices.GuidAttribute("71D29583-64D1-4147-8763-6AF0CEE462DF")]
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
+    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel._IDCXAPPEvents\0\0")]
     public class DCXAPPClass : minoVel.IDCXAPP, minoVel.DCXAPP, minoVel._IDCXAPPEvents_Event
     {
@@ -211,9 +210,9 @@ namespace minoVel
         public virtual extern minoVel.DCXOBJIterator CreateDCXOBJIterator();
     }
     [System.Runtime.InteropServices.ComImportAttribute()]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(2)))]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute(System.Runtime.InteropServices.TypeLibTypeFlags.FCanCreate)]
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("minoVel._IDCXDICEvents\0\0")]
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(((short)(0)))]
+    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.GuidAttribute("B4D58F21-19BB-4E9E-A6D7-BBA095AE0457")]
     public class DCXDICClass : minoVel.IDCXDIC, minoVel.DCXDIC, minoVel._IDCXDICEvents_Event
     {

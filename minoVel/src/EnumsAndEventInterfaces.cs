@@ -6,49 +6,49 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("E9DC98AE-D29D-4A48-B81F-042C8A884E13")]
-    [TypeLibType(((System.Int16)(4096)))]
-    [InterfaceType(((System.Int16)(2)))]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IDCXREQEvents {
         
-        [DispId(((System.Int32)(1)))]
+        [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnFileSent(bool succeeded, [MarshalAs(UnmanagedType.BStr)] string filename);
         
-        [DispId(((System.Int32)(2)))]
+        [DispId(2)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnQueryResponseRecieved([MarshalAs(UnmanagedType.Interface)] DCXOBJ obj);
         
-        [DispId(((System.Int32)(3)))]
+        [DispId(3)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnMoveResponseRecieved(bool succeeded);
         
-        [DispId(((System.Int32)(4)))]
+        [DispId(4)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnMoveResponseRecievedEx(ushort status, ushort remaining, ushort completed, ushort failed, ushort warning);
         
-        [DispId(((System.Int32)(5)))]
+        [DispId(5)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnGetResponseRecieved(ushort status, ushort remaining, ushort completed, ushort failed, ushort warning);
         
-        [DispId(((System.Int32)(6)))]
+        [DispId(6)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnStoreSetup([MarshalAs(UnmanagedType.BStr)] ref string filename);
         
-        [DispId(((System.Int32)(7)))]
+        [DispId(7)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnStoreDone([MarshalAs(UnmanagedType.BStr)] string filename, bool storage_status, ref bool accept_storage);
     }
     
     [ComImport()]
     [Guid("3918A38D-EB5A-4425-B903-BDB737639D78")]
-    [TypeLibType(((System.Int16)(4288)))]
+    [TypeLibType(TypeLibTypeFlags.FNonExtensible | TypeLibTypeFlags.FDispatchable | TypeLibTypeFlags.FDual)]
     public interface IDCXUID {
         
-        [DispId(((System.Int32)(1)))]
+        [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void SetRoot([In()] [MarshalAs(UnmanagedType.BStr)] string prefix);
         
-        [DispId(((System.Int32)(2)))]
+        [DispId(2)]
         [return: MarshalAs(UnmanagedType.BStr)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         string CreateUID([In()] UID_TYPE type);
@@ -385,18 +385,18 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("3B73F109-11A0-4716-930C-8CACB90AAEE2")]
-    [TypeLibType(((System.Int16)(4096)))]
-    [InterfaceType(((System.Int16)(2)))]
+    [TypeLibType(TypeLibTypeFlags.FDispatchable)]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _IDCXAPPEvents {
         
-        [DispId(((System.Int32)(1)))]
+        [DispId(1)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         void OnMaxLogCount(int count, [MarshalAs(UnmanagedType.BStr)] string closed_file_name, [MarshalAs(UnmanagedType.BStr)] ref string new_file_name);
     }
     
     [ComImport()]
     [Guid("0C733A30-2A1C-11CE-ADE5-00AA0044773D")]
-    [InterfaceType(((System.Int16)(1)))]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface ISequentialStream {
         
         [MethodImpl(MethodImplOptions.InternalCall)]
@@ -408,7 +408,7 @@ namespace minoVel {
     
     [ComImport()]
     [Guid("0000000C-0000-0000-C000-000000000046")]
-    [InterfaceType(((System.Int16)(1)))]
+    [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
     public interface IStream : ISequentialStream {
         
         [MethodImpl(MethodImplOptions.InternalCall)]
